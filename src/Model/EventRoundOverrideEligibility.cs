@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Json;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+namespace CYDEVEX.Model
+{
+	/// <summary>
+	/// Score eligibility override setting
+	/// </summary>
+	public class EventRoundOverrideEligibility : INotifyPropertyChanged
+	{
+		public event PropertyChangedEventHandler PropertyChanged;
+		public string GolferRoundId { get; set; }
+		public string FirstName { get; set; }
+		public string LastName { get; set; }
+		public string TeamId { get; set; }
+		public string TeamName { get; set; }
+		private string eligibility;
+
+		private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
+		{
+			if (PropertyChanged != null)
+			{
+				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			}
+		}
+
+		public string FullName
+		{
+			get { return string.Format ("{0} {1}", FirstName?.Trim (), LastName?.Trim ()); }
+		}
+
+		/// <summary>
+		/// Raises PropertyChanged only when the value differs.
+		/// </summary>
+		public string Eligibility
+		{
+			get { return eligibility; }
+			set
+			{
+				if (value != eligibility)
+				{
+					eligibility = value;
+					NotifyPropertyChanged ();
+				}
+			}
+		}
+
+		public static EventRoundOverrideEligibility Parse(JsonValue json)
+		{
+			EventRoundOverrideEligibility award = new EventRoundOverrideEligibility ();
+			award.GolferRoundId = (string)json ["golferRoundId"];
+			award.Eligibility = (string)json ["elg"];
+			award.FirstName = (string)json ["firstName"];
+			award.LastName = (string)json ["lastName"];
+			award.TeamId = (string)json ["teamId"];
+			award.TeamName = (string)json ["teamName"];
+			// A missing or empty eligibility defaults to "ELG", so every parsed item carries a
+			// code.
+			if (string.IsNullOrEmpty (award.Eligibility))
+				award.Eligibility = "ELG";
+			return award;
+		}
+
+		/// <summary>
+		/// Keeps every golfer in input order, including those without a team, unlike the grouped
+		/// seed collection.
+		/// </summary>
+		public static List<EventRoundOverrideEligibility> CreateCollection(JsonValue values)
+		{
+			List<EventRoundOverrideEligibility> source = new List<EventRoundOverrideEligibility>();
+			foreach (JsonValue value in values) {
+				EventRoundOverrideEligibility seed = EventRoundOverrideEligibility.Parse (value);
+				source.Add (seed);
+			}
+			return source;
+		}
+	}
+}

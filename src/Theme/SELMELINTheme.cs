@@ -1,0 +1,97 @@
+using Xamarin.Forms;
+
+namespace CYDEVEX.Theme
+{
+    /// <summary>
+    /// Holds the fixed branding and feature settings for the SELMELIN league; every getter returns
+    /// a constant.
+    /// </summary>
+    public class SELMELINTheme : BaseTheme
+    {
+        public override CYDEVEX.Model.League League
+        {
+            get
+            {
+                // A new League object is built on each read, so two reads never give the same
+                // instance.
+                return new CYDEVEX.Model.League(CYDEVEX.Model.League.Identifier.SELMELIN);
+            }
+        }
+
+        public override Color BackgroundColor
+        {
+            get
+            {
+                return Color.FromHex("#EEEEEE");
+            }
+        }
+
+        public override Color ActionColor
+        {
+            get
+            {
+                return Color.FromHex("#E91C7B");
+            }
+        }
+
+        public override Color ActionColorAlt
+        {
+            get
+            {
+                return Color.FromHex("#000000");
+            }
+        }
+
+        public override bool UseExtendedRegistration
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override bool UseTicketing
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override int BackgroundImageCount
+        {
+            get
+            {
+                // The background images are assumed to be numbered up to this count; raising it
+                // needs the extra images in place.
+                return 4;
+            }
+        }
+
+        public override string AppItunesLink
+        {
+            get
+            {
+                return "https://apps.apple.com/us/app/ia-girls-golf/id1500149092";
+            }
+        }
+
+        public override string AppGoogleLink
+        {
+            get
+            {
+                // The store package name here differs from this theme's identifier, so the two
+                // cannot be derived from each other.
+                return "https://play.google.com/store/apps/details?id=com.quaravex.alrilia";
+            }
+        }
+
+        public override LeagueType LeagueType
+        {
+            get
+            {
+                return LeagueType.HighSchool;
+            }
+        }
+    }
+}
