@@ -1,8 +1,6 @@
 using CYDEVEX;
 using CYDEVEX.Page;
-using CYDEVEX.ViewModel;
 using Plugin.Media;
-using CYDEVEX.Localization;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -34,7 +34,7 @@ namespace CYDEVEX.API
         /// This one client is shared by all calls, so its default headers, including the auth
         /// tokens, apply to every request it sends.
         /// </summary>
-        private static HttpClient client = new HttpClient() { BaseAddress = new Uri(API_URL) };
+        private static HttpClient client = new HttpClient() { BaseAddress = new Uri(Environment.GetEnvironmentVariable("CYDEVEX_API_URL") ?? API_URL) };
         #endregion
 
         #region Webservice Methods
@@ -1106,7 +1106,7 @@ namespace CYDEVEX.API
         /// This is a separate client for the card tokenizing service, so the league auth headers
         /// set on the main client are never sent to it.
         /// </summary>
-        private static HttpClient wepayClient = new HttpClient() { BaseAddress = new Uri(WEPAY_URL) };
+        private static HttpClient wepayClient = new HttpClient() { BaseAddress = new Uri(Environment.GetEnvironmentVariable("CYDEVEX_WEPAY_URL") ?? WEPAY_URL) };
 
         public static async Task<WebResponse> TokenizeCard(Card card)
         {

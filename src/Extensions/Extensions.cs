@@ -37,7 +37,7 @@ namespace CYDEVEX.Extensions
 			return true;
 		}
 
-		public static string ToUppercaseFirstLetter (string value)
+		public static string ToUppercaseFirstLetter (this string value)
 		{
 			CultureInfo provider = new CultureInfo ("en-us");
 			// ToTitleCase leaves words that are entirely uppercase unchanged.
@@ -45,12 +45,12 @@ namespace CYDEVEX.Extensions
 		}
 	}
 
-	public class ObservableCollectionExtension <T>
+	public static class ObservableCollectionExtension
 	{
 		/// <summary>
 		/// Adds items one at a time, so CollectionChanged fires once per item.
 		/// </summary>
-		public static void AddRange (ObservableCollection <T> collection, List <T> items)
+		public static void AddRange <T> (this ObservableCollection <T> collection, List <T> items)
 		{
 			foreach (T item in items) {
 				collection.Add (item);

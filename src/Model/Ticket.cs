@@ -40,7 +40,7 @@ namespace CYDEVEX.Model
 		/// Builds a title from the current user's name. Silver and gold both read "Season Ticket",
 		/// and a null or unknown id gives the bare name.
 		/// </summary>
-		public static string TicketTitle(int? packageId)
+		public static string TicketTitle(int? packageId = null)
 		{
 			var name = "";
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using System;
 using System.Collections.Generic;
 using CYDEVEX.Model;
-using CYDEVEX.Service;
 using CYDEVEX.API;
 using CYDEVEX.Theme;
 

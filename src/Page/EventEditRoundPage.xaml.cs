@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CYDEVEX.Model;
-using CYDEVEX.Service;
+using Rg.Plugins.Popup.Extensions;
 using CYDEVEX.API;
 using CYDEVEX.Theme;
 

@@ -2,7 +2,7 @@ using Xamarin.Forms;
 using System;
 using System.Collections.Generic;
 using CYDEVEX.Model;
-using CYDEVEX.Service;
+using Rg.Plugins.Popup.Extensions;
 using CYDEVEX.API;
 using CYDEVEX.Theme;
 

@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 
 using CYDEVEX.API;
-using CYDEVEX.Exceptions;
 using CYDEVEX.Model;
 
 namespace CYDEVEX.Page

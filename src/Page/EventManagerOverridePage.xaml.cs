@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
 
-using CYDEVEX.Style;
 using System.Threading.Tasks;
 using System.Linq;
 

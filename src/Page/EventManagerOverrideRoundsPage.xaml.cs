@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CYDEVEX.Style;
 using CYDEVEX.Model;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

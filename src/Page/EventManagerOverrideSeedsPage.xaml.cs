@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using CYDEVEX.Images;
-using CYDEVEX.Style;
 using CYDEVEX.Model;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using CYDEVEX.API;
-using CYDEVEX.Control;
 using CYDEVEX.Model;
 using CYDEVEX.View;
 using Rg.Plugins.Popup.Extensions;

@@ -1,4 +1,3 @@
-using CYDEVEX.ViewModel;
 using CYDEVEX.Model;
 using CYDEVEX.API;
 using Rg.Plugins.Popup;

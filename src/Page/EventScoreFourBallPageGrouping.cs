@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 
 using CYDEVEX.API;
-using CYDEVEX.Cells;
 using CYDEVEX.Model;
 
 namespace CYDEVEX.Page

@@ -22,9 +22,9 @@ namespace CYDEVEX.Page
 
         private async void Continue_Clicked(object sender, EventArgs e)
         {
-            // The current phone is passed in both display and value form. SMS verification opens
-            // with resend and cancel shown.
-            await Navigation.PushAsync(new VerificationPage(VerificationPage.VerificationType.Sms, false, Phone.FormatDisplay(User.Current.Phone), Phone.FormatValue(User.Current.Phone), showResend: true, showCancel: true));
+            // The current phone is passed in both display and value form. SMS verification sends
+            // a code on appearing (fromProfile) and turns two-factor on when the code matches.
+            await Navigation.PushAsync(new VerificationPage(VerificationPage.VerificationType.Sms, false, Phone.FormatDisplay(User.Current.Phone), Phone.FormatValue(User.Current.Phone), fromProfile: true, enableTwoFactor: true));
         }
     }
 }

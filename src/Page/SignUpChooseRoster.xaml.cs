@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CYDEVEX.API;
-using CYDEVEX.Config;
-using CYDEVEX.Helper;
 using CYDEVEX.Model;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

@@ -91,7 +91,7 @@ namespace CYDEVEX.Page
             UserType response3 = await WebService.GetUserType(App.CurrentApp.Theme.League);
             response2.UserType = response3;
 
-            User response4 = await WebService.GetUserInfo(App.CurrentApp.Theme.League);
+            await WebService.GetUserInfo(App.CurrentApp.Theme.League);
 
             // Obtain phone verification object from web service
             PhoneVerification response7 = await WebService.CheckPhoneVerification(App.CurrentApp.Theme.League.LongName, true, false, "", "", "", false, false);

@@ -4,7 +4,6 @@ using CYDEVEX.Extensions;
 using System.Collections.ObjectModel;
 using System.Linq;
 using CYDEVEX.API;
-using CYDEVEX.Custom;
 using CYDEVEX.Model;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

@@ -157,7 +157,7 @@ namespace CYDEVEX.Page
 					await Navigation.PushAsync(new TicketContinueFollowingGolferPage(followingGolfer, selected, seasonEnabled));
 				} else {
 
-					if(App.CurrentApp.Theme.LeagueType == League.LeagueType.Golf) {
+					if(App.CurrentApp.Theme.LeagueType == Theme.LeagueType.GHIN) {
 						await Navigation.PushAsync (new TicketFollowGolferPage (selected, seasonEnabled));
 					} else {
 						await Navigation.PushAsync (new TicketFollowGolferPage2 (selected, seasonEnabled));

@@ -1,0 +1,7 @@
+namespace CYDEVEX.Model
+{
+	public enum EventBannerType
+	{
+		MobileBanner
+	}
+}
