@@ -1,4 +1,3 @@
-using StandIn.Host;
 using Xunit;
 
 namespace CYDEVEX.Tests
@@ -8,7 +7,7 @@ namespace CYDEVEX.Tests
         [Fact]
         public void SplashOpensLogInAndSignUpAndBackReturns()
         {
-            using (var host = HostApp.Start())
+            using (var host = TestApp.Start())
             {
                 Assert.Contains("(SplashPage)", host.Text);
                 Assert.Contains("[Log In]", host.Text);

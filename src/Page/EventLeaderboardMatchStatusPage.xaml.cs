@@ -63,17 +63,6 @@ namespace CYDEVEX.Page
 
             lstLeaderboard.ItemsSource = eventLeaderboard.LeaderboardRows;
 
-            // The subscription is keyed to this page instance. The AllowEventNavigation flag stops
-            // a double tap from pushing two scorecard pages.
-            MessagingCenter.Subscribe<LeaderboardMatchCellMessage>(this, "golfer_clicked", (cell) => {
-
-                if (!App.CurrentApp.AllowEventNavigation)
-                    return;
-
-                App.CurrentApp.AllowEventNavigation = false;
-                Navigation.PushAsync(new EventScorecardsPage(new EventGolfer { EventGolferID = Convert.ToString(cell.EventGolferId), Name = "Foo", Event = eventLeaderboard.EventLeaderboard.Event }, Convert.ToInt32(parent.RoundIndex)));
-            });
-
             if (eventLeaderboard.EventLeaderboard.Event.HasEventMobileBanners)
             {
                 banner = eventLeaderboard.EventLeaderboard.Event.EventMobileBanner;
@@ -90,6 +79,30 @@ namespace CYDEVEX.Page
             };
 
             mobileBanner.GestureRecognizers.Add(tapGestureRecognizer);
+        }
+
+        /// <summary>
+        /// The subscription is keyed to this page instance and held only while the page is shown, so
+        /// a page no longer shown does not take the tap. The AllowEventNavigation flag stops a
+        /// double tap from pushing two scorecard pages.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            MessagingCenter.Subscribe<LeaderboardMatchCellMessage>(this, "golfer_clicked", (cell) => {
+
+                if (!App.CurrentApp.AllowEventNavigation)
+                    return;
+
+                App.CurrentApp.AllowEventNavigation = false;
+                Navigation.PushAsync(new EventScorecardsPage(new EventGolfer { EventGolferID = Convert.ToString(cell.EventGolferId), Name = "Foo", Event = eventLeaderboard.EventLeaderboard.Event }, Convert.ToInt32(parent.RoundIndex)));
+            });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<LeaderboardMatchCellMessage>(this, "golfer_clicked");
         }
 
         /// <summary>

@@ -341,8 +341,8 @@ namespace CYDEVEX.Page
         {
 			if(App.CurrentApp.Theme.UseTicketing)
 			{
-				// The wait popup must be popped on every path that continues; the duplicate return
-				// below leaves it shown.
+				// The wait popup must be popped on every path that continues; on the duplicate return
+				// below the session's end closes it.
 				await Navigation.PushPopupAsync(new WaitPage("Fetching ticket settings"));
                 //execute in sequence...
                 await WebService.ListUserTickets();

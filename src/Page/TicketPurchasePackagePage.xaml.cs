@@ -107,9 +107,9 @@ namespace CYDEVEX.Page
 
 		private void Skip_Clicked(object sender, EventArgs e)
 		{
-			// Pops the modal only when it sits over an existing main page; otherwise the main page
-			// is rebuilt and the FromMain flag is reset.
-			if (Application.Current.MainPage is MainPage && !App.CurrentApp.FromMain) {
+			// Pops the modal only when there is one over an existing main page; otherwise the main
+			// page is rebuilt and the FromMain flag is reset.
+			if (Application.Current.MainPage is MainPage && Navigation.ModalStack.Count > 0 && !App.CurrentApp.FromMain) {
 				Navigation.PopModalAsync();
 			} else {
 				App.CurrentApp.FromMain = false;

@@ -190,7 +190,14 @@ namespace CYDEVEX.Page
 
 		async void NotNow_Clicked(object sender, EventArgs e)
 		{
-            await Navigation.PopModalAsync();
+            // Opened from an event the page is a modal; from the menu or "Buy a Ticket" it is the
+            // main page's detail, which is closed by rebuilding the main page.
+            if (Navigation.ModalStack.Count > 0) {
+                await Navigation.PopModalAsync();
+            } else {
+                App.CurrentApp.FromMain = false;
+                Application.Current.MainPage = new MainPage();
+            }
 		}
 
         async void Additional_Clicked(object sender, EventArgs e)

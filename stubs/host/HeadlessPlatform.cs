@@ -56,7 +56,7 @@ namespace StandIn.Host
 		public string GetHash(string input) => GetMD5Hash(input);
 		public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
 		public Color GetNamedColor(string name) => Color.Default;
-		public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+		public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore();
 		public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
 		{
 			using (var client = new HttpClient())
@@ -150,5 +150,17 @@ namespace StandIn.Host
 				return Task.CompletedTask;
 			}
 		}
+	}
+
+	/// <summary>The app's own storage (Xamarin.Forms' image cache keeps its files there): a folder "store" in the data folder.</summary>
+	class FolderStore : IIsolatedStorageFile
+	{
+		static string Full(string path) => Path.Combine(HeadlessPlatform.DataDir, "store", path);
+		public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(Full(path)); return Task.CompletedTask; }
+		public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+		public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+		public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTimeUtc(Full(path)));
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
 	}
 }

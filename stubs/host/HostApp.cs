@@ -39,6 +39,8 @@ namespace StandIn.Host
 				PopupNavigation.Instance.PopAllAsync(false);
 				host.Subscribe();
 				host.App = createApp();
+				// As Android's platform does, a new MainPage starts a navigation without modal pages.
+				host.App.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) host.ClearModals(); };
 				Application.Current = host.App;
 				host.App.DescendantAdded += (s, e) => EnablePlatform(e.Element);
 				EnablePlatform(host.App);
@@ -50,12 +52,37 @@ namespace StandIn.Host
 			return host;
 		}
 
+		void ClearModals()
+		{
+			var nav = App.MainPage?.Navigation;
+			for (int i = nav?.ModalStack.Count ?? 0; i > 0; i--)
+				nav.PopModalAsync(false);
+		}
+
+		static Task<bool> Later()
+		{
+			var done = new TaskCompletionSource<bool>();
+			Device.BeginInvokeOnMainThread(() => done.SetResult(true));
+			return done.Task;
+		}
+
 		/// <summary>A page with a platform shows its alerts at once (Xamarin.Forms holds them back until then).</summary>
 		static void EnablePlatform(Element element)
 		{
 			if (element == null) return;
 			if (element is Page page && !page.IsPlatformEnabled)
+			{
 				typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(page, true);
+				// As Android's renderer does, a push or pop ends on a later turn of the loop, so a
+				// page that pops itself and then pushes another is still on the stack at the push.
+				if (page is NavigationPage nav)
+				{
+					var controller = (INavigationPageController)nav;
+					controller.PushRequested += (s, e) => e.Task = Later();
+					// The popped page disappears while it is still in the navigation (its Parent set).
+					controller.PopRequested += (s, e) => { e.Page.SendDisappearing(); e.Task = Later(); };
+				}
+			}
 			foreach (var child in ((IElementController)element).LogicalChildren.ToList())
 				EnablePlatform(child);
 		}
@@ -128,7 +155,10 @@ namespace StandIn.Host
 				case "select": return Select(rest);
 				case "answer": return Answer(rest);
 				case "back": return Back();
-				default: return "commands: tap X | type NAME TEXT | enter NAME | pick NAME ITEM | toggle NAME | select TEXT|N | answer TEXT | back | show | wait MS | quit";
+				case "refresh": return Refresh();
+				case "scroll": return Scroll();
+				case "swipe": return Swipe(rest);
+				default: return "commands: tap X | type NAME TEXT | enter NAME | pick NAME ITEM | toggle NAME | select TEXT|N | answer TEXT | back | refresh | scroll | swipe [back] | show | wait MS | quit";
 			}
 		}
 
@@ -150,10 +180,11 @@ namespace StandIn.Host
 
 		string Tap(string query)
 		{
-			var s = Find(query, x => x.Kind == "button" || x.Kind == "toolbar" && x.Target != null || x.Kind == "tab" || x.Kind == "menu" || x.Kind == "row" || x.Tappable != null);
-			if (s == null) return $"nothing to tap: {query}";
+			var s = Find(query, x => x.Kind == "button" || x.Kind == "toolbar" && x.Target != null || x.Kind == "tab" || x.Kind == "menu" || x.Kind == "row" || x.Tappable != null) ?? RowButton(query);
+			if (s == null && (s = RowTap(query)) == null) return $"nothing to tap: {query}";
 			switch (s.Target)
 			{
+				case Button b when !b.IsEnabled: return $"disabled: {query}";
 				case Button b: ((IButtonController)b).SendClicked(); return null;
 				case ImageButton ib: ((IButtonController)ib).SendClicked(); return null;
 				case ToolbarItem t: ((IMenuItemController)t).Activate(); return null;
@@ -169,7 +200,7 @@ namespace StandIn.Host
 		string Type(string rest)
 		{
 			var (name, text) = Split(rest);
-			var s = Find(name, x => x.Kind == "entry");
+			var s = Find(name, x => x.Kind == "entry") ?? RowEntry(name);
 			if (s == null) return $"no entry: {name}";
 			var view = (InputView)s.Target;
 			Focus(view, true);
@@ -181,6 +212,36 @@ namespace StandIn.Host
 			}
 			Focus(view, false);
 			return null;
+		}
+
+		/// <summary>An entry inside a list row, named "N.Placeholder" (row N, 1-based; the placeholder without its spaces).</summary>
+		Shown RowEntry(string name)
+		{
+			var m = System.Text.RegularExpressions.Regex.Match(name, @"^(\d+)\.(.+)$");
+			var row = m.Success ? Screen.Collect().FirstOrDefault(x => x.Kind == "row" && x.Index == int.Parse(m.Groups[1].Value)) : null;
+			IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+			var entry = (row?.Cell as ViewCell)?.View == null ? null : All(((ViewCell)row.Cell).View).OfType<Entry>().FirstOrDefault(en => string.Equals(en.Placeholder?.Replace(" ", ""), m.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+			return entry == null ? null : new Shown { Kind = "entry", Target = entry };
+		}
+
+		/// <summary>A visible button inside a list row, named "N.Text" (row N, 1-based; the start of the button's text).</summary>
+		Shown RowButton(string name)
+		{
+			var m = System.Text.RegularExpressions.Regex.Match(name, @"^(\d+)\.(.+)$");
+			var row = m.Success ? Screen.Collect().FirstOrDefault(x => x.Kind == "row" && x.Index == int.Parse(m.Groups[1].Value)) : null;
+			IEnumerable<Element> All(Element e) => e is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>() : new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+			var button = (row?.Cell as ViewCell)?.View == null ? null : All(((ViewCell)row.Cell).View).OfType<Button>().FirstOrDefault(b => b.Text != null && b.Text.StartsWith(m.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+			return button == null ? null : new Shown { Kind = "button", Target = button };
+		}
+
+		/// <summary>A tappable label inside a list row, named "N.Text" (row N, 1-based; the label's text without a trailing comma).</summary>
+		Shown RowTap(string name)
+		{
+			var m = System.Text.RegularExpressions.Regex.Match(name, @"^(\d+)\.(.+)$");
+			var row = m.Success ? Screen.Collect().FirstOrDefault(x => x.Kind == "row" && x.Index == int.Parse(m.Groups[1].Value)) : null;
+			IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+			var label = (row?.Cell as ViewCell)?.View == null ? null : All(((ViewCell)row.Cell).View).OfType<Label>().FirstOrDefault(l => l.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && string.Equals(l.Text?.Trim().TrimEnd(','), m.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+			return label == null ? null : new Shown { Kind = "tap", Target = label, Tappable = label };
 		}
 
 		/// <summary>The keyboard's return key on an entry: Completed (or a search bar's search).</summary>
@@ -244,6 +305,28 @@ namespace StandIn.Host
 			return null;
 		}
 
+		/// <summary>A pull down on the shown list (or PullToRefreshLayout): its Refreshing and refresh command.</summary>
+		string Refresh()
+		{
+			var shown = Screen.Collect();
+			if (shown.Select(x => x.Target).OfType<ListView>().FirstOrDefault(l => l.IsPullToRefreshEnabled) is ListView lv) { lv.BeginRefresh(); return null; }
+			if (shown.Select(x => x.Target).OfType<Refractored.XamForms.PullToRefresh.PullToRefreshLayout>().FirstOrDefault() is var layout && layout != null)
+			{
+				layout.IsRefreshing = true;
+				layout.RefreshCommand?.Execute(null);
+				return null;
+			}
+			return "nothing to refresh";
+		}
+
+		/// <summary>Scrolls the shown lists to their end: each row comes into view (ItemAppearing), the last one last.</summary>
+		string Scroll()
+		{
+			var rows = Screen.Collect().Where(x => x.Kind == "row").ToList();
+			foreach (var row in rows) row.List.SendCellAppearing(row.Cell);
+			return rows.Count == 0 ? "no list to scroll" : null;
+		}
+
 		string Answer(string text)
 		{
 			if (Screen.Alerts.Count == 0) return "no alert";
@@ -266,6 +349,19 @@ namespace StandIn.Host
 					break;
 			}
 			Screen.Alerts.Remove(alert);
+			return null;
+		}
+
+		/// <summary>A swipe on the shown carousel page: to its next page, or with "back" to its previous one.</summary>
+		string Swipe(string rest)
+		{
+			var page = Screen.TopPage;
+			while (page != null && !(page is CarouselPage))
+				page = page is MasterDetailPage md ? (md.IsPresented ? md.Master : md.Detail) : (page as IPageContainer<Page>)?.CurrentPage;
+			if (!(page is CarouselPage carousel) || carousel.CurrentPage == null) return "nothing to swipe";
+			var i = carousel.Children.IndexOf(carousel.CurrentPage) + (rest == "back" ? -1 : 1);
+			if (i < 0 || i >= carousel.Children.Count) return "no more pages";
+			carousel.CurrentPage = carousel.Children[i];
 			return null;
 		}
 

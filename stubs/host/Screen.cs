@@ -131,7 +131,7 @@ namespace StandIn.Host
 					if (!string.IsNullOrEmpty(s.Text)) s.Line = indent + s.Text + tap;
 					break;
 				case Button b:
-					s.Kind = "button"; s.Text = b.Text; s.Line = $"{indent}[{b.Text ?? name}]";
+					s.Kind = "button"; s.Text = b.Text; s.Line = $"{indent}[{b.Text ?? name}]" + (b.IsEnabled ? "" : " (disabled)");
 					break;
 				case ImageButton ib:
 					s.Kind = "button"; s.Line = $"{indent}[{N("image")}]";
@@ -160,7 +160,7 @@ namespace StandIn.Host
 					s.Kind = "switch"; s.Line = $"{indent}{N("check")}: {(cb.IsChecked ? "on" : "off")}";
 					break;
 				case Image img:
-					s.Kind = "image"; if (tappable == img) s.Line = $"{indent}({N("image")}){tap}";
+					s.Kind = "image"; if (tappable != null) s.Line = $"{indent}({N("image")}){tap}";
 					break;
 				case ActivityIndicator ai:
 					s.Kind = "busy"; if (ai.IsRunning) s.Line = indent + "(busy)";

@@ -1,0 +1,129 @@
+using System.Net.Http;
+using System.Text;
+using CYDEVEX.Server;
+using Xunit;
+
+namespace CYDEVEX.Tests
+{
+    public class LoginTests
+    {
+        [Fact]
+        public void LogInLandsOnTheGettingStartedPage()
+        {
+            using (var host = TestApp.LogIn("golfer@example.com", "birdie1"))
+            {
+                Assert.Contains("(GettingStartedPage)", host.Text);
+                Assert.Contains("Find an Event", host.Text);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void LogInIsRefusedWithTheServersMessageOrThePagesOwnCheck()
+        {
+            using (var host = TestApp.LogIn("golfer@example.com", "wrong"))
+            {
+                Assert.Contains("The email address or password is incorrect.", host.Text);
+                host.Run("answer Try Again");
+                host.Run("type txtEmail  ");
+                var screen = host.Run("tap Log In");
+                Assert.Contains("(LogInPage)", screen);
+                Assert.Contains("alert:", screen);
+            }
+        }
+
+        [Fact]
+        public void AUserWithNoUserTypeChoosesOneAfterLoggingIn()
+        {
+            using (var host = TestApp.LogIn("newuser@example.com", "newuser1"))
+                Assert.Contains("(SignUpUserType)", host.Text);
+        }
+
+        [Fact]
+        public void TwoFactorLogInTakesTheTextedCodeAndRefusesAWrongOne()
+        {
+            using (var host = TestApp.LogIn("parent@example.com", "parent1"))
+            {
+                Assert.Contains("(VerificationPage)", host.Text);
+                var code = TestApp.LastCode("SMS code for +16025550142");
+                var wrong = code == "1111" ? "2" : "1";
+                foreach (var box in new[] { "sms1", "sms2", "sms3", "sms4" })
+                    host.Run($"type {box} {wrong}");
+                Assert.Contains("That's not the right code!", host.Text);
+
+                for (int i = 0; i < 4; i++)
+                    host.Run($"type sms{i + 1} {code[i]}");
+                Assert.Contains("(GettingStartedPage)", host.Text);
+            }
+        }
+
+        [Fact]
+        public void PasswordResetByEmailThenLogInWithTheNewPassword()
+        {
+            using (var host = TestApp.Start())
+            {
+                host.Run("tap Log In");
+                host.Run("tap Get help signing in.");
+                host.Run("type txtEmail login.reset@example.com");
+                host.Run("tap Request Password Reset");
+                host.Run("answer OK");
+                Assert.Contains("(LogInVerificationPage)", host.Text);
+                host.Run("type txtCode 000000");
+                host.Run("tap Verify Code");
+                Assert.Contains("alert:", host.Text);
+                host.Run("answer OK");
+                host.Run("type txtCode " + TestApp.LastCode("Email to login.reset@example.com"));
+                host.Run("tap Verify Code");
+                host.Run("type txtPassword newreset1");
+                host.Run("tap Update Password");
+                Assert.Contains("(LogInPage)", host.Text);
+            }
+            using (var host = TestApp.LogIn("login.reset@example.com", "newreset1"))
+                Assert.Contains("(GettingStartedPage)", host.Text);
+        }
+
+        [Fact]
+        public void ASecondStartResumesTheLoginAndLogoutReturnsToTheSplash()
+        {
+            using (var host = TestApp.LogIn("golfer@example.com", "birdie1"))
+                Assert.Contains("(GettingStartedPage)", host.Text);
+            using (var host = TestApp.Start(keepData: true))
+            {
+                Assert.Contains("(GettingStartedPage)", host.Text);
+                host.Run("tap menu");
+                var screen = host.Run("select Logout");
+                Assert.Contains("(SplashPage)", screen);
+            }
+            using (var host = TestApp.Start(keepData: true))
+                Assert.Contains("(SplashPage)", host.Text);
+        }
+
+        [Fact]
+        public void ALoginElsewhereLogsThisSessionOutWithASecurityAlert()
+        {
+            using (var host = TestApp.LogIn("login.session@example.com", "session1"))
+            {
+                using (var other = new HttpClient())
+                    other.PostAsync(ServerApp.Url + "api/Login", new StringContent("{\"email\":\"login.session@example.com\",\"password\":\"session1\"}", Encoding.UTF8, "application/json")).Wait();
+                host.Run("tap menu");
+                var screen = host.Run("select Getting Started");
+                Assert.Contains("Security Alert", screen);
+                host.Run("answer OK");
+                Assert.Contains("(LogInPage)", host.Text);
+                Assert.Contains("(LogInHelpPage)", host.Run("tap Get help signing in."));
+            }
+        }
+
+        [Fact]
+        public void GettingStartedRowsOpenFindAnEventAndBuyATicket()
+        {
+            using (var host = TestApp.LogIn("golfer@example.com", "birdie1"))
+            {
+                Assert.Contains("(EventsPage)", host.Run("select Find an Event"));
+                host.Run("tap menu");
+                host.Run("select Getting Started");
+                Assert.Contains("(TicketPurchasePageExtended)", host.Run("select Buy a Ticket"));
+            }
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using CYDEVEX.Server;
+using StandIn.Host;
+
+namespace CYDEVEX.Tests
+{
+    /// <summary>
+    /// The tests share one server stand-in, started in-process on a free port before WebService is
+    /// first touched (its HttpClient keeps the base URL it was made with), and start the app in
+    /// the host as the start command does, each time with an empty data folder (a new install).
+    /// </summary>
+    public static class TestApp
+    {
+        static readonly object gate = new object();
+        static string dataDir;
+
+        public static void EnsureServer()
+        {
+            lock (gate)
+            {
+                if (dataDir != null) return;
+                ServerApp.Start();
+                Environment.SetEnvironmentVariable("CYDEVEX_API_URL", ServerApp.Url);
+                Environment.SetEnvironmentVariable("CYDEVEX_WEPAY_URL", ServerApp.Url);
+                dataDir = Path.Combine(Path.GetTempPath(), "cydevex-tests-" + Guid.NewGuid().ToString("N"));
+                Environment.SetEnvironmentVariable("CYDEVEX_DATA_DIR", dataDir);
+            }
+        }
+
+        /// <summary>Starts the app on a new install (keepData: a second start of the same install).</summary>
+        public static HostApp Start(string theme = null, bool keepData = false)
+        {
+            EnsureServer();
+            if (!keepData && Directory.Exists(dataDir))
+                Directory.Delete(dataDir, true);
+            Directory.CreateDirectory(dataDir);
+            return HostApp.Start(theme);
+        }
+
+        /// <summary>Starts the app and logs in from the splash screen; the screen is then the landing page.</summary>
+        public static HostApp LogIn(string email, string password, string theme = null)
+        {
+            var host = Start(theme);
+            host.Run("tap Log In");
+            host.Run("type txtEmail " + email);
+            host.Run("type txtPass " + password);
+            host.Run("tap Log In");
+            return host;
+        }
+
+        /// <summary>The last code that the server printed (as it would send it by SMS or email) on a line containing text.</summary>
+        public static string LastCode(string text)
+        {
+            lock (ServerApp.Printed)
+                return ServerApp.Printed.Where(l => l.Contains(text)).Select(l => Regex.Match(l, @"(\d{4,6})\s*$").Groups[1].Value).LastOrDefault();
+        }
+    }
+}
