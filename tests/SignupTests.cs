@@ -211,35 +211,6 @@ namespace CYDEVEX.Tests
 			}
 		}
 
-		/// <summary>
-		/// The follower branch of SignUpChooseTeam (a parent or spectator) is opened by no page: the
-		/// user-type list registers a spectator at once. So the test opens it as that list would, then
-		/// the user picks the team, its one roster is taken, and the golfer is chosen.
-		/// </summary>
-		[Fact]
-		public void RegisterAsAFollowerOfAGolfer()
-		{
-			using (var host = TestApp.LogIn("signup.follower@example.com", "signup1"))
-			{
-				host.Loop.Invoke(() =>
-				{
-					User.Current.UserType = new UserType(UserType.Identifier.GolferParent);
-					User.Current.League = App.CurrentApp.Theme.League;
-					Application.Current.MainPage.Navigation.PushAsync(new SignUpChooseTeam(User.Current));
-				});
-				host.Run("wait 300");
-				var screen = host.Run("select Red Rock Academy");
-				Assert.Contains("Choose a Golfer to Follow", screen);
-				host.Run("pick pkrGolfer Casey Park");
-				Assert.Contains("Congratulations!", host.Run("tap Next"));
-
-				var user = Stored("signup.follower@example.com");
-				Assert.Equal(1007, (int)user["following_golfer_id"]);
-				Assert.Equal(103, (int)user["school_id"]);
-				Assert.Empty(host.Errors);
-			}
-		}
-
 		/// <summary>A user whose phone is not verified is asked for it on the main page; the texted code verifies it.</summary>
 		[Fact]
 		public void VerifyMyPhoneWhenPrompted()

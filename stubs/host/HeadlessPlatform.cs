@@ -39,6 +39,8 @@ namespace StandIn.Host
 		{
 			if (initialized) return;
 			initialized = true;
+			// The phone's locale: the leagues are American (prices in dollars, dates in English).
+			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = new System.Globalization.CultureInfo("en-US");
 			Device.PlatformServices = new HeadlessPlatform();
 			Device.Info = new HeadlessDeviceInfo();
 			Device.SetIdiom(TargetIdiom.Phone);

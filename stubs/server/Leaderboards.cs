@@ -149,7 +149,7 @@ namespace CYDEVEX.Server
 					Ranked(golfers, g => -g.Points, g => g.Played > 0, rows, ids, (g, row) => { row["Name"] = g.Name; row["Thru"] = g.Thru; row["Score"] = g.Points.ToString(); row["ScoringType"] = "stableford"; });
 					break;
 				default:
-					// gross and team boards list schools, bestball and scramble ones four-ball teams; an opened team lists its golfers.
+					// A gross board lists golfers, a team board schools, bestball and scramble ones four-ball teams; an opened team lists its golfers.
 					var scoring = type == "bestball" || type == "scramble" ? type : "strokeplay";
 					var sides = open != null || type == "gross" ? golfers : type == "team" ? teams : fourballs;
 					go = lbId == "27" ? "" : sides == golfers ? "scorecard" : "team";

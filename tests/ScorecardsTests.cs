@@ -1,0 +1,172 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using CYDEVEX.Server;
+using StandIn.Host;
+using Xunit;
+
+namespace CYDEVEX.Tests
+{
+    /// <summary>
+    /// Scorecards and attest (jobs 23 to 26 and 34), on the events Scorecard Classic (handicaps, pace,
+    /// exchanged cards; round 1 complete, round 2 without hole 18, a contest on hole 16), Scorecard Best
+    /// Ball and Scorecard Secure Open (secure golfer scoring; holes 1 and 2 of its pairing locked).
+    /// </summary>
+    public class ScorecardsTests
+    {
+        static JsonObject Round(string eventId, int index) => ServerApp.Store.Find("events", "event_id", eventId)["rounds"][index].AsObject();
+
+        /// <summary>Logs in and opens the event's home page.</summary>
+        static HostApp OpenEvent(string email, string password, string eventName)
+        {
+            var host = TestApp.LogIn(email, password);
+            host.Run("select Find an Event");
+            Assert.Contains("(EventPage)", host.Run("select " + eventName));
+            return host;
+        }
+
+        /// <summary>As the golfer Quinn Harper: Score Round, the round, then the group: its score page.</summary>
+        static HostApp OpenScorecards(string round)
+        {
+            var host = OpenEvent("card.golfer@example.com", "card1", "Scorecard Classic");
+            host.Run("select Score Round");
+            host.Run("select " + round);
+            Assert.Contains("(EventScorePage)", host.Run("select 1"));
+            return host;
+        }
+
+        [Fact]
+        public void GolfersScorecardsShowTheStoredScoresGrossNetAndPace()
+        {
+            using (var host = OpenScorecards("Round 1"))
+            {
+                var gross = host.Run("select Quinn Harper");
+                Assert.Contains("carousel: page 1 of 3", gross);
+                Assert.Contains("Rnd1, Blue 71.2/128", gross);
+                Assert.Contains("9. 9 | 525 | 5 | 6", gross);
+                Assert.Matches(@"Total\n6821\n72\n76\n", gross);
+
+                var net = host.Run("swipe");
+                Assert.Contains("Course Handicap: 9", net);
+                Assert.Contains("Net", net);
+                Assert.Matches(@"Total\n6821\n72\n67\n", net);
+
+                var pace = host.Run("swipe");
+                Assert.Contains("carousel: page 3 of 3", pace);
+                Assert.Contains("1. 1 | 380 | 4 | 12:30", pace);
+                Assert.Contains("9. 18 | 560 | 5 | 15:10", pace);
+
+                Assert.Contains("(EventScorePage)", host.Run("back"));
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void SigningMyCompleteScorecard()
+        {
+            using (var host = OpenScorecards("Round 1"))
+            {
+                host.Run("select Quinn Harper");
+                Assert.Contains("alert: Scorecard Attest", host.Run("tap Tap to Attest"));
+                Assert.Contains("alert: Congratulations! | Your scorecard has been signed.", host.Run("answer Attest"));
+                var card = host.Run("answer OK");
+                Assert.DoesNotContain("Tap to Attest", card);
+                Assert.Contains("Quinn Harper (tap)", card);
+                Assert.True((bool)Round("7601", 0)["round_attests"]["76001"]["is_attested"]);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void SigningIsRefusedForACardWithAHoleMissingAndForAnotherGolfersCard()
+        {
+            using (var host = OpenScorecards("Round 2"))
+            {
+                host.Run("select Quinn Harper");
+                Assert.Contains("alert: Incomplete Scorecard", host.Run("tap Tap to Attest"));
+                host.Run("answer OK");
+                Assert.Null(Round("7601", 1)["round_attests"]);
+
+                host.Run("back");
+                var other = host.Run("select Rowan Ellis");
+                Assert.Contains("Rowan Ellis", other);
+                Assert.DoesNotContain("Tap to Attest", other);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void FourBallTeamsScorecardShowsItsBestBallScores()
+        {
+            using (var host = OpenEvent("card.golfer@example.com", "card1", "Scorecard Best Ball"))
+            {
+                host.Run("select Score Round");
+                Assert.Contains("(EventScoreFourBallPage)", host.Run("select Quinn Harper"));
+                var card = host.Run("select Harper / Ellis");
+                Assert.Contains("(EventTeamScorecardPage)", card);
+                Assert.Contains("Rnd1, 71.2/128", card);
+                Assert.Contains("3. 3 | 165 | 3 | 2", card);
+                Assert.Matches(@"Out\n3384\n36\n35\n", card);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void ManagerUnlocksALockedHoleOfAPairing()
+        {
+            using (var host = OpenEvent("card.official@example.com", "card2", "Scorecard Secure Open"))
+            {
+                Assert.Contains("(EventPairingsPage)", host.Run("select Unlock Scores"));
+                var hole1 = host.Run("select 1");
+                Assert.Contains("(EventAttestPage)", hole1);
+                Assert.Contains("[Unlock]\n", hole1);
+                Assert.Contains("[Unlock] (disabled)", host.Run("tap btnUnlock"));
+                Assert.Equal("0", (string)Round("7603", 0)["pairings"][0]["attest"][0]);
+
+                Assert.Contains("[Unlock]\n", host.Run("pick pkrHole Hole 2"));
+                Assert.Contains("[Unlock] (disabled)", host.Run("pick pkrHole Hole 3"));
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void ManagerWhoIsAListedGolferLocksOnlyFullyScoredHolesOfOwnPairing()
+        {
+            using (var host = OpenEvent("card.lock@example.com", "card3", "Scorecard Secure Open"))
+            {
+                host.Run("select Unlock Scores");
+                host.Run("select 1");
+                Assert.Contains("[Attest] (disabled)", host.Run("pick pkrHole Hole 4"));
+                Assert.Contains("[Attest]\n", host.Run("pick pkrHole Hole 3"));
+                Assert.Contains("[Attest] (disabled)", host.Run("tap Attest"));
+                Assert.Equal("1", (string)Round("7603", 0)["pairings"][0]["attest"][2]);
+
+                // An attest row opens that golfer's scorecard.
+                var card = host.Run("select Rowan Ellis");
+                Assert.Contains("(EventScorecardPage)", card);
+                Assert.Contains("3. 3 | 165 | 3 | 4", card);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void AddingAHoleContestEntry()
+        {
+            using (var host = OpenScorecards("Round 2"))
+            {
+                host.Run("pick pkrHole Hole 16");
+                Assert.Contains("1. Closest to the Pin | Par 3, 155 yards", host.Run("tap Hole Contests"));
+                Assert.Contains("1. Rowan Ellis | Desert Vista | Timestamp 10:05 AM | 14.5", host.Run("select Closest to the Pin"));
+
+                Assert.Contains("(EventHoleContestEntryPage)", host.Run("tap Add"));
+                host.Run("pick pkrPlayer Quinn Harper");
+                Assert.StartsWith("disabled: Save", host.Run("tap Save"));
+                host.Run("type txtMeasurement 6.5");
+                var entries = host.Run("tap Save");
+                Assert.Contains("(EventHoleContestEntriesPage)", entries);
+                Assert.Matches(@"1\. Quinn Harper \| Mesa Ridge \| Timestamp .* \| 6\.5\n  2\. Rowan Ellis", entries);
+                Assert.Equal("6.5", (string)Round("7601", 1)["contests"][0]["entries"].AsArray().Last()["value"]);
+                Assert.Empty(host.Errors);
+            }
+        }
+    }
+}
