@@ -16,11 +16,7 @@ namespace CYDEVEX.Tests
 		/// <summary>Logs in, opens the event from a list of the events page and its Leaderboard item.</summary>
 		static HostApp OpenLeaderboards(string eventName, string list = null)
 		{
-			var host = TestApp.LogIn("golfer@example.com", "birdie1");
-			host.Run("select Find an Event");
-			if (list != null)
-				host.Run("tap " + list);
-			host.Run("select " + eventName);
+			var host = TestApp.OpenEvent("golfer@example.com", "birdie1", eventName, list);
 			host.Run("select Leaderboard");
 			return host;
 		}

@@ -46,14 +46,8 @@ namespace CYDEVEX.Tests
             {
                 Assert.Contains("(VerificationPage)", host.Text);
                 var code = TestApp.LastCode("SMS code for +16025550142");
-                var wrong = code == "1111" ? "2" : "1";
-                foreach (var box in new[] { "sms1", "sms2", "sms3", "sms4" })
-                    host.Run($"type {box} {wrong}");
-                Assert.Contains("That's not the right code!", host.Text);
-
-                for (int i = 0; i < 4; i++)
-                    host.Run($"type sms{i + 1} {code[i]}");
-                Assert.Contains("(GettingStartedPage)", host.Text);
+                Assert.Contains("That's not the right code!", TestApp.TypeCode(host, "sms", code == "1111" ? "2222" : "1111"));
+                Assert.Contains("(GettingStartedPage)", TestApp.TypeCode(host, "sms", code));
             }
         }
 

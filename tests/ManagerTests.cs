@@ -22,9 +22,8 @@ namespace CYDEVEX.Tests
 		/// <summary>Logs in as the manager and opens the event; the screen is then its EventPage.</summary>
 		static HostApp OpenEvent()
 		{
-			var host = TestApp.LogIn("manager@example.com", "manager1");
-			host.Run("select Find an Event");
-			Assert.Contains("(EventPage)", host.Run("select Manager Seeded Invitational"));
+			var host = TestApp.OpenEvent("manager@example.com", "manager1", "Manager Seeded Invitational");
+			Assert.Contains("(EventPage)", host.Text);
 			return host;
 		}
 

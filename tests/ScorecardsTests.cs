@@ -18,9 +18,8 @@ namespace CYDEVEX.Tests
         /// <summary>Logs in and opens the event's home page.</summary>
         static HostApp OpenEvent(string email, string password, string eventName)
         {
-            var host = TestApp.LogIn(email, password);
-            host.Run("select Find an Event");
-            Assert.Contains("(EventPage)", host.Run("select " + eventName));
+            var host = TestApp.OpenEvent(email, password, eventName);
+            Assert.Contains("(EventPage)", host.Text);
             return host;
         }
 

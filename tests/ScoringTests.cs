@@ -16,9 +16,7 @@ namespace CYDEVEX.Tests
 		/// <summary>Logs in, opens the event from today's list and picks an item of its menu.</summary>
 		static HostApp Open(string email, string password, string eventName, string item)
 		{
-			var host = TestApp.LogIn(email, password);
-			host.Run("select Find an Event");
-			host.Run("select " + eventName);
+			var host = TestApp.OpenEvent(email, password, eventName);
 			host.Run("select " + item);
 			return host;
 		}

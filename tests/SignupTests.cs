@@ -19,14 +19,6 @@ namespace CYDEVEX.Tests
 		static JsonObject Stored(string email) => ServerApp.Store.User(email);
 
 		/// <summary>Types the code into the four boxes (code1..code4 or sms1..sms4).</summary>
-		static string TypeCode(HostApp host, string prefix, string code)
-		{
-			string screen = null;
-			for (int i = 0; i < 4; i++)
-				screen = host.Run($"type {prefix}{i + 1} {code[i]}");
-			return screen;
-		}
-
 		static HostApp LogInWithoutType(string email, string choice, string theme = null)
 		{
 			var host = TestApp.LogIn(email, "signup1", theme);
@@ -45,7 +37,7 @@ namespace CYDEVEX.Tests
 				host.Run("type txtPass secret1");
 				Assert.Contains("Enter the code sent to sam.new@example.com", host.Run("tap Next"));
 
-				Assert.Contains("(SignUpProfilePage)", TypeCode(host, "code", TestApp.LastCode("sam.new@example.com")));
+				Assert.Contains("(SignUpProfilePage)", TestApp.TypeCode(host, "code", TestApp.LastCode("sam.new@example.com")));
 				host.Run("type txtFirstName Sam");
 				host.Run("type txtLastName Newton");
 				host.Run("type txtPhone (480) 555-0190");
@@ -77,7 +69,7 @@ namespace CYDEVEX.Tests
 				host.Run("tap Next");
 				var code = TestApp.LastCode("kit.wrong@example.com");
 				var wrong = code == "1111" ? "2222" : "1111";
-				var screen = TypeCode(host, "code", wrong);
+				var screen = TestApp.TypeCode(host, "code", wrong);
 
 				Assert.Contains("That's not the right code!", screen);
 				Assert.Contains("(VerificationPage)", screen);
@@ -223,7 +215,7 @@ namespace CYDEVEX.Tests
 				Assert.Contains("We will send a verification code", host.Run("tap Send Code"));
 				Assert.Contains("Enter the code sent to (602) 555-0188", host.Run("answer Send via SMS"));
 
-				var screen = TypeCode(host, "sms", TestApp.LastCode("+16025550188"));
+				var screen = TestApp.TypeCode(host, "sms", TestApp.LastCode("+16025550188"));
 
 				Assert.DoesNotContain("(CapturePhonePage)", screen);
 				Assert.Contains("(GettingStartedPage)", screen);

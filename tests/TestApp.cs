@@ -51,6 +51,26 @@ namespace CYDEVEX.Tests
             return host;
         }
 
+        /// <summary>Logs in and opens an event from Find an Event (on its Past, Today or Upcoming list when tab is given).</summary>
+        public static HostApp OpenEvent(string email, string password, string eventName, string tab = null)
+        {
+            var host = LogIn(email, password);
+            host.Run("select Find an Event");
+            if (tab != null)
+                host.Run("tap " + tab);
+            host.Run("select " + eventName);
+            return host;
+        }
+
+        /// <summary>Types a four-digit code into the boxes prefix1 to prefix4 (as VerificationPage has them); the screen after the last one.</summary>
+        public static string TypeCode(HostApp host, string prefix, string code)
+        {
+            string screen = null;
+            for (int i = 0; i < 4; i++)
+                screen = host.Run($"type {prefix}{i + 1} {code[i]}");
+            return screen;
+        }
+
         /// <summary>The last code that the server printed (as it would send it by SMS or email) on a line containing text.</summary>
         public static string LastCode(string text)
         {

@@ -85,8 +85,9 @@ namespace StandIn.Host
 			list.Insert(0, new Shown { Kind = "page", Target = page, Line = $"== {where}{string.Join(" > ", titles)} ({page.GetType().Name})" });
 			if (toolbar.Count > 0)
 			{
-				list.Add(new Shown { Kind = "toolbar", Line = "toolbar: " + string.Join(" ", toolbar.Select(t => $"[{t.Text}]")) });
-				list.AddRange(toolbar.Select(t => new Shown { Kind = "toolbar", Text = t.Text, Target = t }));
+				// An item with only an icon reads "icon".
+				list.Add(new Shown { Kind = "toolbar", Line = "toolbar: " + string.Join(" ", toolbar.Select(t => $"[{t.Text ?? "icon"}]")) });
+				list.AddRange(toolbar.Select(t => new Shown { Kind = "toolbar", Text = t.Text ?? "icon", Target = t }));
 			}
 			if (page is ContentPage cp && cp.Content != null) Walk(cp.Content, list, null, "");
 

@@ -43,6 +43,8 @@ namespace CYDEVEX.Server
 			Scoring.Map(app);
 			Scorecards.Map(app);
 			Manager.Map(app);
+			Profile.Map(app);
+			Rankings.Map(app);
 
 			app.Start();
 			Url = app.Urls.First().TrimEnd('/') + "/";
