@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
+using CYDEVEX.Server;
 using StandIn.Host;
 using Xunit;
 
@@ -7,12 +9,21 @@ namespace CYDEVEX.Tests
 {
     /// <summary>
     /// Rankings of data.json "ratings" (a golfer's rating is the average score of the season's
-    /// rated rounds). rankings.fan holds a league season ticket, rankings.visitor none.
+    /// rated rounds). rankings.fan is given a league season ticket here (the payment stand-in sells
+    /// none), rankings.visitor none.
     /// </summary>
     public class RankingsTests
     {
         static HostApp OpenRankings(string email, string password)
         {
+            TestApp.EnsureServer();
+            if (email == "rankings.fan@example.com")
+                lock (ServerApp.Store.Lock)
+                {
+                    var tickets = ServerApp.Store.User(email)["tickets"].AsArray();
+                    if (tickets.Count == 0)
+                        tickets.Add(new JsonObject { ["ticket_id"] = 5101, ["ticket_type"] = 0, ["ticket_for"] = 3155170, ["ticket_package_id"] = 601, ["ticket_start"] = DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"), ["ticket_end"] = DateTime.Today.AddDays(180).ToString("yyyy-MM-dd") });
+                }
             var host = TestApp.LogIn(email, password);
             host.Run("tap menu");
             host.Run("select Rankings");
