@@ -77,6 +77,26 @@ namespace CYDEVEX.Tests
         }
 
         [Fact]
+        public void PasswordResetBySmsThenLogInWithTheNewPassword()
+        {
+            using (var host = TestApp.Start())
+            {
+                host.Run("tap Log In");
+                host.Run("tap Get help signing in.");
+                host.Run("tap Reset by text message");
+                host.Run("type txtSms (480) 555-0190");
+                host.Run("tap Request Password Reset");
+                Assert.Contains("(VerificationPage)", host.Run("answer OK"));
+                Assert.Contains("(LogInVerificationPasswordPage)", TestApp.TypeCode(host, "sms", TestApp.LastCode("SMS code for +14805550190")));
+                host.Run("type txtPassword smsreset1");
+                host.Run("tap Update Password");
+                Assert.Contains("(LogInPage)", host.Text);
+            }
+            using (var host = TestApp.LogIn("login.reset@example.com", "smsreset1"))
+                Assert.Contains("(GettingStartedPage)", host.Text);
+        }
+
+        [Fact]
         public void ASecondStartResumesTheLoginAndLogoutReturnsToTheSplash()
         {
             using (var host = TestApp.LogIn("golfer@example.com", "birdie1"))

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using CYDEVEX.Server;
 using StandIn.Host;
@@ -34,8 +36,16 @@ namespace CYDEVEX.Tests
         public static HostApp Start(string theme = null, bool keepData = false)
         {
             EnsureServer();
-            if (!keepData && Directory.Exists(dataDir))
-                Directory.Delete(dataDir, true);
+            if (!keepData)
+            {
+                if (Directory.Exists(dataDir))
+                    Directory.Delete(dataDir, true);
+                // A new install is a new process on a phone: no signed-in user, no token on the client.
+                Model.User.Current = null;
+                var client = (HttpClient)typeof(API.WebService).GetField("client", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                client.DefaultRequestHeaders.Remove("api-token");
+                client.DefaultRequestHeaders.Remove("api-token-2");
+            }
             Directory.CreateDirectory(dataDir);
             return HostApp.Start(theme);
         }
