@@ -1,5 +1,6 @@
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using CYDEVEX.Server;
 using Xunit;
 
@@ -113,12 +114,12 @@ namespace CYDEVEX.Tests
         }
 
         [Fact]
-        public void ALoginElsewhereLogsThisSessionOutWithASecurityAlert()
+        public async Task ALoginElsewhereLogsThisSessionOutWithASecurityAlert()
         {
             using (var host = TestApp.LogIn("login.session@example.com", "session1"))
             {
                 using (var other = new HttpClient())
-                    other.PostAsync(ServerApp.Url + "api/Login", new StringContent("{\"email\":\"login.session@example.com\",\"password\":\"session1\"}", Encoding.UTF8, "application/json")).Wait();
+                    await other.PostAsync(ServerApp.Url + "api/Login", new StringContent("{\"email\":\"login.session@example.com\",\"password\":\"session1\"}", Encoding.UTF8, "application/json"));
                 host.Run("tap menu");
                 var screen = host.Run("select Getting Started");
                 Assert.Contains("Security Alert", screen);
