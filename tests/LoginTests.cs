@@ -113,19 +113,47 @@ namespace CYDEVEX.Tests
                 Assert.Contains("(SplashPage)", host.Text);
         }
 
+        static async Task LogInElsewhere()
+        {
+            using (var other = new HttpClient())
+                await other.PostAsync(ServerApp.Url + "api/Login", new StringContent("{\"email\":\"login.session@example.com\",\"password\":\"session1\"}", Encoding.UTF8, "application/json"));
+        }
+
         [Fact]
         public async Task ALoginElsewhereLogsThisSessionOutWithASecurityAlert()
         {
             using (var host = TestApp.LogIn("login.session@example.com", "session1"))
             {
-                using (var other = new HttpClient())
-                    await other.PostAsync(ServerApp.Url + "api/Login", new StringContent("{\"email\":\"login.session@example.com\",\"password\":\"session1\"}", Encoding.UTF8, "application/json"));
+                await LogInElsewhere();
                 host.Run("tap menu");
-                var screen = host.Run("select Getting Started");
-                Assert.Contains("Security Alert", screen);
+                Assert.Contains("Security Alert", host.Run("select Events"));
                 host.Run("answer OK");
                 Assert.Contains("(LogInPage)", host.Text);
                 Assert.Contains("(LogInHelpPage)", host.Run("tap Get help signing in."));
+                host.Run("back");
+                host.Run("type txtEmail login.session@example.com");
+                host.Run("type txtPass session1");
+                host.Run("tap Log In");
+                await LogInElsewhere();
+                host.Run("tap menu");
+                Assert.Contains("Security Alert", host.Run("select Getting Started"));
+                host.Run("answer OK");
+                Assert.Contains("(LogInPage)", host.Text);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public async Task AStoredSessionEndedElsewhereShowsTheLoginPageAtLaunch()
+        {
+            using (var host = TestApp.LogIn("login.session@example.com", "session1"))
+                await LogInElsewhere();
+            using (var host = TestApp.Start(keepData: true))
+            {
+                Assert.Contains("Security Alert", host.Text);
+                host.Run("answer OK");
+                Assert.Contains("(LogInPage)", host.Text);
+                Assert.Empty(host.Errors);
             }
         }
 

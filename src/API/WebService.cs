@@ -2762,8 +2762,6 @@ namespace CYDEVEX.API
                 App.CurrentApp.DuplicateSessionMessage = e.Message; // Save into Memory So You Know Not To Reject Request if Server Sends One
                 App.CurrentApp.DuplicateFound = true;   // Save in App to Check on Resume.  (Perhaps you resumed app and screens are still up)
 
-                // The wait popups of the calls that stopped here close with the session.
-                Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
                 App.CurrentApp.MainPage = new LogInPage().AsNavigationPage();
 
                 // Completing here, inside the main-thread block, is what makes the returned task

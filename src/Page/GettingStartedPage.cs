@@ -341,11 +341,12 @@ namespace CYDEVEX.Page
         {
 			if(App.CurrentApp.Theme.UseTicketing)
 			{
-				// The wait popup must be popped on every path that continues; on the duplicate return
-				// below the session's end closes it.
+				// The wait popup must be popped on every path that continues; the duplicate return
+				// below leaves it shown.
 				await Navigation.PushPopupAsync(new WaitPage("Fetching ticket settings"));
                 //execute in sequence...
                 await WebService.ListUserTickets();
+                if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(); return; }
 
 
                 var user = User.Current;

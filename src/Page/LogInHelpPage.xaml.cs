@@ -82,8 +82,8 @@ namespace CYDEVEX.Page
         {
             await Navigation.PushPopupAsync(new WaitPage("Requesting password reset"), true);
             CYDEVEX.API.WebResponse resopnse = await CYDEVEX.API.WebService.PasswordRequest(user);
-            // When DuplicateFound is set, the method returns (the session's end closes the wait
-            // popup) and no response is shown.
+            // When DuplicateFound is set, the method returns before the wait popup is closed and
+            // no response is shown.
             if (App.CurrentApp.DuplicateFound)
             {
                 return;

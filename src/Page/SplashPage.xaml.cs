@@ -84,6 +84,7 @@ namespace CYDEVEX.Page
         {
             await Navigation.PushPopupAsync(new WaitPage("Fetching purchased tickets"), true);
             IEnumerable<UserTicket> response = await WebService.ListUserTickets();
+            if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 
             // User type and user info are fetched for the theme's league while the wait popup is
             // showing.
