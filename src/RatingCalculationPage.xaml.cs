@@ -1,6 +1,7 @@
 using CYDEVEX;
 using CYDEVEX.Page;
 using Plugin.Media;
+using CYDEVEX.Localization;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -17,11 +18,12 @@ namespace CYDEVEX
         }
 
         /// <summary>
-        /// Only the title is set; lblTitle from the XAML is given no text here.
+        /// The title, and in lblTitle how the ratings are worked out.
         /// </summary>
         private void ConfigureView()
         {
             this.Title = "Information";
+            lblTitle.Text = AppResources.RatingCalculationPage_CopyHowRatingsAreCalculated;
 
         }
     }

@@ -192,6 +192,8 @@ namespace CYDEVEX.Tests
                 screen = host.Run("select Red Rock Academy");
                 Assert.Contains("(GettingStartedTeamPage)", screen);
                 Assert.Contains("Sedona AZ, 86336", screen);
+                host.Run("back");
+                Assert.Contains("(GettingStartedTeamPage)", host.Run("select Red Rock Academy"));
 
                 host.Run("select Events");
                 screen = host.Run("tap Upcoming");

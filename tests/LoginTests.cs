@@ -1,3 +1,4 @@
+using System;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -155,6 +156,18 @@ namespace CYDEVEX.Tests
                 Assert.Contains("(LogInPage)", host.Text);
                 Assert.Empty(host.Errors);
             }
+        }
+
+        [Fact]
+        public void ANewerVersionInTheStoreIsOfferedAfterLoggingIn()
+        {
+            Environment.SetEnvironmentVariable("CYDEVEX_STORE_VERSION", "2.0");
+            try
+            {
+                using (var host = TestApp.LogIn("golfer@example.com", "birdie1"))
+                    Assert.Contains("New Version Available", host.Text);
+            }
+            finally { Environment.SetEnvironmentVariable("CYDEVEX_STORE_VERSION", null); }
         }
 
         [Fact]

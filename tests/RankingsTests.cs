@@ -66,7 +66,9 @@ namespace CYDEVEX.Tests
         {
             using (var host = OpenRankings("rankings.fan@example.com", "ranks1"))
             {
-                Assert.Contains("Information (RatingCalculationPage)", host.Run("tap icon"));
+                var screen = host.Run("tap icon");
+                Assert.Contains("Information (RatingCalculationPage)", screen);
+                Assert.Contains("average score of the golfer's rated rounds", screen);
                 Assert.Contains("(RankingsPage)", host.Run("back"));
                 Assert.Empty(host.Errors);
             }

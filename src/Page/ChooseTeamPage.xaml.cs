@@ -59,9 +59,10 @@ namespace CYDEVEX.Page
         private void School_ItemSelected(object sender, EventArgs e)
         {
             School school = lstSchool.SelectedItem as School;
+            if (school == null) return;
 
-            // SelectedItem can be null here; the team page reads the school's name straight away.
             Navigation.PushAsync(new GettingStartedTeamPage(school));
+            lstSchool.SelectedItem = null;
 
         }
 
