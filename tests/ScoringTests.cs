@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using CYDEVEX.Server;
 using StandIn.Host;
 using Xunit;
@@ -31,6 +33,18 @@ namespace CYDEVEX.Tests
 		static JsonObject Round(string id) => ServerApp.Store.List("events").SelectMany(e => e["rounds"].AsArray()).First(r => (string)r["event_round_id"] == id).AsObject();
 
 		static JsonObject Mark(string egid, int hole) => Round("8102")["hole_attests"]?[egid]?.AsArray().FirstOrDefault(a => (int)a["hole"] == hole)?.AsObject();
+
+		/// <summary>Another phone: logs in and sends these requests ("Endpoint?query") to the server.</summary>
+		static async Task OtherPhone(string email, string password, params string[] requests)
+		{
+			using (var phone = new HttpClient { BaseAddress = new System.Uri(ServerApp.Url + "api/") })
+			{
+				var login = await phone.PostAsync("Login", new StringContent($"{{\"email\":\"{email}\",\"password\":\"{password}\"}}"));
+				phone.DefaultRequestHeaders.Add("api-token", (string)JsonNode.Parse(await login.Content.ReadAsStringAsync())["token"]);
+				foreach (var request in requests)
+					await phone.GetStringAsync(request);
+			}
+		}
 
 		[Fact]
 		public void PairingsOfARoundSortSearchAndRefresh()
@@ -71,6 +85,19 @@ namespace CYDEVEX.Tests
 				Assert.Contains("Eli Sutton, Finn Draper", screen);
 				Assert.Contains("10 | 410 | 4 | 25:00", screen);
 				Assert.Contains("01:15", screen);
+				Assert.Empty(host.Errors);
+			}
+		}
+
+		[Fact]
+		public async Task PaceCardShowsAHolesTimeOnRefresh()
+		{
+			using (var host = Open("scorer@example.com", "eagle1", "Saguaro Stroke Open", "Pairings"))
+			{
+				host.Run("select Round 2");
+				Assert.Contains("8. 17 | 405 | 4\n", host.Run("select 1"));
+				await OtherPhone("marker@example.com", "eagle2", "UpdateEventRoundScore?roundid=810261002&hole=16&score=3", "UpdateEventRoundScore?roundid=810261002&hole=17&score=4");
+				Assert.Matches(@"8\. 17 \| 405 \| 4 \| \d\d:\d\d\n", host.Run("refresh"));
 				Assert.Empty(host.Errors);
 			}
 		}

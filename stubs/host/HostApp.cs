@@ -305,7 +305,7 @@ namespace StandIn.Host
 			return null;
 		}
 
-		/// <summary>A pull down on the shown list (or PullToRefreshLayout): its Refreshing and refresh command.</summary>
+		/// <summary>A pull down on the shown list (or PullToRefreshLayout, or RefreshView): its Refreshing and refresh command.</summary>
 		string Refresh()
 		{
 			var shown = Screen.Collect();
@@ -316,6 +316,7 @@ namespace StandIn.Host
 				layout.RefreshCommand?.Execute(null);
 				return null;
 			}
+			if (shown.Select(x => x.Target).OfType<RefreshView>().FirstOrDefault() is RefreshView rv) { rv.IsRefreshing = true; return null; }
 			return "nothing to refresh";
 		}
 
