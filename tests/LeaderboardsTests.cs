@@ -107,6 +107,7 @@ namespace CYDEVEX.Tests
 
 				host.Run("tap Score");
 				host.Run("select Sam Ortiz");
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 1");
 				host.Run("tap 3.Score");
 				Assert.Contains("Sam Ortiz | [Score 3]", host.Run("tap 3"));

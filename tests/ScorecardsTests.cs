@@ -121,7 +121,9 @@ namespace CYDEVEX.Tests
                 Assert.Contains("[Unlock] (disabled)", host.Run("tap btnUnlock"));
                 Assert.Equal("0", (string)Round("7603", 0)["pairings"][0]["attest"][0]);
 
+                host.Run("tap btnHole");
                 Assert.Contains("[Unlock]\n", host.Run("pick pkrHole Hole 2"));
+                host.Run("tap btnHole");
                 Assert.Contains("[Unlock] (disabled)", host.Run("pick pkrHole Hole 3"));
                 Assert.Empty(host.Errors);
             }
@@ -134,7 +136,9 @@ namespace CYDEVEX.Tests
             {
                 host.Run("select Unlock Scores");
                 host.Run("select 1");
+                host.Run("tap btnHole");
                 Assert.Contains("[Attest] (disabled)", host.Run("pick pkrHole Hole 4"));
+                host.Run("tap btnHole");
                 Assert.Contains("[Attest]\n", host.Run("pick pkrHole Hole 3"));
                 Assert.Contains("[Attest] (disabled)", host.Run("tap Attest"));
                 Assert.Equal("1", (string)Round("7603", 0)["pairings"][0]["attest"][2]);
@@ -152,6 +156,7 @@ namespace CYDEVEX.Tests
         {
             using (var host = OpenScorecards("Round 2"))
             {
+                host.Run("tap btnHole");
                 host.Run("pick pkrHole Hole 16");
                 Assert.Contains("1. Closest to the Pin | Par 3, 155 yards", host.Run("tap Hole Contests"));
                 Assert.Contains("1. Rowan Ellis | Desert Vista | Timestamp 10:05 AM | 14.5", host.Run("select Closest to the Pin"));

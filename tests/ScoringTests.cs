@@ -122,6 +122,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var host = OpenMyScoring())
 			{
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 4");
 				Assert.Contains("(ScoringPage)", host.Run("tap 1.Score"));
 				Assert.Contains("Blake Harmon | [Score 6]", host.Run("tap 6"));
@@ -129,6 +130,7 @@ namespace CYDEVEX.Tests
 
 				host.Run("back");
 				host.Run("select Round 2");
+				host.Run("tap btnHole");
 				Assert.Contains("Blake Harmon | [Score 6]", host.Run("pick pkrHole Hole 4"));
 				Assert.Empty(host.Errors);
 			}
@@ -175,6 +177,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var host = OpenMyScoring())
 			{
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 5");
 				Assert.Contains("Blake Harmon | [Score", host.Run("tap 1.Fairway"));
 				Assert.Contains("[Fairway 1]", host.Text);
@@ -183,6 +186,7 @@ namespace CYDEVEX.Tests
 				host.Run("tap 2");
 
 				host.Run("refresh");
+				host.Run("tap btnHole");
 				var screen = host.Run("pick pkrHole Hole 5");
 				Assert.Contains("Blake Harmon | [Score 0] | [Putts 2] | [Fairway 1]", screen);
 				Assert.Equal(2, (int)Round("8102")["putts"]["61001"][4]);
@@ -210,6 +214,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var marker = OpenMyScoring("marker@example.com", "eagle2"))
 			{
+				marker.Run("tap btnHole");
 				marker.Run("pick pkrHole Hole 6");
 				marker.Run("tap 1.Score");
 				Assert.Contains("Blake Harmon | [Score 3]", marker.Run("tap 3"));
@@ -226,6 +231,7 @@ namespace CYDEVEX.Tests
 				// The attested hole is closed to changes.
 				host.Run("back");
 				host.Run("select Round 2");
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 6");
 				Assert.Contains("Hole Attested", host.Run("tap 1.Score"));
 				Assert.Empty(host.Errors);
@@ -237,6 +243,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var marker = OpenMyScoring("marker@example.com", "eagle2"))
 			{
+				marker.Run("tap btnHole");
 				marker.Run("pick pkrHole Hole 8");
 				marker.Run("tap 1.Score");
 				marker.Run("tap 9");

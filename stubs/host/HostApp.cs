@@ -43,6 +43,7 @@ namespace StandIn.Host
 				host.App.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) host.ClearModals(); };
 				Application.Current = host.App;
 				host.App.DescendantAdded += (s, e) => EnablePlatform(e.Element);
+				host.App.PageAppearing += (s, p) => HookPickers(p);
 				EnablePlatform(host.App);
 				host.App.SendStart();
 				host.Loop.AfterWork = host.SyncAppearing;
@@ -85,6 +86,24 @@ namespace StandIn.Host
 			}
 			foreach (var child in ((IElementController)element).LogicalChildren.ToList())
 				EnablePlatform(child);
+		}
+
+		/// <summary>As Android's picker renderer does, Focus() opens a picker (IsFocused: Focused, and the host shows it open) and Unfocus() closes it.</summary>
+		static void HookPickers(Element element)
+		{
+			if (element is Picker picker)
+			{
+				picker.FocusChangeRequested -= PickerFocusRequested;
+				picker.FocusChangeRequested += PickerFocusRequested;
+			}
+			foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+				HookPickers(child);
+		}
+
+		static void PickerFocusRequested(object sender, VisualElement.FocusRequestArgs e)
+		{
+			Focus((VisualElement)sender, e.Focus);
+			e.Result = e.Focus;
 		}
 
 		List<Page> shown = new List<Page>();
@@ -272,6 +291,7 @@ namespace StandIn.Host
 			var index = p.Items.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
 			if (index < 0) return $"no item {item} in {name}";
 			p.SelectedIndex = index;
+			Focus(p, false);
 			return null;
 		}
 
@@ -366,7 +386,7 @@ namespace StandIn.Host
 			return null;
 		}
 
-		/// <summary>Android's back button: closes an alert, else a popup, else (when App.CanHandleBack allows) the modal page or the navigation's page.</summary>
+		/// <summary>Android's back button: closes an alert, else an open picker, else a popup, else (when App.CanHandleBack allows) the modal page or the navigation's page.</summary>
 		string Back()
 		{
 			if (Screen.Alerts.Count > 0)
@@ -378,6 +398,7 @@ namespace StandIn.Host
 				else if (alert is PromptArguments p) p.SetResult(null);
 				return null;
 			}
+			if (Screen.Collect().Select(x => x.Target).OfType<Picker>().FirstOrDefault(p => p.IsFocused) is Picker open) { Focus(open, false); return null; }
 			var popups = PopupNavigation.Instance.PopupStack;
 			if (popups.Count > 0)
 			{

@@ -118,7 +118,7 @@ namespace StandIn.Host
 
 		void Walk(Element e, List<Shown> list, View tappable, string indent)
 		{
-			if (e is VisualElement ve && (!ve.IsVisible || ve.Opacity == 0)) return;
+			if (e is VisualElement ve && (!ve.IsVisible || ve.Opacity == 0) && !(e is Picker && ve.IsFocused)) return;
 			if (e is View v && HasTap(v)) tappable = v;
 			if (e.GetType().Assembly != typeof(Element).Assembly) AddNames(e);
 			var name = NameOf(e);
@@ -149,7 +149,7 @@ namespace StandIn.Host
 					break;
 				case Picker p:
 					s.Kind = "picker"; s.Text = p.SelectedItem == null ? null : p.ItemDisplayBinding == null ? p.SelectedItem.ToString() : p.Items[p.SelectedIndex];
-					s.Line = $"{indent}{N("picker")}: {(s.Text ?? $"<{p.Title}>")} {{{string.Join(" | ", p.Items)}}}";
+					s.Line = $"{indent}{N("picker")}: {(s.Text ?? $"<{p.Title}>")} {{{string.Join(" | ", p.Items)}}}" + (p.IsFocused ? " (open)" : "");
 					break;
 				case DatePicker dp:
 					s.Kind = "date"; s.Text = dp.Date.ToString(dp.Format ?? "d"); s.Line = $"{indent}{N("date")}: {s.Text}";
