@@ -259,6 +259,20 @@ namespace CYDEVEX.Tests
 		}
 
 		[Fact]
+		public async Task OpeningTheHolePickerBringsAMarkersNewEntry()
+		{
+			using (var host = OpenMyScoring())
+			{
+				await OtherPhone("marker@example.com", "eagle2", "UpdateEventRoundScore?roundid=810261001&hole=9&score=4&eventGolferId=61002");
+				host.Run("tap btnHole");
+				Assert.Contains("Your marker \"Cody Vance\" entered a 4 on hole 9 for you.", host.Run("pick pkrHole Hole 9"));
+				host.Run("tap I Attest");
+				Assert.NotNull((string)Mark("61001", 9)["attested_at"]);
+				Assert.Empty(host.Errors);
+			}
+		}
+
+		[Fact]
 		public void ClosedRoundRefusesScores()
 		{
 			using (var host = Open("scorer@example.com", "eagle1", "Saguaro Stroke Open", "Score Round"))

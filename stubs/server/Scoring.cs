@@ -228,9 +228,9 @@ namespace CYDEVEX.Server
 
 		static JsonArray AttestList(GolferRoundRef gr) => ((gr.Round["hole_attests"] ??= new JsonObject()).AsObject()[gr.EventGolferId] ??= new JsonArray()).AsArray();
 
-		static JsonArray HoleAttests(GolferRoundRef gr) => gr == null ? new JsonArray() : new JsonArray(AttestList(gr).Select(a => (JsonNode)new JsonObject
+		static JsonArray HoleAttests(GolferRoundRef gr) => gr == null ? new JsonArray() : new JsonArray(Enumerable.Range(1, 18).Select(h => (h, a: AttestList(gr).FirstOrDefault(m => (int)m["hole"] == h))).Select(x => (JsonNode)new JsonObject
 		{
-			["HOLE"] = (int)a["hole"], ["MARKEDAT"] = Store.Text(a["marked_at"]), ["ATTESTEDAT"] = Store.Text(a["attested_at"]), ["MARKERUSER"] = Store.Text(a["marker_user"]), ["SCORE"] = Store.Text(a["score"])
+			["HOLE"] = x.h, ["MARKEDAT"] = Store.Text(x.a?["marked_at"]), ["ATTESTEDAT"] = Store.Text(x.a?["attested_at"]), ["MARKERUSER"] = Store.Text(x.a?["marker_user"]), ["SCORE"] = Store.Text(x.a?["score"])
 		}).ToArray());
 
 		/// <summary>
