@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using CYDEVEX.Server;
 using StandIn.Host;
 using Xunit;
@@ -31,6 +33,18 @@ namespace CYDEVEX.Tests
 		static JsonObject Round(string id) => ServerApp.Store.List("events").SelectMany(e => e["rounds"].AsArray()).First(r => (string)r["event_round_id"] == id).AsObject();
 
 		static JsonObject Mark(string egid, int hole) => Round("8102")["hole_attests"]?[egid]?.AsArray().FirstOrDefault(a => (int)a["hole"] == hole)?.AsObject();
+
+		/// <summary>Another phone: logs in and sends these requests ("Endpoint?query") to the server.</summary>
+		static async Task OtherPhone(string email, string password, params string[] requests)
+		{
+			using (var phone = new HttpClient { BaseAddress = new System.Uri(ServerApp.Url + "api/") })
+			{
+				var login = await phone.PostAsync("Login", new StringContent($"{{\"email\":\"{email}\",\"password\":\"{password}\"}}"));
+				phone.DefaultRequestHeaders.Add("api-token", (string)JsonNode.Parse(await login.Content.ReadAsStringAsync())["token"]);
+				foreach (var request in requests)
+					await phone.GetStringAsync(request);
+			}
+		}
 
 		[Fact]
 		public void PairingsOfARoundSortSearchAndRefresh()
@@ -76,6 +90,19 @@ namespace CYDEVEX.Tests
 		}
 
 		[Fact]
+		public async Task PaceCardShowsAHolesTimeOnRefresh()
+		{
+			using (var host = Open("scorer@example.com", "eagle1", "Saguaro Stroke Open", "Pairings"))
+			{
+				host.Run("select Round 2");
+				Assert.Contains("8. 17 | 405 | 4\n", host.Run("select 1"));
+				await OtherPhone("marker@example.com", "eagle2", "UpdateEventRoundScore?roundid=810261002&hole=16&score=3", "UpdateEventRoundScore?roundid=810261002&hole=17&score=4");
+				Assert.Matches(@"8\. 17 \| 405 \| 4 \| \d\d:\d\d\n", host.Run("refresh"));
+				Assert.Empty(host.Errors);
+			}
+		}
+
+		[Fact]
 		public void MyGroupsScoringOpensMyOwnPairing()
 		{
 			using (var host = OpenMyScoring())
@@ -95,6 +122,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var host = OpenMyScoring())
 			{
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 4");
 				Assert.Contains("(ScoringPage)", host.Run("tap 1.Score"));
 				Assert.Contains("Blake Harmon | [Score 6]", host.Run("tap 6"));
@@ -102,6 +130,7 @@ namespace CYDEVEX.Tests
 
 				host.Run("back");
 				host.Run("select Round 2");
+				host.Run("tap btnHole");
 				Assert.Contains("Blake Harmon | [Score 6]", host.Run("pick pkrHole Hole 4"));
 				Assert.Empty(host.Errors);
 			}
@@ -148,6 +177,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var host = OpenMyScoring())
 			{
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 5");
 				Assert.Contains("Blake Harmon | [Score", host.Run("tap 1.Fairway"));
 				Assert.Contains("[Fairway 1]", host.Text);
@@ -156,6 +186,7 @@ namespace CYDEVEX.Tests
 				host.Run("tap 2");
 
 				host.Run("refresh");
+				host.Run("tap btnHole");
 				var screen = host.Run("pick pkrHole Hole 5");
 				Assert.Contains("Blake Harmon | [Score 0] | [Putts 2] | [Fairway 1]", screen);
 				Assert.Equal(2, (int)Round("8102")["putts"]["61001"][4]);
@@ -183,6 +214,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var marker = OpenMyScoring("marker@example.com", "eagle2"))
 			{
+				marker.Run("tap btnHole");
 				marker.Run("pick pkrHole Hole 6");
 				marker.Run("tap 1.Score");
 				Assert.Contains("Blake Harmon | [Score 3]", marker.Run("tap 3"));
@@ -199,6 +231,7 @@ namespace CYDEVEX.Tests
 				// The attested hole is closed to changes.
 				host.Run("back");
 				host.Run("select Round 2");
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 6");
 				Assert.Contains("Hole Attested", host.Run("tap 1.Score"));
 				Assert.Empty(host.Errors);
@@ -210,6 +243,7 @@ namespace CYDEVEX.Tests
 		{
 			using (var marker = OpenMyScoring("marker@example.com", "eagle2"))
 			{
+				marker.Run("tap btnHole");
 				marker.Run("pick pkrHole Hole 8");
 				marker.Run("tap 1.Score");
 				marker.Run("tap 9");
@@ -220,6 +254,20 @@ namespace CYDEVEX.Tests
 				Assert.Contains("Please ask your marker to enter the correct score", host.Run("tap Incorrect Score"));
 				Assert.Null(Mark("61001", 8));
 				host.Run("answer OK");
+				Assert.Empty(host.Errors);
+			}
+		}
+
+		[Fact]
+		public async Task OpeningTheHolePickerBringsAMarkersNewEntry()
+		{
+			using (var host = OpenMyScoring())
+			{
+				await OtherPhone("marker@example.com", "eagle2", "UpdateEventRoundScore?roundid=810261001&hole=9&score=4&eventGolferId=61002");
+				host.Run("tap btnHole");
+				Assert.Contains("Your marker \"Cody Vance\" entered a 4 on hole 9 for you.", host.Run("pick pkrHole Hole 9"));
+				host.Run("tap I Attest");
+				Assert.NotNull((string)Mark("61001", 9)["attested_at"]);
 				Assert.Empty(host.Errors);
 			}
 		}
