@@ -74,6 +74,7 @@ namespace CYDEVEX.Model
 					if (score != value)
 					{
 						score = value;
+						golfer.Scores[Convert.ToInt32(Hole) - 1] = value;
 						OnPropertyChanged("Score");
 					}
 				}
@@ -88,6 +89,7 @@ namespace CYDEVEX.Model
 					if (putt != value)
 					{
 						putt = value;
+						golfer.Putts[Convert.ToInt32(Hole) - 1] = value;
 						OnPropertyChanged("Putt");
 					}
 				}
@@ -102,6 +104,7 @@ namespace CYDEVEX.Model
 					if (fairway != value)
 					{
 						fairway = value;
+						golfer.Fairways[Convert.ToInt32(Hole) - 1] = value;
 						OnPropertyChanged("Fairway");
 					}
 				}
