@@ -40,6 +40,16 @@ namespace CYDEVEX.Page {
             }
         }
 
+        protected override bool OnBackButtonPressed() {
+            ScoreUpdateComplete?.Invoke(null);
+            return base.OnBackButtonPressed();
+        }
+
+        protected override bool OnBackgroundClicked() {
+            ScoreUpdateComplete?.Invoke(null);
+            return base.OnBackgroundClicked();
+        }
+
         void ProcessUpdateEventRoundScoreResponseForGolfer(EventRoundScoreUpdate response, EventGolferRoundScoring.EventGolferRoundScoringGolferHole golferHoleToUpdate) {
             if (response != null) {
                 golferHoleToUpdate.Score = response.Score;
