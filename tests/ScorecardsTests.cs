@@ -76,6 +76,18 @@ namespace CYDEVEX.Tests
         }
 
         [Fact]
+        public void AScorecardNamesWhoScoredIt()
+        {
+            using (var host = OpenScorecards("Round 2"))
+            {
+                host.Run("tap 2.Score");
+                host.Run("tap 5");
+                Assert.Contains("Scored by\nQuinn Harper", host.Run("select Rowan Ellis"));
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
         public void SigningIsRefusedForACardWithAHoleMissingAndForAnotherGolfersCard()
         {
             using (var host = OpenScorecards("Round 2"))

@@ -14,7 +14,8 @@ namespace CYDEVEX.Server
 	///   attested_at}]} (a score that another golfer of the event enters on a hole-by-hole-attest event marks
 	///   the hole; the golfer attests it or, rejecting it, removes the mark); "rulings": [{hole, email}];
 	///   "round_attests": {egid: {is_attested, attested_by, attested_at}} (a signed card: sent as the golfer's
-	///   ATTEST, and closes the golfer's scoring).
+	///   ATTEST, and closes the golfer's scoring); "scored_by": {egid: [18]}, who entered the hole's score (users
+	///   index + 1, sent as SCOREDBY's SCORERID), 0 = none.
 	/// - pairing "attest": [18 × "1"/"0"], a hole locked for the pairing (refuses scores without manager
 	///   override); "hole_seconds": [18 ints], time taken on each hole (0 = not timed), set on a hole's first
 	///   score from the time since the pairing's previous score post ("last_post", unix seconds).
@@ -191,7 +192,8 @@ namespace CYDEVEX.Server
 					["EVENTGOLFERID"] = g, ["EVENTROUNDID"] = GolferRoundId(round, g), ["NAME"] = Name(c.Store, evt, g),
 					["ISOPEN"] = (bool)round["open"] && !((bool?)signed?["is_attested"] ?? false) ? "1" : "0",
 					["SCORES"] = Values(round, "scores", g, 0), ["PUTTS"] = Values(round, "putts", g, -1), ["FAIRWAYS"] = Values(round, "fairways", g, 0),
-					["GIRS"] = new JsonArray(Enumerable.Range(0, 18).Select(i => (JsonNode)((int)scores[i] > 0 && (int)putts[i] >= 0 && (int)scores[i] - (int)putts[i] <= (int)course["pars"][i] - 2 ? "1" : "0")).ToArray())
+					["GIRS"] = new JsonArray(Enumerable.Range(0, 18).Select(i => (JsonNode)((int)scores[i] > 0 && (int)putts[i] >= 0 && (int)scores[i] - (int)putts[i] <= (int)course["pars"][i] - 2 ? "1" : "0")).ToArray()),
+					["SCOREDBY"] = new JsonArray(Card(round, "scored_by", g, 0).Select(s => (JsonNode)new JsonObject { ["SCORERID"] = (int)s, ["NAME"] = (int)s == 0 ? "" : c.Store.List("users")[(int)s - 1]["first_name"] + " " + c.Store.List("users")[(int)s - 1]["last_name"] }).ToArray())
 				};
 				var team = teams.FirstOrDefault(t => t["event_golfer_ids"].AsArray().Any(id => Store.Text(id) == g));
 				if (team != null)
@@ -271,6 +273,7 @@ namespace CYDEVEX.Server
 				gr.Pairing["last_post"] = now;
 				if (c.Arg("isManagerOverride") == "true") Manager.Log(c, gr.Event, gr.Round, "Score", $"{Name(c.Store, gr.Event, gr.EventGolferId)}: hole {hole} score {scores[hole - 1]} to {Math.Max(score, 0)}");
 				scores[hole - 1] = Math.Max(score, 0);
+				Card(gr.Round, "scored_by", gr.EventGolferId, 0)[hole - 1] = score > 0 ? c.Store.List("users").IndexOf(c.User) + 1 : 0;
 
 				var marker = c.Arg("eventGolferId");
 				if (((bool?)gr.Event["hole_by_hole_attest"] ?? false) && marker != null && marker != gr.EventGolferId)
