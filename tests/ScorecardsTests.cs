@@ -9,7 +9,8 @@ namespace CYDEVEX.Tests
     /// <summary>
     /// Scorecards and attest (jobs 23 to 26 and 34), on the events Scorecard Classic (handicaps, pace,
     /// exchanged cards; round 1 complete, round 2 without hole 18, a contest on hole 16), Scorecard Best
-    /// Ball and Scorecard Secure Open (secure golfer scoring; holes 1 and 2 of its pairing locked).
+    /// Ball (exchanged cards; Harper / Ellis's card complete) and Scorecard Secure Open (secure golfer
+    /// scoring; holes 1 and 2 of its pairing locked).
     /// </summary>
     public class ScorecardsTests
     {
@@ -106,7 +107,7 @@ namespace CYDEVEX.Tests
         }
 
         [Fact]
-        public void FourBallTeamsScorecardShowsItsBestBallScores()
+        public void FourBallTeamsScorecardShowsItsBestBallScoresAndIsSigned()
         {
             using (var host = OpenEvent("card.golfer@example.com", "card1", "Scorecard Best Ball"))
             {
@@ -117,6 +118,9 @@ namespace CYDEVEX.Tests
                 Assert.Contains("Rnd1, 71.2/128", card);
                 Assert.Contains("3. 3 | 165 | 3 | 2", card);
                 Assert.Matches(@"Out\n3384\n36\n35\n", card);
+                host.Run("tap Tap to Attest");
+                Assert.Contains("alert: Congratulations! | Your team’s scorecard has been attested.", host.Run("answer Attest"));
+                Assert.True((bool)Round("7602", 0)["round_attests"]["76013"]["is_attested"]);
                 Assert.Empty(host.Errors);
             }
         }

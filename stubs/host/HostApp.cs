@@ -104,6 +104,7 @@ namespace StandIn.Host
 			shown = now;
 			foreach (var p in gone) p.SendDisappearing();
 			foreach (var p in come) { EnablePlatform(p); p.SendAppearing(); }
+			foreach (var p in PopupNavigation.Instance.PopupStack.ToList()) EnablePlatform(p);
 		}
 
 		void Subscribe()
