@@ -127,7 +127,9 @@ namespace CYDEVEX.Tests
 				Assert.Contains("(ScoringPage)", host.Run("tap 1.Score"));
 				Assert.Contains("Blake Harmon | [Score 6]", host.Run("tap 6"));
 				Assert.Equal(6, ServerApp.Store.Score("810261001", 4));
+				host.Run("tap btnHole");
 				host.Run("pick pkrHole Hole 5");
+				host.Run("tap btnHole");
 				Assert.Contains("Blake Harmon | [Score 6]", host.Run("pick pkrHole Hole 4"));
 
 				host.Run("back");
