@@ -193,7 +193,7 @@ namespace CYDEVEX.Server
 					["ISOPEN"] = (bool)round["open"] && !((bool?)signed?["is_attested"] ?? false) ? "1" : "0",
 					["SCORES"] = Values(round, "scores", g, 0), ["PUTTS"] = Values(round, "putts", g, -1), ["FAIRWAYS"] = Values(round, "fairways", g, 0),
 					["GIRS"] = new JsonArray(Enumerable.Range(0, 18).Select(i => (JsonNode)((int)scores[i] > 0 && (int)putts[i] >= 0 && (int)scores[i] - (int)putts[i] <= (int)course["pars"][i] - 2 ? "1" : "0")).ToArray()),
-					["SCOREDBY"] = new JsonArray(Card(round, "scored_by", g, 0).Select(s => (JsonNode)new JsonObject { ["SCORERID"] = (int)s, ["NAME"] = (int)s == 0 ? "" : c.Store.List("users")[(int)s - 1]["first_name"] + " " + c.Store.List("users")[(int)s - 1]["last_name"] }).ToArray())
+					["SCOREDBY"] = new JsonArray(Card(round, "scored_by", g, 0).Select(s => (JsonNode)new JsonObject { ["SCORERID"] = (int)s, ["NAME"] = c.Store.List("users").ElementAtOrDefault((int)s - 1) is JsonNode u ? u["first_name"] + " " + u["last_name"] : "" }).ToArray())
 				};
 				var team = teams.FirstOrDefault(t => t["event_golfer_ids"].AsArray().Any(id => Store.Text(id) == g));
 				if (team != null)
