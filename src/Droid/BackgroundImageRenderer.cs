@@ -68,9 +68,9 @@ namespace CYDEVEX.Droid
 		{
 			base.OnElementChanged (e);
 
-			// Replaces the default native view with a plain ImageView on every element change,
-			// then loads the source into it.
-			var imageView = new ImageView (Context, null);
+			// Replaces the default native view with a BackgroundImageView, which scales the image to
+			// cover the frame, on every element change, then loads the source into it.
+			var imageView = new BackgroundImageView (Context, null);
 			SetNativeControl (imageView);
 
 			SetImage ();
@@ -78,10 +78,12 @@ namespace CYDEVEX.Droid
 
 		/// <summary>
 		/// async void, so a load failure is raised on the UI context instead of reaching
-		/// OnElementChanged.
+		/// OnElementChanged. A detached renderer or an image with no source shows nothing.
 		/// </summary>
 		private async void SetImage()
 		{
+			if (Element?.Source == null)
+				return;
 			Bitmap bitmap = await GetImageFromImageSource (Element.Source);
 			Control.SetImageBitmap (bitmap);
 		}

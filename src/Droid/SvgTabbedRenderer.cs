@@ -26,6 +26,7 @@ namespace CYDEVEX.Droid
 	{
 		private TabbedPageExtended control;
 		bool isHidden;
+		System.ComponentModel.PropertyChangedEventHandler tabBarHiddenChanged;
 
 		public SvgTabbedRenderer (Context context) : base (context) { }
 
@@ -78,9 +79,13 @@ namespace CYDEVEX.Droid
 
 			control = (TabbedPageExtended)e.NewElement;
 
+			if (e.OldElement != null)
+				e.OldElement.PropertyChanged -= tabBarHiddenChanged;
+			if (e.NewElement == null)
+				return;
 			// Finds the tab bar through the hosting activity using App.CurrentApp.AndroidTabBar,
 			// so that id must be set before TabBarHidden changes.
-			Element.PropertyChanged += (sender, eventArgs) =>
+			tabBarHiddenChanged = (sender, eventArgs) =>
 			{
 				if (eventArgs.PropertyName == TabbedPageExtended.TabBarHiddenProperty.PropertyName)
 				{
@@ -97,12 +102,15 @@ namespace CYDEVEX.Droid
 					}
 				}
 			};
+			Element.PropertyChanged += tabBarHiddenChanged;
 		}
 
 		void SetTabIcon(TabLayout layout, int tabIndex)
 		{
 			var tab = layout.GetTabAt(tabIndex);
 			var source = ImageSourceFromTitle (tab.Text);
+			if (source == null)
+				return;
 			Bitmap bitmap = null;
 			// Blocks the calling thread until the icon loads; running the load on the pool keeps
 			// its continuation off the blocked thread.
@@ -118,8 +126,8 @@ namespace CYDEVEX.Droid
 			float scaleFactor = CYDEVEX.Images.ImageManager.Instance.ScaleFactor;
 			int sz = (int)(30.0f / scaleFactor);
 			sz = 30;
-			// Titles must match exactly. An unmatched title leaves imageSource null, and
-			// GetImageFromImageSource then throws NotSupportedException.
+			// Titles must match exactly. An unmatched title leaves imageSource null, and the tab
+			// then gets no icon.
 			switch (title) {
 			case "Home": imageSource = CYDEVEX.Images.ImageManager.Instance.CreateImageSource ("event_home", sz, sz); break;
 			case "Information and Rules": imageSource = CYDEVEX.Images.ImageManager.Instance.CreateImageSource ("Info", sz, sz); break;
