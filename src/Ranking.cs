@@ -23,7 +23,7 @@ namespace CYDEVEX
         public string IWR
 		{
             get { return string.Format ("{0:0.000}", iwr); }
-            set { iwr = Convert.ToDouble (value); }
+            set { iwr = Convert.ToDouble (value, System.Globalization.CultureInfo.InvariantCulture); }
 		}
 
         public int GolferId { get; set; }

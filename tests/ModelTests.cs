@@ -1,6 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Json;
+using System.Linq;
 using CYDEVEX.API;
 using CYDEVEX.Model;
+using CYDEVEX.View;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CYDEVEX.Tests
@@ -47,6 +53,54 @@ namespace CYDEVEX.Tests
             Assert.Equal(WebResponse.WebResponseFailureReason.Forgot, forgot.FailureReason);
             Assert.False(declined.Success);
             Assert.Equal("Card declined", declined.FailureDescription);
+        }
+
+        [Fact]
+        public void ALeaderboardRowThatFailsToParseLeavesTheLaterRowsTheirOwnIds()
+        {
+            var board = EventLeaderboardHtml.Parse(JsonValue.Parse("{\"lbgoto\":\"\",\"ids\":[\"11\",\"12\",\"13\"],\"leaderboard_html\":[{\"Pos\":\"Pos\"},{\"Pos\":\"1\"},{\"Pos\":\"2\",\"EventGolfer1Ids\":[\"x\"]},{\"Pos\":\"3\"}]}"), null);
+
+            Assert.Equal(new[] { "11", "13" }, board.LeaderboardRows.Select(r => r.ID));
+        }
+
+        [Fact]
+        public void AnEventsManagersArrayEnglishDateAndADottedRatingReadRightInAFrenchCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                var e = Event.Parse(JsonValue.Parse("{\"event_id\":\"1\",\"event_name\":\"Spring Open\",\"event_image\":\"\",\"event_reltime\":1,\"event_type\":1,\"event_date\":\"Monday, May 4th, 2026\",\"event_use_handicap\":\"0\",\"event_pace\":false,\"event_courses\":[],\"event_clubs\":[],\"event_teams\":[],\"event_level\":\"Varsity\",\"event_gender\":\"b\",\"exchange_scorecard\":false,\"secure_managers\":[\"manager@example.com\"]}"));
+
+                Assert.Equal(new[] { "manager@example.com" }, e.SecureManagers);
+                Assert.Equal(new DateTime(2026, 5, 4), e.DateTime);
+                Assert.Equal("71,500", new Ranking { IWR = "71.5" }.IWR);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        class Warnings : Xamarin.Forms.Internals.LogListener
+        {
+            public readonly List<string> Messages = new List<string>();
+            public override void Warning(string category, string message) => Messages.Add(message);
+        }
+
+        [Fact]
+        public void ABorderlessPickerStartsWithNoBorderColorAndASortChangeIsNamedSort()
+        {
+            using (TestApp.Start())
+            {
+                var warnings = new Warnings();
+                Xamarin.Forms.Internals.Log.Listeners.Add(warnings);
+                try { Assert.Equal(Color.Default, new BorderlessPicker().BorderColor); }
+                finally { Xamarin.Forms.Internals.Log.Listeners.Remove(warnings); }
+                Assert.Empty(warnings.Messages);
+                var sort = new EventPairingSortBy();
+                var changed = new List<string>();
+                sort.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                sort.Sort = EventPairingSortBy.SortBy.Pace;
+                Assert.Contains("Sort", changed);
+            }
         }
     }
 }

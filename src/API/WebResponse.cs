@@ -5,7 +5,7 @@ namespace CYDEVEX.API
 {
     /// <summary>
     /// The outcome of a call whose reply carries "success" and, on failure, "message". Json is the
-    /// whole parsed reply, kept on failure too (Login reads its keys before Success).
+    /// whole parsed reply, kept on failure too.
     /// </summary>
     public class WebResponse
     {

@@ -151,9 +151,10 @@ namespace CYDEVEX.API
                 CheckDuplicateSession(stringResponse);
 
                 WebResponse webResponse = WebResponse.FromRequest(request, stringResponse);
-                // The fields are read before Success is checked. If any key is missing, such as
-                // "token" on a failed login, the indexer throws and the result is built from that
-                // exception rather than from the server's own response.
+                // A failed login may lack "token" and the other fields, so it is returned with the
+                // server's own message before they are read.
+                if (!webResponse.Success)
+                    return webResponse;
                 string token = (string)webResponse.Json["token"];
                 string first_name = (string)webResponse.Json["first_name"];
                 string last_name = (string)webResponse.Json["last_name"];
@@ -216,6 +217,8 @@ namespace CYDEVEX.API
                 CheckDuplicateSession(stringResponse);
 
                 WebResponse webResponse = WebResponse.FromRequest(request, stringResponse);
+                if (!webResponse.Success)
+                    return webResponse;
                 string token = (string)webResponse.Json["token"];
                 string sid = (string)webResponse.Json["sid"];
 
@@ -321,6 +324,8 @@ namespace CYDEVEX.API
                 CheckDuplicateSession(stringResponse);
 
                 WebResponse webResponse = WebResponse.FromRequest(request, stringResponse);
+                if (!webResponse.Success)
+                    return webResponse;
                 string token = (string)webResponse.Json["token"];
                 string sid = (string)webResponse.Json["sid"];
 

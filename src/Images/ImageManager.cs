@@ -57,7 +57,7 @@ namespace CYDEVEX.Images
                             {
                                 canvas.Clear(SKColors.Transparent);
                                 canvas.DrawPicture(svg.Picture, ref nMatrix, paint);
-                                var image = SKImage.FromBitmap(bitmap);
+                                using var image = SKImage.FromBitmap(bitmap);
                                 var data = image.Encode();
                                 // With keepOpen false every read of the source gets the same
                                 // stream; with true each read opens a new stream over the encoded

@@ -208,8 +208,8 @@ namespace CYDEVEX.Model
 				if (dateTime == DateTime.MaxValue)
 				{
                     // Strips ordinal suffixes so "3rd" becomes "3" before parsing. Day and month
-                    // names must match the device's current culture.
-                    DateTime.TryParseExact(Regex.Replace(Date, @"\b(\d+)(?:st|nd|rd|th)\b", "$1"), "dddd, MMMM d, yyyy", CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dateTime);
+                    // names are the server's English ones, whatever the device's culture.
+                    DateTime.TryParseExact(Regex.Replace(Date, @"\b(\d+)(?:st|nd|rd|th)\b", "$1"), "dddd, MMMM d, yyyy", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime);
                 }
 				return dateTime;
 			}
@@ -503,7 +503,7 @@ namespace CYDEVEX.Model
                     {
                         foreach (var se in (System.Collections.IEnumerable)sm)
                         {
-                            e.SecureManagers.Add(se.ToString());
+                            e.SecureManagers.Add((string)(JsonValue)se);
                         }
                     }
                 }

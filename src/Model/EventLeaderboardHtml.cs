@@ -79,18 +79,19 @@ namespace CYDEVEX.Model
 								continue;
 						}
 
-						// A row that fails to parse is logged and dropped. The ID index does not
-						// advance when Parse throws, so later rows keep their IDs in order.
+						// A row that fails to parse is logged and dropped. The ID index advances
+						// for it too, so later rows keep their own IDs.
 						try
 						{ 
 							var lbRow = EventLeaderboardHtmlRow.Parse(j, leaderboard);
-							lbRow.ID = retVal.IDs[rowCount++];
+							lbRow.ID = retVal.IDs[rowCount];
 							leaderboardRows.Add(lbRow);
 						}
 						catch (System.Exception ex)
 						{
 							System.Console.WriteLine(ex.Message);
 						}
+						rowCount++;
 					}
 				}
 			}

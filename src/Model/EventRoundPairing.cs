@@ -119,15 +119,15 @@ namespace CYDEVEX.Model
 
                 var timespan = TimeSpan.FromSeconds(AverageSeconds);
                 var resultString = timespan.ToString(@"hh\:mm\:ss");
-                // For example, 75 s gives "00:01:15", which is trimmed to "1:15". 600 s gives
-                // "10:00", and 3700 s gives "1:01:40".
+                // For example, 75 s gives "00:01:15", which is trimmed to "1:15". 45 s gives
+                // "0:45", 600 s gives "10:00", and 3700 s gives "1:01:40".
                 if (resultString.Length > 4)
                 {
                     if (resultString.StartsWith("00:0"))
                         resultString = resultString.Substring(4);
                     if (resultString.StartsWith("00:"))
                         resultString = resultString.Substring(3);
-                    if (resultString.StartsWith("0"))
+                    if (resultString.StartsWith("0") && !resultString.StartsWith("0:"))
                         resultString = resultString.Substring(1);
                 }
                 return resultString;

@@ -3,8 +3,8 @@ using Xamarin.Forms;
 namespace CYDEVEX.View
 {
     /// <summary>
-    /// Picker with a bindable BorderColor that binds one way; the constructor starts it as null
-    /// rather than a color.
+    /// Picker with a bindable BorderColor that binds one way; the constructor starts it as
+    /// Color.Default (no color).
     /// </summary>
     public class BorderlessPicker : Picker
     {
@@ -14,7 +14,7 @@ namespace CYDEVEX.View
 
         public BorderlessPicker() : base()
         {
-            BorderColor = null;
+            BorderColor = Color.Default;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace CYDEVEX.View
             set
             {
                 sort = value;
-                OnPropertyChanged("SortBy");
+                OnPropertyChanged("Sort");
                 // Every case sets all eight colors, so any switch fully replaces the previous
                 // highlight; a new case must do the same. Each setter raises its own change,
                 // giving eight color notifications per switch.

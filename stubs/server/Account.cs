@@ -30,14 +30,14 @@ namespace CYDEVEX.Server
 		}
 
 		/// <summary>
-		/// The client reads every key below before "success", so a failure carries them too. user_type
+		/// A failure carries only "success" and "message", with no token or user fields. user_type
 		/// 0 (no type yet) sends the app to the user-type choice. The third wrong password in a row
 		/// adds "forgot", which offers the reset email.
 		/// </summary>
 		static JsonNode Login(Call c)
 		{
 			var user = c.Store.User(c.Text("email"));
-			var reply = new JsonObject { ["token"] = null, ["first_name"] = null, ["last_name"] = null, ["use_two_factor"] = false, ["phone"] = null, ["profileImage"] = null };
+			var reply = new JsonObject();
 
 			if (user == null)
 			{

@@ -72,7 +72,7 @@ namespace CYDEVEX.Server
 		static JsonNode CreateUser(Call c)
 		{
 			var email = c.Text("email") ?? "";
-			var fail = new JsonObject { ["success"] = false, ["token"] = null, ["sid"] = null };
+			var fail = new JsonObject { ["success"] = false };
 			if (c.Store.User(email) != null)
 				fail["message"] = "An account already exists for that email address.";
 			else if ((string)EmailCodes(c)[email.ToLowerInvariant()] != "verified")
