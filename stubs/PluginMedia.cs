@@ -14,11 +14,12 @@ namespace Plugin.Media.Abstractions
 		public int CompressionQuality { get; set; } = 100;
 	}
 
-	public class MediaFile
+	public class MediaFile : IDisposable
 	{
 		readonly string path;
 		public MediaFile(string path) { this.path = path; }
 		public Stream GetStream() => File.OpenRead(path);
+		public void Dispose() { }
 	}
 
 	public interface IMedia

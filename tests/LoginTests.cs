@@ -140,6 +140,15 @@ namespace CYDEVEX.Tests
                 Assert.Contains("Security Alert", host.Run("select Getting Started"));
                 host.Run("answer OK");
                 Assert.Contains("(LogInPage)", host.Text);
+                host.Run("type txtEmail login.session@example.com");
+                host.Run("type txtPass session1");
+                host.Run("tap Log In");
+                // The other device logs in as the packages page makes its last call (the golfer followed).
+                Api.BeforeCall = path => { if (path.EndsWith("/FollowingGolfer")) ServerApp.Store.Open(ServerApp.Store.User("login.session@example.com")); };
+                try { Assert.Contains("Security Alert", host.Run("select Buy a Ticket")); }
+                finally { Api.BeforeCall = null; }
+                host.Run("answer OK");
+                Assert.Contains("(LogInPage)", host.Text);   // no wait popup left over it
                 Assert.Empty(host.Errors);
             }
         }

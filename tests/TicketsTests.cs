@@ -69,6 +69,8 @@ namespace CYDEVEX.Tests
                 Assert.Contains("Ticket Package Season (TicketPurchasePageExtended)", host.Run("select Buy a Ticket"));
                 Assert.Contains("picker pkrSeason: 2026-27 Season", host.Text);
                 Assert.Contains("Family or Multiple User Packages", host.Run("tap Continue"));
+                Assert.Contains("(TicketFamilyPage)", host.Run("select Family Weekend Pass"));   // its group is "Family"
+                host.Run("back");
 
                 Assert.Contains("(TicketFamilyPage)", host.Run("select Family Season Pass"));
                 host.Run("type 1.FirstName Sam");

@@ -12,7 +12,7 @@ namespace CYDEVEX.Page
         Event event_ = null;
 
         /// <summary>
-        /// The event passed here is null, but the other constructor reads its Name.
+        /// The event passed here is null, so the other constructor shows no event name.
         /// </summary>
         public ApprovalRequestPage() : this(null)
         {
@@ -27,8 +27,8 @@ namespace CYDEVEX.Page
 
             NavigationPage.SetBackButtonTitle(this, string.Empty);
 
-            // event_ must not be null, because its Name is read here.
-            lblWelcome.Text = string.Format("You can request approval to become a scorer for the {0} event.", this.event_.Name);
+            // event_ is null when the page is made without an event; the name is then left out.
+            lblWelcome.Text = string.Format("You can request approval to become a scorer for the {0} event.", this.event_?.Name);
         }
 
         protected override void OnAppearing()

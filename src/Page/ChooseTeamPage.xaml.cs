@@ -44,10 +44,10 @@ namespace CYDEVEX.Page
         {
             await Navigation.PushPopupAsync(new WaitPage("Fetching schools"), true);
             var response = await WebService.ListSchools(App.CurrentApp.Theme.League, false);
-            // When DuplicateFound is set the wait popup is left on screen and the list is never
-            // filled.
+            // When DuplicateFound is set the wait popup is closed and the list is never filled.
             if (App.CurrentApp.DuplicateFound) 
             {
+                await Navigation.PopPopupAsync(true);
                 return;
             } 
             

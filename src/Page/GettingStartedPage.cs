@@ -341,8 +341,7 @@ namespace CYDEVEX.Page
         {
 			if(App.CurrentApp.Theme.UseTicketing)
 			{
-				// The wait popup must be popped on every path that continues; the duplicate return
-				// below leaves it shown.
+				// The wait popup must be popped on every path, the duplicate returns included.
 				await Navigation.PushPopupAsync(new WaitPage("Fetching ticket settings"));
                 //execute in sequence...
                 await WebService.ListUserTickets();
@@ -362,6 +361,7 @@ namespace CYDEVEX.Page
                 // the other flow in charge.
                 if(App.CurrentApp.DuplicateFound)
                 {
+                    await Navigation.PopPopupAsync();
                     return;
                 }
 

@@ -68,10 +68,11 @@ namespace CYDEVEX.Page
                 // parallel.
                 var leagueEnabled = await WebService.TicketEnabled(App.CurrentApp.Theme.League);
                 var seasonEnabled = await WebService.SeasonTicketEnabled(App.CurrentApp.Theme.League);
-                // When DuplicateFound is set the wait popup stays up and the page list is never
-                // filled, so Events is unreachable.
+                // When DuplicateFound is set the wait popup is closed and the page list is never
+                // filled.
                 if (App.CurrentApp.DuplicateFound)
                 {
+                    await Navigation.PopPopupAsync(true);
                     return;
                 }
 
@@ -92,7 +93,7 @@ namespace CYDEVEX.Page
 
             var pg = lstPages.SelectedItem as PageItem;
             // Matches on the displayed title, so renaming the Events entry stops its navigation.
-            if (pg.Title == "Events")
+            if (pg?.Title == "Events")
             {
                 Navigation.PushAsync(new TeamEventsPage(school));
             }

@@ -81,7 +81,8 @@ namespace CYDEVEX.Page
                     if (User.Current.RequiresTwoFactor && User.Current.TwoFactorPassed)
                     {
                         // Credentials are stored only after two-factor passes, then the deferred
-                        // login response is processed.
+                        // login response is processed, once.
+                        User.Current.TwoFactorPassed = false;
                         WebService.LoginToStorage(User.Current, User.Current.TempToken, User.Current.SID);
                         ProcessLoginResponse(savedLoginResponse);
                     }
@@ -119,8 +120,8 @@ namespace CYDEVEX.Page
 
             UserType response = await WebService.GetUserType(App.CurrentApp.Theme.League);
 
-            // A duplicate session leaves the wait popup shown and stops the chain.
-            if (App.CurrentApp.DuplicateFound) return;
+            // A duplicate session closes the wait popup and stops the chain.
+            if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 
             // Update the phone
             var phoneVerificationResponse = await WebService.CheckPhoneVerification(App.CurrentApp.Theme.League.LongName, true, false, "", "", "", false, false);
@@ -169,7 +170,7 @@ namespace CYDEVEX.Page
 
             var response = await WebService.ListUserTickets();
 
-            if (App.CurrentApp.DuplicateFound) return;
+            if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 
             await Navigation.PopPopupAsync(true);
 
@@ -220,7 +221,7 @@ namespace CYDEVEX.Page
 
             WebResponse response = await WebService.Login(user);
 
-            if (App.CurrentApp.DuplicateFound) return;
+            if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 
             // Saved before the two-factor branch because OnAppearing finishes this login later.
             savedLoginResponse = response;

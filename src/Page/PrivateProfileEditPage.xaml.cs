@@ -253,12 +253,18 @@ namespace CYDEVEX.Page
             {
                 await this.Navigation.PushPopupAsync(new WaitPage("Updating Profile"));
                 // An empty result means success, and only then is the user info reloaded from the
-                // server.
-                if (string.IsNullOrEmpty(await WebService.UpdateProfile(this.user)))
+                // server; an error is shown and the two-factor screens stay closed.
+                string strResult = await WebService.UpdateProfile(this.user);
+                if (string.IsNullOrEmpty(strResult))
                 {
                     await WebService.GetUserInfo(App.CurrentApp.Theme.League);
                 }
                 await this.Navigation.PopPopupAsync();
+                if (!string.IsNullOrEmpty(strResult))
+                {
+                    await DisplayAlert("Error", strResult, "OK");
+                    return;
+                }
             }
 
             await this.Navigation.PushAsync(new PrivateProfileEditTwoFactorOverview());
@@ -350,7 +356,7 @@ namespace CYDEVEX.Page
 
                 // Pick options use quality 80, meaning some compression, which shrinks the base64
                 // string sent to the server.
-                var imageFile = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
+                using var imageFile = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
                 {
                     ModalPresentationStyle = MediaPickerModalPresentationStyle.OverFullScreen,
                     CompressionQuality = 80
@@ -358,7 +364,7 @@ namespace CYDEVEX.Page
 
                 if (imageFile != null)
                 {
-                    System.IO.Stream stream = imageFile.GetStream();
+                    using System.IO.Stream stream = imageFile.GetStream();
                     // The whole stream is read into one array, so Length must be known and fit in
                     // an int.
                     byte[] bytes = new byte[stream.Length];

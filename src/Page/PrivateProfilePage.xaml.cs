@@ -50,7 +50,7 @@ namespace CYDEVEX.Page
         private void InitializeProfile()
         {
             // Set Profile Image
-            if (!string.IsNullOrEmpty(User.Current.ProfileImageUrl))
+            if (!string.IsNullOrEmpty(User.Current?.ProfileImageUrl))
             {
                 this.imgProfile.Source = User.Current.ProfileImageUrl;
             }

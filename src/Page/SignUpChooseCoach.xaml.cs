@@ -80,8 +80,8 @@ namespace CYDEVEX.Page
 		{
 			await Navigation.PushPopupAsync(new WaitPage("Fetching coaches"), true);
 			var response = await API.WebService.ListCoaches(this.user.School);
-			// The wait popup is left open and nothing more runs when DuplicateFound is set.
-			if (App.CurrentApp.DuplicateFound) { return; }
+			// The wait popup is closed and nothing more runs when DuplicateFound is set.
+			if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 			await Navigation.PopPopupAsync(true);
 			this.ProcessListCoachesResponse(response);
 		}
@@ -127,7 +127,7 @@ namespace CYDEVEX.Page
 		{
 			await Navigation.PushPopupAsync(new WaitPage("Fetching purchased tickets"), true);
 			var response = await API.WebService.ListUserTickets();
-			if (App.CurrentApp.DuplicateFound) { return; }
+			if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 			await Navigation.PopPopupAsync(true);
 			this.ProcessListUserTicketsResponse(response);
 		}
@@ -148,7 +148,7 @@ namespace CYDEVEX.Page
 		{
 			await Navigation.PushPopupAsync(new WaitPage("Registering"), true);
 			var response = await API.WebService.Register(this.user);
-			if (App.CurrentApp.DuplicateFound) { return; }
+			if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 			await Navigation.PopPopupAsync(true);
 			this.ProcessRegisterResponse(response);
 		}

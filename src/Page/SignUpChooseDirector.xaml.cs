@@ -78,8 +78,8 @@ namespace CYDEVEX.Page
 		{
 			await Navigation.PushPopupAsync(new WaitPage("Fetching ADs"), true);
 			var response = await API.WebService.ListDirectors(this.user.School);
-			// When DuplicateFound is set the wait popup stays open and the flow stops here.
-			if (App.CurrentApp.DuplicateFound) { return; }
+			// When DuplicateFound is set the wait popup is closed and the flow stops here.
+			if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 			await Navigation.PopPopupAsync(true);
 			this.ProcessListDirectorsResponse(response);
 		}
@@ -109,7 +109,7 @@ namespace CYDEVEX.Page
 		{
 			await Navigation.PushPopupAsync(new WaitPage("Fetching purchased tickets"), true);
 			var response = await API.WebService.ListUserTickets();
-			if (App.CurrentApp.DuplicateFound) { return; }
+			if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 			await Navigation.PopPopupAsync(true);
 			this.ProcessListUserTicketsResponse(response);
 		}
@@ -130,7 +130,7 @@ namespace CYDEVEX.Page
 		{
 			await Navigation.PushPopupAsync(new WaitPage("Registering"), true);
 			var response = await API.WebService.Register(this.user);
-			if (App.CurrentApp.DuplicateFound) { return; }
+			if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 			await Navigation.PopPopupAsync(true);
 			this.ProcessRegisterResponse(response);
 		}

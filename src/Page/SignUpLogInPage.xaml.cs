@@ -64,8 +64,8 @@ namespace CYDEVEX.Page
 		{
 			await Navigation.PushPopupAsync(new WaitPage("Checking login"), true);
 			bool response = await API.WebService.UserExists(this.user);
-			// The wait popup is left open and nothing more runs when DuplicateFound is set.
-			if (App.CurrentApp.DuplicateFound) { return; }
+			// The wait popup is closed and nothing more runs when DuplicateFound is set.
+			if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
 			await Navigation.PopPopupAsync(true);
 			await this.ProcessUserExistsResponse(response);
 		}

@@ -112,8 +112,8 @@ namespace CYDEVEX.Page
                 User.Current.PhoneVerified = false;
             }
 
-            // When a duplicate is flagged the popup stays open and the ticket result is dropped.
-            if (App.CurrentApp.DuplicateFound) return;
+            // When a duplicate is flagged the popup is closed and the ticket result is dropped.
+            if (App.CurrentApp.DuplicateFound) { await Navigation.PopPopupAsync(true); return; }
             await Navigation.PopPopupAsync(true);
 
             ProcessListUserTicketsResponse(response);
@@ -144,9 +144,9 @@ namespace CYDEVEX.Page
         private void LoadBackgroundImage()
         {
             Random random = new Random();
-            // Random.Next excludes the upper bound, so with a count of 5 the images picked are
-            // app_bg1 to app_bg4.
-            currentBackground = random.Next(1, App.CurrentApp.Theme.BackgroundImageCount);
+            // Random.Next excludes the upper bound, so with a count of 5 the bound is 6 and the
+            // images picked are app_bg1 to app_bg5.
+            currentBackground = random.Next(1, App.CurrentApp.Theme.BackgroundImageCount + 1);
             background.Source = ImageSource.FromFile(string.Format("app_bg{0}", currentBackground));
 
             // Logo image size

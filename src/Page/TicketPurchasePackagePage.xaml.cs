@@ -91,7 +91,7 @@ namespace CYDEVEX.Page
                     await WebService.ApprovalScorer(User.Current.Email, selected.Event.EventID);
                     await Navigation.PopPopupAsync(true);
                     Navigation.PushAsync(new ApprovalThankYouPage());
-                } else if (selected.Group == "family") {
+                } else if (selected.Group.ToLower() == "family") {
 					// seasonEnabled is never assigned on this page, so false is always passed on.
 					Navigation.PushAsync(new TicketFamilyPage(selected, seasonEnabled, followingGolfer));
 				} else if(App.CurrentApp.Theme.LeagueType == LeagueType.GHIN || App.CurrentApp.Theme.LeagueType == LeagueType.AmateurJunior) {

@@ -73,9 +73,8 @@ namespace CYDEVEX.Page
 
             extendedPackages = extPackages.ToList();
 
-            // On this early return the wait popup pushed above stays open; any later change here
-            // must keep that in mind.
-            if (App.CurrentApp.DuplicateFound){ return; }
+            // This early return closes the wait popup pushed above.
+            if (App.CurrentApp.DuplicateFound){ await Navigation.PopPopupAsync(true); return; }
 
             // Removes packages whose TaxonomyId the user already holds, so owned packages are not
             // offered again. Only the first match per held ticket is removed.
