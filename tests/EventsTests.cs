@@ -80,6 +80,12 @@ namespace CYDEVEX.Tests
                     Assert.Equal(50, Rows(screen));
                     Assert.DoesNotContain("Practice Day 55", screen);
 
+                    // A search paged to its end, then cleared: the full list still pages on.
+                    host.Run("type sbEvent Canyon");
+                    Assert.Equal(1, Rows(host.Run("enter sbEvent")));
+                    host.Run("scroll");
+                    Assert.Equal(50, Rows(host.Run("type sbEvent ")));
+
                     screen = host.Run("scroll");
                     Assert.Equal(past, Rows(screen));
                     Assert.EndsWith("Practice Day 55 | " + added[54]["event_date"], screen.TrimEnd());
@@ -90,6 +96,23 @@ namespace CYDEVEX.Tests
             finally
             {
                 lock (ServerApp.Store.Lock) added.ForEach(e => ServerApp.Store.List("events").Remove(e));
+            }
+        }
+
+        [Fact]
+        public void PagingStopsAtAPageWithoutEventsOfTheShownKind()
+        {
+            using (var host = OpenEvents("events.fan@example.com"))
+            {
+                // The one past event: the next page holds only today's events.
+                Assert.Equal(1, Rows(host.Run("tap Past")));
+                host.Run("scroll");
+                int fetches = 0;
+                ServerApp.Requested = path => { if (path == "/api/ListEvents") fetches++; };
+                try { Assert.Equal(1, Rows(host.Run("scroll"))); }
+                finally { ServerApp.Requested = null; }
+                Assert.Equal(0, fetches);
+                Assert.Empty(host.Errors);
             }
         }
 
@@ -110,6 +133,36 @@ namespace CYDEVEX.Tests
                 screen = host.Run("tap Home");
                 Assert.Contains("(EventPage)", screen);
                 Assert.DoesNotContain("tabs:", screen);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void AGolferWhoMayAttestFindsAttestScoresWithOrWithoutScoring()
+        {
+            // Saguaro Stroke Open: secure golfer scoring; Blake Harmon, a listed golfer, scores and attests.
+            using (var host = TestApp.OpenEvent("scorer@example.com", "eagle1", "Saguaro Stroke Open"))
+            {
+                Assert.Contains("4. Attest Scores\n  5. Leaderboard", host.Text);
+                Assert.Contains("tabs: [Home] [Pairings] [Score] *Attest* [Leaderboard]", host.Run("select Attest Scores"));
+                var screen = host.Run("select Round 2");
+                Assert.Contains("(EventPairingsPage)", screen);
+                Assert.Contains("Blake Harmon | Cody Vance", screen);
+                Assert.DoesNotContain("Eli Sutton", screen);
+
+                // The search keeps to his own pairings.
+                Assert.DoesNotContain("Eli Sutton", host.Run("type sbPairings Sutton"));
+                screen = host.Run("type sbPairings ");
+                Assert.Contains("Blake Harmon", screen);
+                Assert.DoesNotContain("Eli Sutton", screen);
+                Assert.Empty(host.Errors);
+            }
+            // A league without extended registration: a golfer who is not listed may not score, but attests.
+            using (var host = TestApp.LogIn("golfer@example.com", "birdie1", "QuaraVexTheme"))
+            {
+                host.Run("select Find an Event");
+                Assert.Contains("3. Attest Scores\n  4. Leaderboard", host.Run("select Saguaro Stroke Open"));
+                Assert.Contains("tabs: [Home] [Pairings] *Attest* [Leaderboard]", host.Run("select Attest Scores"));
                 Assert.Empty(host.Errors);
             }
         }

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using CYDEVEX.Server;
 using StandIn.Host;
 using Xunit;
 
@@ -69,6 +71,48 @@ namespace CYDEVEX.Tests
 			}
 		}
 
+		/// <summary>Picks the round while the board's refresh waits for the server (its lock held), then lets the answer through.</summary>
+		static string PickWhileLoading(HostApp host, string round)
+		{
+			int wait = host.MaxWaitMs;
+			host.MaxWaitMs = 500;
+			try
+			{
+				lock (ServerApp.Store.Lock)
+				{
+					host.Run("refresh");
+					host.Run("pick pkrRound " + round);
+				}
+			}
+			finally { host.MaxWaitMs = wait; }
+			return host.Run("show");
+		}
+
+		[Fact]
+		public void ARoundPickedWhileTheBoardIsLoadingIsLoadedAfterIt()
+		{
+			using (var host = OpenLeaderboards("Canyon State Invitational", "Past"))
+			{
+				var individual = PickWhileLoading(host, "Round 2");
+				var screens = new[] { "Skins", "Match Points", "Match Status", "Closest to the Pin" }.Select(board =>
+				{
+					host.Run("pick pkrLeaderboard " + board);
+					host.Run("pick pkrRound All Rounds");
+					return PickWhileLoading(host, "Round 1");
+				}).ToList();
+				// The contest's rows are the same in every round; the round it passes on shows on the next board.
+				var next = host.Run("pick pkrLeaderboard Individual");
+				Assert.Multiple(
+					() => Assert.Contains("1. 1 | Jordan Lee | F | +4", individual),
+					() => Assert.Contains("1. 1 | Jordan Lee | 4", screens[0]),
+					() => Assert.Contains("1. T1 | Mesa Ridge | 0", screens[1]),
+					() => Assert.Contains("Alex Rivera (tap) | Mesa Ridge | AS | Jordan Lee (tap)", screens[2]),
+					() => Assert.DoesNotContain("Alex Rivera (tap) | Mesa Ridge | 3 UP | Sam Ortiz (tap)", screens[2]),
+					() => Assert.Contains("picker pkrRound: Round 1", next));
+				Assert.Empty(host.Errors);
+			}
+		}
+
 		[Fact]
 		public void ScrambleAndBestBallBoardsListTheFourBallTeams()
 		{
@@ -129,6 +173,16 @@ namespace CYDEVEX.Tests
 				Assert.Contains("1. 1 | Jordan Lee | F | +7", screen);
 				Assert.Contains("2. 2 | Alex Rivera | F | +8", screen);
 				Assert.DoesNotContain("Sam Ortiz", screen);
+
+				// Reloads leave one banner link: a tap opens it once.
+				host.Run("refresh");
+				host.Run("refresh");
+				var console = Console.Out;
+				var printed = new StringWriter();
+				Console.SetOut(printed);
+				try { host.Run("tap mobileBannerImage"); }
+				finally { Console.SetOut(console); }
+				Assert.Single(printed.ToString().Split('\n'), l => l.Contains("open: https://sponsor.example/canyon-state"));
 
 				Assert.Contains("(EventScorecardPage)", host.Run("select Alex Rivera"));
 				Assert.Empty(host.Errors);

@@ -144,9 +144,9 @@ namespace CYDEVEX.Tests
                 host.Run("type txtPass session1");
                 host.Run("tap Log In");
                 // The other device logs in as the packages page makes its last call (the golfer followed).
-                Api.BeforeCall = path => { if (path.EndsWith("/FollowingGolfer")) ServerApp.Store.Open(ServerApp.Store.User("login.session@example.com")); };
+                ServerApp.Requested = path => { if (path.EndsWith("/FollowingGolfer")) ServerApp.Store.Open(ServerApp.Store.User("login.session@example.com")); };
                 try { Assert.Contains("Security Alert", host.Run("select Buy a Ticket")); }
-                finally { Api.BeforeCall = null; }
+                finally { ServerApp.Requested = null; }
                 host.Run("answer OK");
                 Assert.Contains("(LogInPage)", host.Text);   // no wait popup left over it
                 Assert.Empty(host.Errors);

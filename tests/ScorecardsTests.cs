@@ -77,6 +77,80 @@ namespace CYDEVEX.Tests
         }
 
         [Fact]
+        public void ASessionEndedElsewhereSignsNothingAndLeavesNoWaitPopup()
+        {
+            // Ended while a pull to refresh fetches the round's scoring: its wait popup closes.
+            using (var host = OpenScorecards("Round 1"))
+            {
+                host.Run("select Quinn Harper");
+                ServerApp.Requested = path => { if (path.EndsWith("/GetEventGolferRoundScoring")) { ServerApp.Requested = null; ServerApp.Store.Open(ServerApp.Store.User("card.golfer@example.com")); } };
+                try { Assert.Contains("Security Alert", host.Run("refresh")); }
+                finally { ServerApp.Requested = null; }
+                var screen = host.Run("answer OK");
+                Assert.Contains("(LogInPage)", screen);
+                Assert.DoesNotContain("(WaitPage)", screen);
+                Assert.Empty(host.Errors);
+            }
+
+            // Ended before signing a complete card: it is not reported signed.
+            var attests = Round("7601", 0)["round_attests"]?.AsObject();
+            var signed = attests?["76001"];
+            attests?.Remove("76001");
+            try
+            {
+                using (var host = OpenScorecards("Round 1"))
+                {
+                    host.Run("select Quinn Harper");
+                    ServerApp.Store.Open(ServerApp.Store.User("card.golfer@example.com"));
+                    host.Run("tap Tap to Attest");
+                    var screen = host.Run("answer Attest");
+                    Assert.Contains("Security Alert", screen);
+                    screen += host.Run("answer OK");
+                    Assert.DoesNotContain("Congratulations", screen);
+                    Assert.DoesNotContain("(WaitPage)", screen);
+                    Assert.Null(Round("7601", 0)["round_attests"]?["76001"]);
+                    Assert.Empty(host.Errors);
+                }
+            }
+            finally
+            {
+                if (signed != null)
+                    attests["76001"] = signed;
+            }
+        }
+
+        [Fact]
+        public void ScorecardHeadersReadDatesOnThe10thTo13th()
+        {
+            TestApp.EnsureServer();
+            var classic = Round("7601", 0);
+            var bestBall = Round("7602", 0);
+            var dates = ((string)classic["date"], (string)bestBall["date"]);
+            classic["date"] = "Saturday, October 10th, 2026";
+            bestBall["date"] = "Friday, March 13th, 2026";
+            try
+            {
+                using (var host = OpenScorecards("Round 1"))
+                {
+                    Assert.Contains("8:00 AM Sat 10 Oct 2026", host.Run("select Quinn Harper"));
+                    Assert.Empty(host.Errors);
+                }
+                using (var host = OpenEvent("card.golfer@example.com", "card1", "Scorecard Best Ball"))
+                {
+                    host.Run("select Score Round");
+                    host.Run("select Quinn Harper");
+                    Assert.Contains("11:00 AM Fri 13 Mar 2026", host.Run("select Harper / Ellis"));
+                    Assert.Empty(host.Errors);
+                }
+            }
+            finally
+            {
+                classic["date"] = dates.Item1;
+                bestBall["date"] = dates.Item2;
+            }
+        }
+
+        [Fact]
         public void AScorecardNamesWhoScoredIt()
         {
             using (var host = OpenScorecards("Round 2"))
@@ -126,6 +200,31 @@ namespace CYDEVEX.Tests
         }
 
         [Fact]
+        public void ATeamRoundWithoutItsFirstGolfersRoundGetsNoPage()
+        {
+            TestApp.EnsureServer();
+            // Moss is in no pairing: the team's round has Quill only.
+            var golfers = Round("7602", 0)["pairings"][0]["event_golfer_ids"].AsArray();
+            golfers.RemoveAt(0);
+            try
+            {
+                using (var host = OpenEvent("card.golfer@example.com", "card1", "Scorecard Best Ball"))
+                {
+                    host.Run("select Score Round");
+                    host.Run("select Quinn Harper");
+                    var screen = host.Run("select Moss / Quill");
+                    Assert.Contains("(EventTeamScorecardsPage)", screen);
+                    Assert.DoesNotContain("(WaitPage)", screen);
+                    Assert.Empty(host.Errors);
+                }
+            }
+            finally
+            {
+                golfers.Insert(0, 76011);
+            }
+        }
+
+        [Fact]
         public void ManagerUnlocksALockedHoleOfAPairing()
         {
             using (var host = OpenEvent("card.official@example.com", "card2", "Scorecard Secure Open"))
@@ -163,6 +262,24 @@ namespace CYDEVEX.Tests
                 var card = host.Run("select Rowan Ellis");
                 Assert.Contains("(EventScorecardPage)", card);
                 Assert.Contains("3. 3 | 165 | 3 | 4", card);
+                Assert.Empty(host.Errors);
+            }
+        }
+
+        [Fact]
+        public void TheUnlockPageRefreshesOncePerIntervalAfterLeavingAndComingBack()
+        {
+            using (var host = OpenEvent("card.official@example.com", "card2", "Scorecard Secure Open"))
+            {
+                host.Run("select Unlock Scores");
+                host.Run("select 1");
+                host.Run("select Rowan Ellis");
+                Assert.Contains("(EventAttestPage)", host.Run("back"));
+                int refreshes = 0;
+                ServerApp.Requested = path => { if (path.EndsWith("/GetEventGolferRoundScoring")) refreshes++; };
+                try { host.Run("wait 31000"); }
+                finally { ServerApp.Requested = null; }
+                Assert.Equal(1, refreshes);
                 Assert.Empty(host.Errors);
             }
         }

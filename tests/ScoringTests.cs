@@ -98,6 +98,12 @@ namespace CYDEVEX.Tests
 				Assert.Contains("8. 17 | 405 | 4\n", host.Run("select 1"));
 				await OtherPhone("marker@example.com", "eagle2", "UpdateEventRoundScore?roundid=810261002&hole=16&score=3", "UpdateEventRoundScore?roundid=810261002&hole=17&score=4");
 				Assert.Matches(@"8\. 17 \| 405 \| 4 \| \d\d:\d\d\n", host.Run("refresh"));
+
+				// A refresh whose call fails (the session ended elsewhere) keeps the card and closes its popup.
+				await OtherPhone("scorer@example.com", "eagle1");
+				var screen = host.Run("refresh");
+				Assert.Contains("(EventScorecardPacePage)", screen);
+				Assert.Matches(@"8\. 17 \| 405 \| 4 \| \d\d:\d\d\n", screen);
 				Assert.Empty(host.Errors);
 			}
 		}

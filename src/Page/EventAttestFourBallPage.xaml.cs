@@ -35,18 +35,15 @@ namespace CYDEVEX.Page
             lstGolfers.RefreshCommand = RefreshCommand;
 
             var interval = TimeSpan.FromSeconds(30);
-            tokenSource = new CancellationTokenSource();
+            var source = tokenSource = new CancellationTokenSource();
 
             Device.StartTimer(interval, () =>
             {
-                if (tokenSource.IsCancellationRequested)
+                if (source.IsCancellationRequested)
                     return false;
-                // The fetch runs off the UI thread. The callback returns at once, so a slow
-                // request never holds up the timer.
-                Task.Run(async () =>
-                {
-                    await RefreshEventScoringThreaded(tokenSource.Token);
-                });
+                // The fetch is started on the UI thread without being awaited. The callback
+                // returns at once, so a slow request never holds up the timer.
+                _ = RefreshEventScoringThreaded(source.Token);
                 return true;
             });
         }
@@ -76,7 +73,7 @@ namespace CYDEVEX.Page
                 eventGolferRoundScoring.Golfers.Select((g, i) =>
                     new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex,
                                                                                   false, (!isScramble() || i == 0))));
-            scoring.OrderBy(p => p.FourBallTeamId);
+            scoring = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(scoring.OrderBy(p => p.FourBallTeamId));
             // Inserts a team row right after the last golfer of each leaderboard team. For golfers
             // A,B on team 1 and C,D on team 2, the list becomes A,B,T1,C,D,T2. The position is
             // looked up again on every pass because each insert shifts later indices.
@@ -216,7 +213,7 @@ namespace CYDEVEX.Page
                 eventGolferRoundScoring.Golfers.Select((g, i) =>
                     new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex,
                                                                                   false, (!isScramble() || i == 0))));
-            scoring.OrderBy(p => p.FourBallTeamId);
+            scoring = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(scoring.OrderBy(p => p.FourBallTeamId));
 
             foreach (var leaderboardItem in leaderboard.LeaderboardRows)
             {
@@ -484,7 +481,7 @@ namespace CYDEVEX.Page
                         eventGolferRoundScoring.Golfers.Select((g, i) =>
                             new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex,
                                                                                           false, (!isScramble() || i == 0))));
-                    scoring.OrderBy(p => p.FourBallTeamId);
+                    scoring = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(scoring.OrderBy(p => p.FourBallTeamId));
                     foreach (var leaderboardItem in leaderboard.LeaderboardRows)
                     {
                         var lastItem = scoring.LastOrDefault(p => p.FourBallTeamId == leaderboardItem.ID);

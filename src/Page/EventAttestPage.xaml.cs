@@ -31,19 +31,19 @@ namespace CYDEVEX.Page
             lstGolfers.RefreshCommand = RefreshCommand;
 
             var refreshEvery = TimeSpan.FromSeconds(30);
-            tokenSource = new CancellationTokenSource();
+            var source = tokenSource = new CancellationTokenSource();
 
             // Device.StartTimer runs this callback on the main thread, and returning false ends
-            // the timer. The fetch runs on the thread pool without being awaited, so the tick
-            // returns at once. A slow fetch can overlap the next tick.
+            // the timer. The fetch is started on the main thread without being awaited, so the
+            // tick returns at once. A slow fetch can overlap the next tick.
             Device.StartTimer(refreshEvery, () =>
             {
-                if (tokenSource.IsCancellationRequested)
+                if (source.IsCancellationRequested)
                 {
                     return false;
                 }
 
-                _ = Task.Run(async () => await RefreshEventScoringThreaded(tokenSource.Token));
+                _ = RefreshEventScoringThreaded(source.Token);
 
                 return true;
             });
@@ -386,9 +386,9 @@ namespace CYDEVEX.Page
         }
 
         /// <summary>
-        /// Background refresh for the timer. The field is assigned off the main thread, while the
-        /// list rebuild is marshalled to the main thread because it touches controls. Exceptions
-        /// are logged and swallowed, so the timer keeps going.
+        /// Refresh for the timer, started on the main thread. The list rebuild is posted to the
+        /// main thread because it touches controls. Exceptions are logged and swallowed, so the
+        /// timer keeps going.
         /// </summary>
         async Task RefreshEventScoringThreaded(CancellationToken ct)
         {

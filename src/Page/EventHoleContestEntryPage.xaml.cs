@@ -114,7 +114,7 @@ namespace CYDEVEX.Page
         private void checkIfCanSave()
         {
             // The save button needs both a chosen golfer and a non-empty measurement.
-            if (pkrPlayer.SelectedIndex >= 0 && txtMeasurement.Text.Length > 0)
+            if (pkrPlayer.SelectedIndex >= 0 && !string.IsNullOrEmpty(txtMeasurement.Text))
             {
                 btnSave.IsEnabled = true;
             }

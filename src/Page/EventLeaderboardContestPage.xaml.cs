@@ -246,12 +246,12 @@ namespace CYDEVEX.Page
 
             if (eventLeaderboard.EventLeaderboard.RoundIndex != index)
             {
-                eventLeaderboard.EventLeaderboard.RoundIndex = index;
-
                 // Skips fetching while a refresh is running, to avoid overlapping requests; the
-                // refresh's completion calls back here and picks up the change.
+                // round is stored only when its fetch starts, so the refresh's completion calls
+                // back here and picks up the change.
                 if (!lstLeaderboard.IsRefreshing)
                 {
+                    eventLeaderboard.EventLeaderboard.RoundIndex = index;
                     parent.RoundIndex = index;
 
                     lstLeaderboard.IsRefreshing = true;

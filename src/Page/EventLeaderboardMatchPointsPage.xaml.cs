@@ -192,12 +192,11 @@ namespace CYDEVEX.Page
 
             if (eventLeaderboard.EventLeaderboard.RoundIndex != roundValue)
             {
-                eventLeaderboard.EventLeaderboard.RoundIndex = roundValue;
-
-                // During a fetch, only the model round is recorded; the check after the response
-                // loads it.
+                // During a fetch nothing is recorded; the check after the response loads the
+                // round.
                 if (!lstLeaderboard.IsRefreshing)
                 {
+                    eventLeaderboard.EventLeaderboard.RoundIndex = roundValue;
                     parent.RoundIndex = roundValue;
 
                     lstLeaderboard.IsRefreshing = true;

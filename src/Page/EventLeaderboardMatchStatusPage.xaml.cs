@@ -229,12 +229,11 @@ namespace CYDEVEX.Page
 
             if (eventLeaderboard.EventLeaderboard.RoundIndex != roundValue)
             {
-                eventLeaderboard.EventLeaderboard.RoundIndex = roundValue;
-
-                // While a fetch is running, only the model round is updated; the follow-up check
-                // after the response starts the next fetch.
+                // While a fetch is running, nothing is updated; the follow-up check after the
+                // response starts the next fetch.
                 if (!lstLeaderboard.IsRefreshing)
                 {
+                    eventLeaderboard.EventLeaderboard.RoundIndex = roundValue;
                     // The chosen round is shared through the parent so that sibling tabs pick it
                     // up in OnAppeared.
                     parent.RoundIndex = roundValue;

@@ -179,7 +179,7 @@ namespace CYDEVEX.Page {
 
         /// <summary>
         /// "0" stands for All Rounds. The chosen round is copied to the parent so sibling pages
-        /// follow it. While a refresh runs, the round is recorded but not fetched.
+        /// follow it. While a refresh runs, the round is neither recorded nor fetched.
         /// </summary>
         void Round_IndexChanged(object sender,EventArgs e) {
             string roundIndex;
@@ -190,8 +190,8 @@ namespace CYDEVEX.Page {
                 roundIndex = "0";
             }
             if(eventLeaderboard.EventLeaderboard.RoundIndex != roundIndex) {
-                eventLeaderboard.EventLeaderboard.RoundIndex = roundIndex;
                 if(!lstLeaderboard.IsRefreshing) {
+                    eventLeaderboard.EventLeaderboard.RoundIndex = roundIndex;
                     parent.RoundIndex = roundIndex;
                     lstLeaderboard.IsRefreshing = true;
                     Leaderboard_Refreshing(this,EventArgs.Empty);

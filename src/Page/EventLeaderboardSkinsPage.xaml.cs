@@ -143,7 +143,7 @@ namespace CYDEVEX.Page
             // Cleared even on a null response so the list never stays stuck refreshing.
             lstLeaderboard.IsRefreshing = false;
 
-            // Runs after IsRefreshing is cleared so a round picked mid-fetch, which was only
+            // Runs after IsRefreshing is cleared so a round picked mid-fetch, which was not
             // recorded, now triggers its own fetch.
             Round_IndexChanged(this, EventArgs.Empty);
 
@@ -242,12 +242,11 @@ namespace CYDEVEX.Page
 
             if (eventLeaderboard.EventLeaderboard.RoundIndex != roundIndex)
             {
-                eventLeaderboard.EventLeaderboard.RoundIndex = roundIndex;
-
-                // While a fetch is running the new round is stored only;
+                // While a fetch is running the new round is not stored;
                 // Process_GetEventLeaderboardHtmlResponse picks it up when the fetch finishes.
                 if (!lstLeaderboard.IsRefreshing)
                 {
+                    eventLeaderboard.EventLeaderboard.RoundIndex = roundIndex;
                     parent.RoundIndex = roundIndex;
                     lstLeaderboard.IsRefreshing = true;
                     Leaderboard_Refreshing(this, EventArgs.Empty);

@@ -70,7 +70,9 @@ namespace CYDEVEX.Page
                 mobileBannerImage.Source = banner.ImageUrl;
             }
 
-            // click handlers for banner
+            // click handlers for banner: this runs on every load, so the last load's recognizer is
+            // replaced rather than joined by another.
+            mobileBanner.GestureRecognizers.Clear();
             var bannerTap = new TapGestureRecognizer();
             // A tap opens banner.Url only when a banner was assigned and its Url is non-empty. new
             // Uri throws on a malformed address.

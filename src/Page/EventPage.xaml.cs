@@ -81,7 +81,8 @@ namespace CYDEVEX.Page
                 };
                 if (event_.CanAttest)
                 {
-                    new PageItem { ImageSource = Images.ImageManager.Instance.CreateImageSource("event_scoring_attest"), Title = "Attest Scores", TabIndex = 1 }; 
+                    // Attest Scores goes before Leaderboard, as its tab does in EventTabbedPage.
+                    pageItems.Insert(3, new PageItem { ImageSource = Images.ImageManager.Instance.CreateImageSource("event_scoring_attest"), Title = "Attest Scores", TabIndex = 1 });
                 }
             }
             else
@@ -95,7 +96,7 @@ namespace CYDEVEX.Page
 
                 if (event_.CanAttest)
                 {
-                    new PageItem { ImageSource = Images.ImageManager.Instance.CreateImageSource("event_scoring_attest"), Title = "Attest Scores", TabIndex = 1 };
+                    pageItems.Insert(2, new PageItem { ImageSource = Images.ImageManager.Instance.CreateImageSource("event_scoring_attest"), Title = "Attest Scores", TabIndex = 1 });
                 }
                 else if (event_.CanManagerAttest)
                 {

@@ -73,8 +73,8 @@ namespace CYDEVEX.Page
             List<EventRoundPairing> pairings = new List<EventRoundPairing>();
 			// Attest mode keeps only pairings where one golfer string contains both the signed-in
 			// first and last name, lower-cased. It returns before sorting, so this list keeps the
-			// order the service gave.
-			if (isAttest && eventRound.Event.IsGolferAttest)
+			// order the service gave; it also becomes the set that the search filters.
+			if (isAttest && eventRound.Event?.IsGolferAttest == true)
 			{
 				string firstName = User.Current.FirstName.ToLower().Trim();
 				string lastName = User.Current.LastName.ToLower().Trim();
@@ -91,10 +91,11 @@ namespace CYDEVEX.Page
 						}
 					}
 				}
+				this.eventRoundPairings = pairings;
 				lstParings.ItemsSource = pairings;
 				return;
 			}
-			else if (eventRound.Event.SecureScoring)
+			else if (eventRound.Event?.SecureScoring == true)
 			{
 			}
 
@@ -133,8 +134,8 @@ namespace CYDEVEX.Page
 
             if (!string.IsNullOrWhiteSpace(query))
             {
-                // Filters from the full fetched set, then sorts, so the active sort order survives
-                // each keystroke.
+                // Filters from the fetched set (in attest mode, the attest subset), then sorts, so
+                // the active sort order survives each keystroke.
                 this.lstParings.ItemsSource = Sort(eventRoundPairings.Where(p => p.Matches(query)));
             }
             else

@@ -50,7 +50,10 @@ namespace CYDEVEX.Page
             EventPairingPaceScorecard scorecard = null;
             scorecard = await WebService.GetEventPairingPaceScorecard(Convert.ToString(scoreCard.Pairing.PairingId));
 
-            Refresh(scorecard);
+            // A failed call gives no scorecard, or one without its event; the card then stays as
+            // it was.
+            if (scorecard != null && scorecard.Event != null)
+                Refresh(scorecard);
 
             if (showPopup)
                 await Navigation.PopPopupAsync(true);
@@ -146,10 +149,10 @@ namespace CYDEVEX.Page
                     {
                         time = "00:" + time;
                     }
-                    // Any other shape of text, such as three colons or letters, throws here and
-                    // aborts the whole refresh.
-                    var t = TimeSpan.Parse(time);
-                    timeOut = timeOut.Add(t);
+                    // Any other shape of text, such as three colons or letters, is left out of the
+                    // total.
+                    if (TimeSpan.TryParse(time, out var t))
+                        timeOut = timeOut.Add(t);
                 }
             }
 
@@ -163,8 +166,8 @@ namespace CYDEVEX.Page
                     {
                         time = "00:" + time;
                     }
-                    var t = TimeSpan.Parse(time);
-                    timeIn = timeIn.Add(t);
+                    if (TimeSpan.TryParse(time, out var t))
+                        timeIn = timeIn.Add(t);
                 }
             }
 
@@ -213,7 +216,7 @@ namespace CYDEVEX.Page
             {
                 // Ordinal suffixes are stripped so the day matches the "d" part of the exact
                 // format.
-                var value = dateValue.Replace("1st", "1").Replace("2nd", "2").Replace("3rd", "3").Replace("4th", "4").Replace("5th", "5").Replace("6th", "6").Replace("7th", "7").Replace("8th", "8").Replace("9th", "9");
+                var value = dateValue.Replace("1st", "1").Replace("2nd", "2").Replace("3rd", "3").Replace("4th", "4").Replace("5th", "5").Replace("6th", "6").Replace("7th", "7").Replace("8th", "8").Replace("9th", "9").Replace("0th", "0").Replace("1th", "1").Replace("2th", "2").Replace("3th", "3");
                 var dt = DateTime.ParseExact(value, "dddd, MMMM d, yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
                 return string.Format("{0} {1}", teeTime, string.Format("{0:ddd d MMM yyyy}", dt));

@@ -60,15 +60,16 @@ namespace CYDEVEX.Page
             eventGolferRounds = await WebService.GetEventGolferRounds(this.eventGolferRoundScoring.EventGolferRound.EventGolfer);
             foreach (EventGolferRound eventGolferRound in eventGolferRounds)
             {
-                // When the app reports a duplicate, the refresh stops right away.
+                // When the app reports a duplicate, the refresh stops fetching right away and then
+                // closes its popup and spinner.
                 if (App.CurrentApp.DuplicateFound)
                 {
-                    return;
+                    break;
                 }
                 var scoring = await WebService.GetEventGolferRoundScoring(eventGolferRound);
                 if (App.CurrentApp.DuplicateFound)
                 {
-                    return;
+                    break;
                 }
 
                 // A scoring is applied only if it belongs to the same event round as the golfer on
@@ -101,10 +102,10 @@ namespace CYDEVEX.Page
             Refresh(eventGolferRoundScoring);
 
             // The filter takes messages sent by any EventScorecardPage, so an attest made on one
-            // page also updates other open scorecard pages.
+            // page also updates the other open scorecard pages of the same golfer's round.
             MessagingCenter.Subscribe<EventScorecardPage, EventScorecardPageAttestMessage>(this, EventScorecardPageAttestMessage.MessageId, (s, e) =>
             {
-                if (e.Attest != null)
+                if (e.Attest != null && s.golfer?.EventGolferID == this.golfer?.EventGolferID && s.golfer?.EventRoundID == this.golfer?.EventRoundID)
                 {
                     this.golfer.Attest = e.Attest;
                     this.UpdateAttest(e.HolesScoredBy, e.Attest);
@@ -393,8 +394,9 @@ namespace CYDEVEX.Page
                 this.lstScorecardIn.ItemsSource = new List<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>();
             }
 
-            // Attestation is shown only for events that exchange scorecards.
-            if (this.eventGolferRoundScoring.EventGolferRound.EventGolfer.Event.ExchangeScorecard)
+            // Attestation is shown only for events that exchange scorecards, and only when the
+            // round's golfer was found.
+            if (this.golfer != null && this.eventGolferRoundScoring.EventGolferRound.EventGolfer.Event.ExchangeScorecard)
             {
                 UpdateAttest(this.golfer.ScoredBy, this.golfer.Attest);
             }
@@ -536,6 +538,12 @@ namespace CYDEVEX.Page
 
                 await Navigation.PopPopupAsync();
 
+                // Without an attest from the server nothing was signed.
+                if (attest == null)
+                {
+                    return;
+                }
+
                 if (eventGolferRoundScoring.Format == "bestball")
                 {
                     await this.DisplayAlert("Congratulations!", "Your team’s scorecard has been attested. Thank you for playing.", "OK");
@@ -676,7 +684,7 @@ namespace CYDEVEX.Page
         {
             try
             {
-                var normalized = dateValue.Replace("1st", "1").Replace("2nd", "2").Replace("3rd", "3").Replace("4th", "4").Replace("5th", "5").Replace("6th", "6").Replace("7th", "7").Replace("8th", "8").Replace("9th", "9");
+                var normalized = dateValue.Replace("1st", "1").Replace("2nd", "2").Replace("3rd", "3").Replace("4th", "4").Replace("5th", "5").Replace("6th", "6").Replace("7th", "7").Replace("8th", "8").Replace("9th", "9").Replace("0th", "0").Replace("1th", "1").Replace("2th", "2").Replace("3th", "3");
 
                 DateTime parsedDate = DateTime.ParseExact(normalized,
                                    "dddd, MMMM d, yyyy",

@@ -9,8 +9,8 @@ namespace CYDEVEX.Page
     {
         private Model.Event event_;
         /// <summary>
-        /// initialTabPageIndex is a child index. The tab order is Home, Pairings, then Score or
-        /// Unlock when present, then Leaderboard.
+        /// initialTabPageIndex is a child index. The tab order is Home, Pairings, then Score, Attest
+        /// or Unlock when present, then Leaderboard.
         /// </summary>
         public EventTabbedPage(Model.Event event_, int initialTabPageIndex)
         {
@@ -24,6 +24,10 @@ namespace CYDEVEX.Page
               Children.Add(new EventPage(event_).AsNavigationPage("Home", "event_home.png"));
               Children.Add(new EventRoundsPage(event_).AsNavigationPage("Pairings", "pairings.png"));
               Children.Add(new EventRoundsScorePage(event_).AsNavigationPage("Score", "score_round.png"));
+              if(event_.CanAttest)
+              {
+                Children.Add(new EventRoundsPage(event_, true).AsNavigationPage("Attest", "score_round.png"));
+              }
 
               Children.Add(new EventLeaderboardsPage(event_).AsNavigationPage("Leaderboard", "leaderboard.png"));
 
@@ -33,16 +37,16 @@ namespace CYDEVEX.Page
               Children.Add(new EventPage(event_).AsNavigationPage("Home", "event_home.png"));
               Children.Add(new EventRoundsPage(event_).AsNavigationPage("Pairings", "pairings.png"));
               
-              if(!event_.CanAttest && event_.CanManagerAttest)
+              if(event_.CanAttest || event_.CanManagerAttest)
               {
-                Children.Add(new EventRoundsPage(event_, true).AsNavigationPage("Unlock", "score_round.png"));
+                Children.Add(new EventRoundsPage(event_, true).AsNavigationPage(event_.CanAttest ? "Attest" : "Unlock", "score_round.png"));
               }
               
               Children.Add(new EventLeaderboardsPage(event_).AsNavigationPage("Leaderboard", "leaderboard.png"));
 
               if(initialTabPageIndex == 4)
               {
-                initialTabPageIndex = 3;
+                initialTabPageIndex = Children.Count - 1;
               }
             }
             this.event_ = event_;

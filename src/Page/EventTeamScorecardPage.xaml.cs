@@ -252,7 +252,7 @@ namespace CYDEVEX.Page
             {
                 // Ordinal suffixes are removed so a date like "Monday, June 1st, 2020" parses with
                 // the "dddd, MMMM d, yyyy" pattern. Any parse failure makes the header date blank.
-                DateTime evtDate = DateTime.ParseExact(evt.RoundDate.Replace("1st", "1").Replace("2nd", "2").Replace("3rd", "3").Replace("4th", "4").Replace("5th", "5").Replace("6th", "6").Replace("7th", "7").Replace("8th", "8").Replace("9th", "9"), "dddd, MMMM d, yyyy", CultureInfo.InvariantCulture);
+                DateTime evtDate = DateTime.ParseExact(evt.RoundDate.Replace("1st", "1").Replace("2nd", "2").Replace("3rd", "3").Replace("4th", "4").Replace("5th", "5").Replace("6th", "6").Replace("7th", "7").Replace("8th", "8").Replace("9th", "9").Replace("0th", "0").Replace("1th", "1").Replace("2th", "2").Replace("3th", "3"), "dddd, MMMM d, yyyy", CultureInfo.InvariantCulture);
                 return String.Format("{0} {1}", evt.TeeDate, String.Format("{0:ddd d MMM yyyy}", evtDate));
             }
             catch (Exception)
@@ -411,6 +411,11 @@ namespace CYDEVEX.Page
                 await ExecuteRefreshCommand(false);
 
                 await Navigation.PopPopupAsync();
+                // Without an attest from the server nothing was attested.
+                if (attest == null)
+                {
+                    return;
+                }
                 if (eventGolferRoundScoring.Format == "bestball")
                 {
                     await DisplayAlert("Congratulations!", "Your team’s scorecard has been attested.  You DO NOT need to report to scoring.  Thank you for playing.", "OK");

@@ -73,11 +73,12 @@ namespace CYDEVEX.Page
             {
                 foreach (var eventTeamRound in eventTeamResponse)
                 {
-                    // Each team round needs a golfer scoring with the same round number, or First
-                    // throws. RoundNumber is converted to int to match Team.Round.
-                    var eventGolfer = eventGolfersResponse.First(p => Convert.ToInt32(p.EventGolferRound.RoundNumber) == eventTeamRound.Team.Round);
+                    // Each team round needs a golfer scoring with the same round number; a team round
+                    // without one gets no page. RoundNumber is converted to int to match Team.Round.
+                    var eventGolfer = eventGolfersResponse.FirstOrDefault(p => Convert.ToInt32(p.EventGolferRound.RoundNumber) == eventTeamRound.Team.Round);
                     // One page per team round, in the order the service returns them.
-                    this.Children.Add(new EventTeamScorecardPage(eventGolfer, eventTeamRound));
+                    if (eventGolfer != null)
+                        this.Children.Add(new EventTeamScorecardPage(eventGolfer, eventTeamRound));
                 }
             }
 

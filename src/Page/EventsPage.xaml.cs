@@ -152,7 +152,7 @@ namespace CYDEVEX.Page
 
 			// Refresh repeats whatever produced the current list: a plain load with an empty
 			// search box, otherwise the same search.
-			if (string.IsNullOrEmpty (sbEvent.Text)) {
+			if (string.IsNullOrWhiteSpace (sbEvent.Text)) {
 				ListEvents_Requested (this, null);
 			} else {
 				Search_SearchButtonPressed (this, null);
@@ -162,12 +162,15 @@ namespace CYDEVEX.Page
 		void Search_TextChanged (object sender, TextChangedEventArgs e)
 		{
 			// Only a fully cleared box restores the saved lists; editing the text without pressing
-			// search leaves the old results showing.
+			// search leaves the old results showing. The restored lists may page on, whatever the
+			// search's paging reached.
 			if (e.NewTextValue == null || e.NewTextValue == string.Empty) {
 
 				pastEvents = savedPastEvents;
 				todayEvents = savedTodayEvents;
 				futureEvents = savedFutureEvents;
+				pastComplete = false;
+				futureComplete = false;
 
 				ConfigureEvents (false);
 			}
@@ -478,9 +481,9 @@ namespace CYDEVEX.Page
 
 					ProcessListEventsUpdatedResponse (response, true);
 
-					if (response.Count () == 0) {
-						// Only an empty page marks the list complete; a page with no events of
-						// this tab's kind still allows further fetches.
+					if (!response.Any (ev => ev.RelativeTimeID == -1)) {
+						// A page with no events of this tab's kind marks the list complete: each
+						// kind is paged on its own, so no later page holds any.
 						pastComplete = true;
 					}
 				}
@@ -513,7 +516,7 @@ namespace CYDEVEX.Page
 
 					ProcessListEventsUpdatedResponse (response, true);
 
-					if (response.Count () == 0) {
+					if (!response.Any (ev => ev.RelativeTimeID == 1)) {
 						futureComplete = true;
 					}
 				}

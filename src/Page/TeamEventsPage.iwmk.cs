@@ -167,7 +167,7 @@ namespace CYDEVEX.Page
 
             // Pull-to-refresh repeats the active search when there is text, otherwise it reloads
             // the full list. Both paging flags are reset first so paging can start again.
-            if (string.IsNullOrEmpty(sbEvent.Text))
+            if (string.IsNullOrWhiteSpace(sbEvent.Text))
             {
                 ListEvents_Requested(this, null);
             }
@@ -182,10 +182,13 @@ namespace CYDEVEX.Page
             if (e.NewTextValue == null || e.NewTextValue == string.Empty)
             {
                 // Clearing the search box puts back the saved unfiltered collections with no
-                // network call. The tab stays as it was because autoChange is false.
+                // network call, free to page on again. The tab stays as it was because autoChange
+                // is false.
                 pastEvents = savedPastEvents;
                 todayEvents = savedTodayEvents;
                 futureEvents = savedFutureEvents;
+                pastComplete = false;
+                futureComplete = false;
                 ConfigureEvents(false);
             }
         }
@@ -502,9 +505,10 @@ namespace CYDEVEX.Page
 
                             ProcessListEventsUpdatedResponse(response, true);
 
-                            // An empty page marks this tab as complete and stops further requests.
-                            // Only a search or refresh resets the flag.
-                            if (response.Count() == 0)
+                            // A page without events of this tab's kind marks this tab as complete
+                            // and stops further requests. A search, refresh or cleared search box
+                            // resets the flag.
+                            if (!response.Any(ev => ev.RelativeTimeID == -1))
                             {
                                 pastComplete = true;
                             }
@@ -542,7 +546,7 @@ namespace CYDEVEX.Page
 
                             ProcessListEventsUpdatedResponse(response, true);
 
-                            if (response.Count() == 0)
+                            if (!response.Any(ev => ev.RelativeTimeID == 1))
                             {
                                 futureComplete = true;
                             }

@@ -55,9 +55,6 @@ namespace CYDEVEX.Server
 			return json;
 		}
 
-		/// <summary>Called with each call's path before its session is checked (a test's hook; null: none).</summary>
-		public static Action<string> BeforeCall { get; set; }
-
 		/// <summary>A failure reply as the POST endpoints give it.</summary>
 		public static JsonObject Fail(string message) => new JsonObject { ["success"] = false, ["message"] = message };
 
@@ -73,7 +70,7 @@ namespace CYDEVEX.Server
 
 			lock (ServerApp.Store.Lock)
 			{
-				BeforeCall?.Invoke(context.Request.Path);
+				ServerApp.Requested?.Invoke(context.Request.Path);
 				// HttpClient sends a header added twice as "a, b"; the last value is the newest.
 				var apiToken = string.Join(",", context.Request.Headers["api-token"].ToArray()).Split(',').Select(t => t.Trim()).LastOrDefault(t => t != "");
 				call.User = ServerApp.Store.UserOf(apiToken, out bool ended);

@@ -18,6 +18,9 @@ namespace CYDEVEX.Server
 		/// <summary>The data of the running server: data.json as loaded, plus what the app posted.</summary>
 		public static Store Store { get; private set; }
 
+		/// <summary>Called with each request's path (e.g. "/api/Login") under the store's lock, before it is answered, so that tests can count requests or act at one.</summary>
+		public static Action<string> Requested { get; set; }
+
 		/// <summary>Every line printed on the console (e.g. the SMS and email codes), so that tests can read them.</summary>
 		public static List<string> Printed { get; } = new List<string>();
 
