@@ -10,8 +10,9 @@ namespace CYDEVEX.Tests
 {
 	/// <summary>
 	/// Saguaro Stroke Open (7101: secure golfer scoring, hole-by-hole attest, pace of play; round 2 open),
-	/// Saguaro Scramble (7102) and Saguaro Four-Ball (7103), scored by Blake Harmon (scorer@), his marker
-	/// Cody Vance (marker@) and Eli Sutton (pace@, a group behind pace). Each test uses its own holes.
+	/// Saguaro Scramble (7102), Saguaro Four-Ball (7103), Saguaro Foursomes (7104) and Saguaro Best Ball
+	/// Scramble (7105), scored by Blake Harmon (scorer@), his marker Cody Vance (marker@) and Eli Sutton
+	/// (pace@, a group behind pace). Each test uses its own holes.
 	/// </summary>
 	public class ScoringTests
 	{
@@ -180,6 +181,77 @@ namespace CYDEVEX.Tests
 				Assert.Equal(3, ServerApp.Store.Score("810563001", 1));
 				Assert.Empty(host.Errors);
 			}
+		}
+
+		/// <summary>Saguaro Foursomes (7104): Harmon and Vance are a team, Sutton and Draper on none.</summary>
+		[Fact]
+		public void FoursomesTeamRowKeepsItsNameAndGolfersWithNoTeamScoreAlone()
+		{
+			using (var host = Open("scorer@example.com", "eagle1", "Saguaro Foursomes", "Score Round"))
+			{
+				var screen = host.Run("select Blake Harmon");
+				Assert.Contains("Eli Sutton | [Score 0]", screen);
+				Assert.Contains("Finn Draper | [Score 0]", screen);
+				host.Run("tap btnHole");
+				host.Run("pick pkrHole Hole 2");
+				host.Run("tap btnHole");
+				Assert.Contains("Blake Harmon|Cody Vance | [Score 0]", host.Run("pick pkrHole Hole 3"));
+
+				host.Run("tap 3.Score");
+				Assert.Contains("Finn Draper | [Score 5]", host.Run("tap 5"));
+				Assert.Equal(5, ServerApp.Store.Score("810664004", 3));
+				Assert.Equal(0, ServerApp.Store.Score("810664003", 3));
+				Assert.Empty(host.Errors);
+			}
+		}
+
+		/// <summary>Saguaro Best Ball Scramble (7105, secure golfer scoring): the four-ball card of a scramble round.</summary>
+		[Fact]
+		public void FourBallCardOfAScrambleShowsAndScoresGolfersWithNoTeam()
+		{
+			using (var host = Open("scorer@example.com", "eagle1", "Saguaro Best Ball Scramble", "Score Round"))
+			{
+				var screen = host.Text;
+				Assert.Contains("(EventScoreFourBallPage)", screen);
+				Assert.Contains("Eli Sutton | [Score 0]", screen);
+				Assert.Contains("Harmon / Vance | [Score 0]", screen);
+
+				host.Run("tap 2.Score");
+				Assert.Contains("Finn Draper | [Score 5]", host.Run("tap 5"));
+				Assert.Equal(5, ServerApp.Store.Score("810765004", 1));
+				Assert.Equal(0, ServerApp.Store.Score("810765003", 1));
+				Assert.Empty(host.Errors);
+			}
+		}
+
+		/// <summary>
+		/// The first row's scorecard covers the scoring page and back brings it back; on a secure golfer-scoring
+		/// event the scoring then refreshes every 30 seconds, once.
+		/// </summary>
+		static void OneTimedRefreshAfterComingBack(HostApp host)
+		{
+			Assert.Contains("(EventScorecardPage)", host.Run("select 1"));
+			host.Run("back");
+			int refreshes = 0;
+			ServerApp.Requested = path => { if (path == "/api/GetEventGolferRoundScoring") refreshes++; };
+			try { host.Run("wait 32000"); }
+			finally { ServerApp.Requested = null; }
+			Assert.Equal(1, refreshes);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
+		public void ComingBackToScoringKeepsOneTimedRefresh()
+		{
+			using (var host = OpenMyScoring())
+				OneTimedRefreshAfterComingBack(host);
+		}
+
+		[Fact]
+		public void ComingBackToFourBallScoringKeepsOneTimedRefresh()
+		{
+			using (var host = Open("scorer@example.com", "eagle1", "Saguaro Best Ball Scramble", "Score Round"))
+				OneTimedRefreshAfterComingBack(host);
 		}
 
 		[Fact]

@@ -30,22 +30,22 @@ namespace CYDEVEX.Page
             lstGolfers.RefreshCommand = RefreshCommand;
 
             TimeSpan interval = TimeSpan.FromSeconds(300);
-            tokenSource = new CancellationTokenSource();
+            var source = tokenSource = new CancellationTokenSource();
 
             // The timer fires every 300 seconds. It stops only on a tick after the token is
             // cancelled, so one more tick can fire after the page disappears. A new token source
-            // is made on each appearance, so each visit starts its own timer.
+            // is made on each appearance and kept in a local, so each visit's timer reads its own.
             Device.StartTimer(interval, () =>
             {
-                if (tokenSource.IsCancellationRequested)
+                if (source.IsCancellationRequested)
                 {
                     return false;
                 }
 
-                // The periodic refresh runs off the UI thread and only replaces the scoring and
-                // leaderboard fields. The list shows the new data on the next hole change or
-                // pull-to-refresh.
-                Task.Run(async () => { await RefreshEventScoringThreaded(tokenSource.Token); });
+                // The periodic refresh runs on the main thread, as the timer callback does, and only
+                // replaces the scoring and leaderboard fields. The list shows the new data on the
+                // next hole change or pull-to-refresh.
+                _ = RefreshEventScoringThreaded(source.Token);
 
 
                 return true; // True = Repeat again, False = Stop the timer
@@ -105,11 +105,11 @@ namespace CYDEVEX.Page
                         // processedTeams records the teams already handled, so teammates later in
                         // the list are skipped.
                         EventTeam team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
-                        if (!processedTeams.Contains(team))
+                        if (team == null || !processedTeams.Contains(team))
                         {
                             processedTeams.Add(team);
 
-                            if (isFoursomes())
+                            if (team != null && isFoursomes())
                             {
                                 // Find corresponding golfers
                                 List<string> golferNames = new List<string>();
@@ -128,14 +128,14 @@ namespace CYDEVEX.Page
                                 golfer.isTeam = true;
                                 golfer.isFoursome = true;
                             }
-                            else if (isScramble())
+                            else if (team != null && isScramble())
                             {
                                 // The scramble row takes the team's name and is flagged as a team
                                 // row.
                                 golfer.Name = team.Name;
                                 golfer.isTeam = true;
                             }
-                            else
+                            else if (team != null)
                             {
                                 golfer.Name = team.Name;
                             }
@@ -162,7 +162,7 @@ namespace CYDEVEX.Page
             // Leaderboard rows go directly after the last row of their team. Indices are looked up
             // again for each leaderboard row, because every insert shifts the rows below it. Teams
             // that have no rows in the list get no leaderboard row.
-            items.OrderBy(p => p.FourBallTeamId);
+            items = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(items.OrderBy(p => p.FourBallTeamId));
             foreach (EventLeaderboardHtmlRow leaderboardItem in leaderboard.LeaderboardRows)
             {
                 // Matching is by FourBallTeamId against the leaderboard row ID. Taking the last
@@ -325,11 +325,11 @@ namespace CYDEVEX.Page
                     foreach (EventGolferRoundScoringGolfer golfer in eventGolferRoundScoring.Golfers)
                     {
                         EventTeam team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
-                        if (!processedTeams.Contains(team))
+                        if (team == null || !processedTeams.Contains(team))
                         {
                             processedTeams.Add(team);
 
-                            if (isFoursomes())
+                            if (team != null && isFoursomes())
                             {
                                 // Find corresponding golfers
                                 List<string> golferNames = new List<string>();
@@ -341,16 +341,21 @@ namespace CYDEVEX.Page
                                         golferNames.Add(teamGolfer.Name);
                                     }
                                 }
-                                golfer.Name = string.Join('|', golferNames);
+                                // Only the first build joins the names; a later hole change would
+                                // join the joined name again.
+                                if (!golfer.isFoursome)
+                                {
+                                    golfer.Name = string.Join('|', golferNames);
+                                }
                                 golfer.isTeam = true;
                                 golfer.isFoursome = true;
                             }
-                            else if (isScramble())
+                            else if (team != null && isScramble())
                             {
                                 golfer.Name = team.Name;
                                 golfer.isTeam = true;
                             }
-                            else
+                            else if (team != null)
                             {
                                 golfer.Name = team.Name;
                             }
@@ -370,7 +375,7 @@ namespace CYDEVEX.Page
             {
                 items = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(eventGolferRoundScoring.Golfers.Select((g, i) => new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex, false, !isScramble() || i == 0)));
             }
-            items.OrderBy(p => p.FourBallTeamId);
+            items = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(items.OrderBy(p => p.FourBallTeamId));
             foreach (EventLeaderboardHtmlRow leaderboardItem in leaderboard.LeaderboardRows) {
                 EventGolferRoundScoring.EventGolferRoundScoringGolferHole hazard = items.LastOrDefault(p => p.FourBallTeamId == leaderboardItem.ID);
                 if (hazard != null) {

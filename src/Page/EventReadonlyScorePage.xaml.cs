@@ -24,8 +24,8 @@ namespace CYDEVEX.Page
         EventGolferRoundScoring.EventGolferRoundScoringGolferHole golferHole;
 
         /// <summary>
-        /// Recreated on each appearance and cancelled on disappearance; the timer callback reads it
-        /// to decide whether to keep running.
+        /// Recreated on each appearance and cancelled on disappearance; each timer callback reads
+        /// the source of its own appearance to decide whether to keep running.
         /// </summary>
         CancellationTokenSource tokenSource;
         /// <summary>
@@ -43,19 +43,18 @@ namespace CYDEVEX.Page
 
             // 300 seconds gives the five-minute auto refresh.
             var aTimerInterval = TimeSpan.FromSeconds(300);
-            tokenSource = new System.Threading.CancellationTokenSource();
+            var source = tokenSource = new System.Threading.CancellationTokenSource();
 
             Device.StartTimer(aTimerInterval, () =>
             {
                 // Returning false stops the Device timer for good; returning true schedules the
                 // next tick.
-                if (tokenSource.IsCancellationRequested == true)
+                if (source.IsCancellationRequested == true)
                     return false;
                     
-                // The request runs on a pool thread so the timer callback returns at once.
-                Task.Run(async () => {
-                    await RefreshEventScoringThreaded(tokenSource.Token);
-                });
+                // The timer callback runs on the main thread, and so does the refresh it starts;
+                // the callback returns at the refresh's first await.
+                _ = RefreshEventScoringThreaded(source.Token);
 
                 return true;
             });
@@ -127,11 +126,12 @@ namespace CYDEVEX.Page
                             var eventTeam = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
                             // The first golfer of each team, in Golfers order, stands for the
                             // team; later teammates are skipped. Teams are compared by reference.
-                            if (processedTeams.Contains(eventTeam) == false)
+                            // A golfer with no team gets a row of its own under its own name.
+                            if (eventTeam == null || processedTeams.Contains(eventTeam) == false)
                             {
                                 processedTeams.Add(eventTeam);
 
-                                if (isFoursomes() == true)
+                                if (eventTeam != null && isFoursomes() == true)
                                 {
                                     var foursomeNames = new List<string>();
                                     // Collects every teammate's name in Golfers order. For
@@ -153,12 +153,12 @@ namespace CYDEVEX.Page
                                     golfer.isTeam = true;
                                     golfer.isFoursome = true;
                                 }
-                                else if (isScramble() == true)
+                                else if (eventTeam != null && isScramble() == true)
                                 { 
                                     golfer.Name = eventTeam.Name;
                                     golfer.isTeam = true;
                                 }
-                                else
+                                else if (eventTeam != null)
                                 {
                                     golfer.Name = eventTeam.Name;
                                 }
@@ -328,11 +328,12 @@ namespace CYDEVEX.Page
                     foreach (var golfer in eventGolferRoundScoring.Golfers)
                     {
                         var eventTeam = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
-                        if (processedTeams.Contains(eventTeam) == false)
+                        // A golfer with no team gets a row of its own under its own name.
+                        if (eventTeam == null || processedTeams.Contains(eventTeam) == false)
                         {
                             processedTeams.Add(eventTeam);
 
-                            if (isFoursomes() == true)
+                            if (eventTeam != null && isFoursomes() == true)
                             {
                                 var foursomeNames = new List<string>();
                                 foreach (var teamGolfer in eventGolferRoundScoring.Golfers)
@@ -344,16 +345,21 @@ namespace CYDEVEX.Page
                                     }
                                 }
 
-                                golfer.Name = string.Join('|', foursomeNames);
+                                // Only the first build joins the names; a later hole change would
+                                // join the joined name again.
+                                if (golfer.isFoursome == false)
+                                {
+                                    golfer.Name = string.Join('|', foursomeNames);
+                                }
                                 golfer.isTeam = true;
                                 golfer.isFoursome = true;
                             }
-                            else if (isScramble() == true)
+                            else if (eventTeam != null && isScramble() == true)
                             { 
                                 golfer.Name = eventTeam.Name;
                                 golfer.isTeam = true;
                             }
-                            else
+                            else if (eventTeam != null)
                             {
                                 golfer.Name = eventTeam.Name;
                             }

@@ -23,7 +23,8 @@ namespace CYDEVEX.Page {
         }
 
         public void OnAppeared() {
-            if(eventRounds == null) {
+            // With manager override the constructor has already started the load.
+            if(eventRounds == null && !event_.IsManagerOverride) {
                 GetEventRounds_Requested(this,EventArgs.Empty);
             }
         }

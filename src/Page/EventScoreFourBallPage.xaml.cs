@@ -41,24 +41,20 @@ namespace CYDEVEX.Page
             lstGolfers.RefreshCommand = this.RefreshCommand;
 
             var ts = TimeSpan.FromSeconds(refreshTime);
-            // A new source is made on each appearance. The old timer stops at its next tick,
-            // because it reads the field when it runs, and by then that field holds the new
-            // source.
-            tokenSource = new CancellationTokenSource();
+            // A new source is made on each appearance. The timer keeps its own source in a local,
+            // so an old timer stops at its next tick once its source is cancelled.
+            var source = tokenSource = new CancellationTokenSource();
 
             Device.StartTimer(ts, () =>
             {
                 // Returning false stops Device.StartTimer for good. OnDisappearing cancels the
                 // source, and that ends the timer on its next tick.
-                if (tokenSource.IsCancellationRequested)
+                if (source.IsCancellationRequested)
                     return false;
 
-                // The refresh runs on a pool thread so the timer callback returns at once. UI
-                // changes are sent back through BeginInvokeOnMainThread.
-                Task.Run(async () =>
-                {
-                    await RefreshEventScoringThreaded(tokenSource.Token);
-                });
+                // The timer callback runs on the main thread, and so does the refresh it starts;
+                // the callback returns at the refresh's first await.
+                _ = RefreshEventScoringThreaded(source.Token);
 
                 return true;
             });
@@ -348,15 +344,15 @@ namespace CYDEVEX.Page
                     {
                         var team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
 
-                        // A team is added only once. Golfers with no team all map to null, so only
-                        // one of them is shown.
-                        if(!teamsAdded.Contains(team))
+                        // A team is added only once. A golfer with no team maps to null and gets a
+                        // row of its own under its own name.
+                        if(team == null || !teamsAdded.Contains(team))
                         {
                             teamsAdded.Add(team);
 
                             EventGolferRoundScoring.EventGolferRoundScoringGolferHole golferValue;
 
-                            if(isFoursomes())
+                            if(team != null && isFoursomes())
                             {
                                 List<string> names = new List<string>();
 
@@ -375,18 +371,22 @@ namespace CYDEVEX.Page
 
                                 // Foursomes rows show every teammate's name joined with '|'. The
                                 // first golfer's own object is changed, so the name lasts until
-                                // scoring is fetched again.
-                                golfer.Name = String.Join('|', names);
+                                // scoring is fetched again; only the first build joins it, as a
+                                // later hole change would join the joined name again.
+                                if(!golfer.isFoursome)
+                                {
+                                    golfer.Name = String.Join('|', names);
+                                }
 
                                 golfer.isTeam = true;
                                 golfer.isFoursome = true;
                             }
-                            else if(isScramble())
+                            else if(team != null && isScramble())
                             {
                                 golfer.Name = team.Name;
                                 golfer.isTeam = true;
                             }
-                            else
+                            else if(team != null)
                             {
                                 golfer.Name = team.Name;
                             }
@@ -408,9 +408,9 @@ namespace CYDEVEX.Page
                 holes = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(eventGolferRoundScoring.Golfers.Select((g, i) => new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex, false, !isScramble() || i == 0)));
             }
 
-            // OrderBy gives back a new sequence, and its result is thrown away, so holes keeps the
-            // order the server sent.
-            holes.OrderBy(p => p.FourBallTeamId);
+            // OrderBy gives back a new sequence, so holes is remade from it to keep each team's
+            // golfers together.
+            holes = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(holes.OrderBy(p => p.FourBallTeamId));
 
             // A leaderboard row goes right after the last row with the same FourBallTeamId. Rows
             // whose team has no match are left out.
@@ -570,7 +570,7 @@ namespace CYDEVEX.Page
 
                             // Team formats open the scorecard under the team's name, but with this
                             // golfer's id.
-                            await Navigation.PushAsync(new EventScorecardsPage(new EventGolfer { EventGolferID = golfer.EventGolferID, Name = team.Name, Event = eventRoundPairing.EventRound.Event }, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber)));
+                            await Navigation.PushAsync(new EventScorecardsPage(new EventGolfer { EventGolferID = golfer.EventGolferID, Name = team?.Name ?? golfer.Name, Event = eventRoundPairing.EventRound.Event }, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber)));
                         }
                         else
                         {
@@ -654,7 +654,7 @@ namespace CYDEVEX.Page
                 {
                     if (lstGolfers.ItemsSource is ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>)
                     {
-                        if (isScramble() || isFoursomes())
+                        if ((isScramble() || isFoursomes()) && eventTeams != null)
                         {
                             // In team formats the other golfers on the tapped golfer's team go
                             // along as secondary rows, so one entry covers the whole team. The
@@ -673,7 +673,7 @@ namespace CYDEVEX.Page
                                     continue;
                                 }
 
-                                if (team.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
+                                if (team != null && team.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
                                 {
                                     var golferValue = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, currentHole, holeIndex, false, true);
                                     secondaryGolfers.Add(golferValue);
@@ -714,7 +714,7 @@ namespace CYDEVEX.Page
                 {
                     if (lstGolfers.ItemsSource is ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>)
                     {
-                        if (isScramble() || isFoursomes())
+                        if ((isScramble() || isFoursomes()) && eventTeams != null)
                         {
                             int holeIndex = pkrHole.SelectedIndex;
                             var currentHole = eventGolferRoundScoring.Holes[holeIndex];
@@ -730,7 +730,7 @@ namespace CYDEVEX.Page
                                     continue;
                                 }
 
-                                if (team.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
+                                if (team != null && team.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
                                 {
                                     var golferValue = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, currentHole, holeIndex, false, true);
                                     secondaryGolfers.Add(golferValue);
@@ -857,8 +857,8 @@ namespace CYDEVEX.Page
                 ct.ThrowIfCancellationRequested();
 
                 var updatePairing = eventRoundPairing;
-                // Both fields are written from the pool thread before the cancel check. The list
-                // is then rebuilt on the main thread.
+                // Both fields are written before the cancel check. The list is then rebuilt on the
+                // main thread.
                 eventGolferRoundScoring = await WebService.GetEventGolferRoundScoring(updatePairing);
                 var leaderboardResponse = await WebService.GetEventTeamFourBallLeaderboardHtml(eventRoundPairing.EventRound.Event, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber));
                 leaderboard = leaderboardResponse;
@@ -889,13 +889,13 @@ namespace CYDEVEX.Page
                             {
                                 var team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
 
-                                if (!teamsAdded.Contains(team))
+                                if (team == null || !teamsAdded.Contains(team))
                                 {
                                     teamsAdded.Add(team);
 
                                     EventGolferRoundScoring.EventGolferRoundScoringGolferHole golferValue;
 
-                                    if(isFoursomes())
+                                    if(team != null && isFoursomes())
                                     {
                                         List<string> names = new List<string>();
 
@@ -917,12 +917,12 @@ namespace CYDEVEX.Page
                                         golfer.isTeam = true;
                                         golfer.isFoursome = true;
                                     }
-                                    else if(isScramble())
+                                    else if(team != null && isScramble())
                                     {
                                         golfer.Name = team.Name;
                                         golfer.isTeam = true;
                                     }
-                                    else
+                                    else if(team != null)
                                     {
                                         golfer.Name = team.Name;
                                     }
@@ -941,7 +941,7 @@ namespace CYDEVEX.Page
                         holes = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(eventGolferRoundScoring.Golfers.Select((g, i) => new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex, false, !isScramble() || i == 0)));
                     }
 
-                    holes.OrderBy(p => p.FourBallTeamId);
+                    holes = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(holes.OrderBy(p => p.FourBallTeamId));
 
                     foreach(var leaderboardItem in leaderboard.LeaderboardRows)
                     {
@@ -1034,7 +1034,7 @@ namespace CYDEVEX.Page
             // the timer and picker paths.
             var holes = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(eventGolferRoundScoring.Golfers.Select((g, i) => new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex, false, !isScramble() || i == 0)));
 
-            holes.OrderBy(p => p.FourBallTeamId);
+            holes = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(holes.OrderBy(p => p.FourBallTeamId));
 
             foreach (var leaderboardItem in leaderboard.LeaderboardRows)
             {

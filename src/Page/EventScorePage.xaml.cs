@@ -38,24 +38,20 @@ namespace CYDEVEX.Page
             }
             lstGolfers.RefreshCommand = RefreshCommand;
             var timeInterval = TimeSpan.FromSeconds(refreshTime);
-            // A new token source on every appearance, so a timer started by an earlier visit stops
-            // once its own source is cancelled.
-            tokenSource = new CancellationTokenSource();
+            // A new token source on every appearance; the timer keeps its own source in a local,
+            // so a timer started by an earlier visit stops once that source is cancelled.
+            var source = tokenSource = new CancellationTokenSource();
 
             // Returning false from the callback stops Device.StartTimer. The token is only checked
             // at each tick, so a cancelled timer can wait up to one interval before it stops.
             Device.StartTimer(timeInterval, () =>
             {
-                if (tokenSource.IsCancellationRequested)
+                if (source.IsCancellationRequested)
                 {
                     return false;
                 }
-                // The fetch runs off the UI thread; RefreshEventScoringThreaded moves the list
-                // rebuild back to the main thread itself.
-                Task.Run(async () =>
-                {
-                    await RefreshEventScoringThreaded(tokenSource.Token);
-                });
+                // The timer callback runs on the main thread, and so does the refresh it starts.
+                _ = RefreshEventScoringThreaded(source.Token);
                 return true;
             });
         }
@@ -400,18 +396,18 @@ namespace CYDEVEX.Page
                 var tempObservableList = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>();
                 foreach (var golfer in eventGolferRoundScoring.Golfers)
                 {
-                    // A golfer with no team gives a null team. All such golfers share one null
-                    // entry in allEventTeams, so only the first of them gets a row.
+                    // A golfer with no team gives a null team; each such golfer gets a row of its
+                    // own under its own name.
                     var team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
 
                     // The first golfer seen from each team stands for the team. Its Name is
                     // overwritten with the team or member names on the shared Golfers data.
-                    if (!allEventTeams.Contains(team))
+                    if (team == null || !allEventTeams.Contains(team))
                     {
 
                         allEventTeams.Add(team);
 
-                        if (isFoursomes())
+                        if (team != null && isFoursomes())
                         {
                             var temp = new List<string>();
                             foreach (var teamGolfer in eventGolferRoundScoring.Golfers)
@@ -423,17 +419,21 @@ namespace CYDEVEX.Page
                                 }
                             }
                             // Foursomes rows show every member of the team, in Golfers order,
-                            // joined by "|". For example "A|B".
-                            golfer.Name = string.Join("|", temp);
+                            // joined by "|". For example "A|B". Only the first build joins them;
+                            // a later hole change would join the joined name again.
+                            if (!golfer.isFoursome)
+                            {
+                                golfer.Name = string.Join("|", temp);
+                            }
                             golfer.isTeam = true;
                             golfer.isFoursome = true;
                         }
-                        else if (isScramble())
+                        else if (team != null && isScramble())
                         {
                             golfer.Name = team.Name;
                             golfer.isTeam = true;
                         }
-                        else
+                        else if (team != null)
                         {
                             golfer.Name = team.Name;
                         }
@@ -605,7 +605,7 @@ namespace CYDEVEX.Page
                         if ((isScramble() || isFoursomes()) && eventTeams != null)
                         {
                             var team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
-                            Navigation.PushAsync(new EventScorecardsPage(new EventGolfer() { EventGolferID = golfer.EventGolferID, Name = team.Name, Event = eventRoundPairing.EventRound.Event }, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber)));
+                            Navigation.PushAsync(new EventScorecardsPage(new EventGolfer() { EventGolferID = golfer.EventGolferID, Name = team?.Name ?? golfer.Name, Event = eventRoundPairing.EventRound.Event }, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber)));
                         }
                         else
                         {
@@ -668,7 +668,7 @@ namespace CYDEVEX.Page
                 {
                     if (lstGolfers.ItemsSource is ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>)
                     {
-                        if (isScramble() || isFoursomes())
+                        if ((isScramble() || isFoursomes()) && eventTeams != null)
                         {
                             var currentHoleIndex = pkrHole.SelectedIndex;
                             var selectedHole = eventGolferRoundScoring.Holes[currentHoleIndex];
@@ -679,7 +679,7 @@ namespace CYDEVEX.Page
                             {
                                 // In team formats the popup also gets rows for the tapped player's
                                 // teammates, so one entry can update the whole team.
-                                if (golfer.EventRoundID != golferHole.EventRoundID && currentEventTeam.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
+                                if (golfer.EventRoundID != golferHole.EventRoundID && currentEventTeam != null && currentEventTeam.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
                                 {
                                     var currentTimes = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
                                     allGolferHoles.Add(currentTimes);
@@ -720,7 +720,7 @@ namespace CYDEVEX.Page
                 {
                     if (lstGolfers.ItemsSource is ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>)
                     {
-                        if (isScramble() || isFoursomes())
+                        if ((isScramble() || isFoursomes()) && eventTeams != null)
                         {
                             var currentHoleIndex = pkrHole.SelectedIndex;
                             var selectedHole = eventGolferRoundScoring.Holes[currentHoleIndex];
@@ -729,7 +729,7 @@ namespace CYDEVEX.Page
 
                             foreach (var golfer in eventGolferRoundScoring.Golfers)
                             {
-                                if (golfer.EventRoundID != golferHole.EventRoundID && currentEventTeam.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
+                                if (golfer.EventRoundID != golferHole.EventRoundID && currentEventTeam != null && currentEventTeam.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
                                 {
                                     var currentTimes = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
                                     allGolferHoles.Add(currentTimes);
@@ -844,8 +844,7 @@ namespace CYDEVEX.Page
                     return;
                 }
 
-                // The new data is assigned on the background thread before the rebuild is queued
-                // to the UI thread.
+                // The new data is assigned before the rebuild is queued to the UI thread.
                 eventGolferRoundScoring = response;
 
                 // List and control changes must run on the main thread. The rebuild reads
@@ -864,12 +863,12 @@ namespace CYDEVEX.Page
                         {
                             var e = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
 
-                            if (!allEventTeams.Contains(e))
+                            if (e == null || !allEventTeams.Contains(e))
                             {
 
                                 allEventTeams.Add(e);
 
-                                if (isFoursomes())
+                                if (e != null && isFoursomes())
                                 {
                                     var temp = new List<string>();
                                     foreach (var teamGolfer in eventGolferRoundScoring.Golfers)
@@ -884,12 +883,12 @@ namespace CYDEVEX.Page
                                     golfer.isTeam = true;
                                     golfer.isFoursome = true;
                                 }
-                                else if (isScramble())
+                                else if (e != null && isScramble())
                                 {
                                     golfer.Name = e.Name;
                                     golfer.isTeam = true;
                                 }
-                                else
+                                else if (e != null)
                                 {
                                     golfer.Name = e.Name;
                                 }
@@ -1003,11 +1002,11 @@ namespace CYDEVEX.Page
                 foreach (var golfer in eventGolferRoundScoring.Golfers)
                 {
                     var e = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
-                    if (!allEventTeams.Contains(e))
+                    if (e == null || !allEventTeams.Contains(e))
                     {
                         allEventTeams.Add(e);
 
-                        if (isFoursomes())
+                        if (e != null && isFoursomes())
                         {
                             var temp = new List<string>();
                             foreach (var teamGolfer in eventGolferRoundScoring.Golfers)
@@ -1022,12 +1021,12 @@ namespace CYDEVEX.Page
                             golfer.isTeam = true;
                             golfer.isFoursome = true;
                         }
-                        else if (isScramble())
+                        else if (e != null && isScramble())
                         {
                             golfer.Name = e.Name;
                             golfer.isTeam = true;
                         }
-                        else
+                        else if (e != null)
                         {
                             golfer.Name = e.Name;
                         }
