@@ -76,7 +76,7 @@ namespace CYDEVEX.Tests
 		}
 
 		[Fact]
-		public void PaceOfPlayFromOutOfPosition()
+		public async Task PaceOfPlayFromOutOfPosition()
 		{
 			using (var host = Open("scorer@example.com", "eagle1", "Saguaro Stroke Open", "Pairings"))
 			{
@@ -86,6 +86,12 @@ namespace CYDEVEX.Tests
 				Assert.Contains("Eli Sutton, Finn Draper", screen);
 				Assert.Contains("10 | 410 | 4 | 25:00", screen);
 				Assert.Contains("01:15", screen);
+				Assert.Empty(host.Errors);
+
+				// A card that can't be fetched (the session ended elsewhere) is not opened.
+				host.Run("back");
+				await OtherPhone("scorer@example.com", "eagle1");
+				Assert.Contains("(EventPairingsPage)", host.Run("tap 2.Out of Position"));
 				Assert.Empty(host.Errors);
 			}
 		}

@@ -1635,13 +1635,13 @@ namespace CYDEVEX.API
                 CheckDuplicateSession(stringResponse);
 
                 // Only general exceptions are caught here. A duplicate session still throws inside
-                // the try, but the general catch swallows it and returns an empty scorecard
-                // without logging out.
+                // the try, but the general catch swallows it and returns no scorecard without
+                // logging out.
                 return EventPairingPaceScorecard.Parse(JsonValue.Parse(stringResponse));
             }
             catch (Exception e)
             {
-                return new EventPairingPaceScorecard();
+                return null;
             }
         }
         #endregion
