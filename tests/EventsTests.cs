@@ -107,11 +107,8 @@ namespace CYDEVEX.Tests
                 // The one past event: the next page holds only today's events.
                 Assert.Equal(1, Rows(host.Run("tap Past")));
                 host.Run("scroll");
-                int fetches = 0;
-                ServerApp.Requested = path => { if (path == "/api/ListEvents") fetches++; };
-                try { Assert.Equal(1, Rows(host.Run("scroll"))); }
-                finally { ServerApp.Requested = null; }
-                Assert.Equal(0, fetches);
+                Assert.Equal(0, TestApp.CountRequests(host, "scroll", "ListEvents"));
+                Assert.Equal(1, Rows(host.Text));
                 Assert.Empty(host.Errors);
             }
         }

@@ -144,9 +144,7 @@ namespace CYDEVEX.Tests
                 host.Run("type txtPass session1");
                 host.Run("tap Log In");
                 // The other device logs in as the packages page makes its last call (the golfer followed).
-                ServerApp.Requested = path => { if (path.EndsWith("/FollowingGolfer")) ServerApp.Store.Open(ServerApp.Store.User("login.session@example.com")); };
-                try { Assert.Contains("Security Alert", host.Run("select Buy a Ticket")); }
-                finally { ServerApp.Requested = null; }
+                Assert.Contains("Security Alert", TestApp.EndSessionAt(host, "select Buy a Ticket", "FollowingGolfer", "login.session@example.com"));
                 host.Run("answer OK");
                 Assert.Contains("(LogInPage)", host.Text);   // no wait popup left over it
                 Assert.Empty(host.Errors);

@@ -83,9 +83,7 @@ namespace CYDEVEX.Tests
             using (var host = OpenScorecards("Round 1"))
             {
                 host.Run("select Quinn Harper");
-                ServerApp.Requested = path => { if (path.EndsWith("/GetEventGolferRoundScoring")) { ServerApp.Requested = null; ServerApp.Store.Open(ServerApp.Store.User("card.golfer@example.com")); } };
-                try { Assert.Contains("Security Alert", host.Run("refresh")); }
-                finally { ServerApp.Requested = null; }
+                Assert.Contains("Security Alert", TestApp.EndSessionAt(host, "refresh", "GetEventGolferRoundScoring", "card.golfer@example.com"));
                 var screen = host.Run("answer OK");
                 Assert.Contains("(LogInPage)", screen);
                 Assert.DoesNotContain("(WaitPage)", screen);
@@ -275,11 +273,7 @@ namespace CYDEVEX.Tests
                 host.Run("select 1");
                 host.Run("select Rowan Ellis");
                 Assert.Contains("(EventAttestPage)", host.Run("back"));
-                int refreshes = 0;
-                ServerApp.Requested = path => { if (path.EndsWith("/GetEventGolferRoundScoring")) refreshes++; };
-                try { host.Run("wait 31000"); }
-                finally { ServerApp.Requested = null; }
-                Assert.Equal(1, refreshes);
+                Assert.Equal(1, TestApp.CountRequests(host, "wait 31000", "GetEventGolferRoundScoring"));
                 Assert.Empty(host.Errors);
             }
         }

@@ -238,11 +238,7 @@ namespace CYDEVEX.Tests
 		{
 			Assert.Contains("(EventScorecardPage)", host.Run("select 1"));
 			host.Run("back");
-			int refreshes = 0;
-			ServerApp.Requested = path => { if (path == "/api/GetEventGolferRoundScoring") refreshes++; };
-			try { host.Run("wait 32000"); }
-			finally { ServerApp.Requested = null; }
-			Assert.Equal(1, refreshes);
+			Assert.Equal(1, TestApp.CountRequests(host, "wait 32000", "GetEventGolferRoundScoring"));
 			Assert.Empty(host.Errors);
 		}
 

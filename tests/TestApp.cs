@@ -81,6 +81,24 @@ namespace CYDEVEX.Tests
             return screen;
         }
 
+        /// <summary>Runs a host command and counts the server's requests to endpoint (e.g. "ListEvents") meanwhile.</summary>
+        public static int CountRequests(HostApp host, string command, string endpoint)
+        {
+            int count = 0;
+            ServerApp.Requested = path => { if (path == "/api/" + endpoint) count++; };
+            try { host.Run(command); }
+            finally { ServerApp.Requested = null; }
+            return count;
+        }
+
+        /// <summary>Runs a host command during which email logs in on another device, as the server gets the first request to endpoint; the screen after it.</summary>
+        public static string EndSessionAt(HostApp host, string command, string endpoint, string email)
+        {
+            ServerApp.Requested = path => { if (path == "/api/" + endpoint) { ServerApp.Requested = null; ServerApp.Store.Open(ServerApp.Store.User(email)); } };
+            try { return host.Run(command); }
+            finally { ServerApp.Requested = null; }
+        }
+
         /// <summary>The last code that the server printed (as it would send it by SMS or email) on a line containing text.</summary>
         public static string LastCode(string text)
         {
