@@ -566,7 +566,7 @@ namespace CYDEVEX.API
             }
         }
 
-        public static async Task<IEnumerable<Golfer>> ListAllGolfersFolSchool(School school)
+        public static async Task<IEnumerable<Golfer>> ListAllGolfersForSchool(School school)
         {
             WebRequest request = new WebRequest(WebRequest.Type.ListAllGolfersForSchool);
             try
@@ -598,7 +598,7 @@ namespace CYDEVEX.API
             }
         }
 
-        public static async Task<IEnumerable<Golfer>> ListAllGolfersFolSchool2(int schoolId, int seasonId)
+        public static async Task<IEnumerable<Golfer>> ListAllGolfersForSchool2(int schoolId, int seasonId)
         {
             WebRequest request = new WebRequest(WebRequest.Type.ListAllGolfersForSchool2);
             try
@@ -634,7 +634,7 @@ namespace CYDEVEX.API
             }
         }
 
-        public static async Task<IEnumerable<Golfer>> ListAllGolfersFolSchool(int schoolId)
+        public static async Task<IEnumerable<Golfer>> ListAllGolfersForSchool(int schoolId)
         {
             WebRequest request = new WebRequest(WebRequest.Type.ListAllGolfersForSchool);
             try

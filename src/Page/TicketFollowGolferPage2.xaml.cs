@@ -92,7 +92,7 @@ namespace CYDEVEX.Page
                     seasonId = Convert.ToInt32(package.Event.EventID);
                 }
 
-                response = await WebService.ListAllGolfersFolSchool2(school.SchoolID, seasonId);
+                response = await WebService.ListAllGolfersForSchool2(school.SchoolID, seasonId);
                 // When DuplicateFound is set, this returns without popping the wait popup or
                 // filling the list.
                 if (App.CurrentApp.DuplicateFound == true)
@@ -143,7 +143,7 @@ namespace CYDEVEX.Page
                 {
                     seasonId = Convert.ToInt32(package.Event.EventID);
                 }
-                response = await WebService.ListAllGolfersFolSchool2(schoolId, seasonId);
+                response = await WebService.ListAllGolfersForSchool2(schoolId, seasonId);
                 if (App.CurrentApp.DuplicateFound == true)
                 {
                     return;
