@@ -493,10 +493,10 @@ namespace CYDEVEX.Model
                     var sm = json["secure_managers"];
                     if (sm is JsonObject)
                     {
-                        var smj = (JsonObject)sm;
-                        foreach (var key in smj.Keys.ToList())
+                        var managersObject = (JsonObject)sm;
+                        foreach (var key in managersObject.Keys.ToList())
                         {
-                            e.SecureManagers.Add((string)smj[key]);
+                            e.SecureManagers.Add((string)managersObject[key]);
                         }
                     }
                     else
@@ -527,25 +527,25 @@ namespace CYDEVEX.Model
 
                 if (json.ContainsKey("secure_scoring"))
                 {
-                    var sscoring = (string)json["secure_scoring"];
+                    var secureScoring = (string)json["secure_scoring"];
                     // The flag is read as a string, and only "1" turns secure scoring on.
-                    if (sscoring.Equals("1"))
+                    if (secureScoring.Equals("1"))
                     {
                         e.SecureScoring = true;
                         e.SecureScorers = new List<string>();
                         e.SecureGolfers = new List<SecureGolfer>();
 
-                        foreach (var certainScorer in (JsonArray)json["secure_scorers"])
+                        foreach (var secureScorer in (JsonArray)json["secure_scorers"])
                         {
-                            e.SecureScorers.Add((string)certainScorer);
+                            e.SecureScorers.Add((string)secureScorer);
                         }
-                        foreach (var certainGolfer in (JsonArray)json["secure_golfers"])
+                        foreach (var secureGolfer in (JsonArray)json["secure_golfers"])
                         {
                             // Missing name or email fields become "", so the list never holds null
                             // strings.
-                            var f = certainGolfer.ContainsKey("first") ? (string)certainGolfer["first"] : "";
-                            var l = certainGolfer.ContainsKey("last") ? (string)certainGolfer["last"] : "";
-                            var em = certainGolfer.ContainsKey("email") ? (string)certainGolfer["email"] : "";
+                            var f = secureGolfer.ContainsKey("first") ? (string)secureGolfer["first"] : "";
+                            var l = secureGolfer.ContainsKey("last") ? (string)secureGolfer["last"] : "";
+                            var em = secureGolfer.ContainsKey("email") ? (string)secureGolfer["email"] : "";
                             e.SecureGolfers.Add(new SecureGolfer() { First = f, Last = l, Email = em });
                         }
                         // Values other than "", "golfer" and "scorer" leave the type at its
