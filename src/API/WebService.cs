@@ -2183,7 +2183,7 @@ namespace CYDEVEX.API
                 // shape yields an empty list.
                 if (teams.GetType() == typeof(JsonArray))
                 {
-                    foreach (JsonValue team in (IEnumerable)teams)
+                    foreach (JsonValue team in teams)
                     {
                         EventTeam eventTeam = EventTeam.Parse(team);
                         teamList.Add(eventTeam);

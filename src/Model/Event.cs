@@ -501,9 +501,9 @@ namespace CYDEVEX.Model
                     }
                     else
                     {
-                        foreach (var se in (System.Collections.IEnumerable)sm)
+                        foreach (JsonValue se in sm)
                         {
-                            e.SecureManagers.Add((string)(JsonValue)se);
+                            e.SecureManagers.Add((string)se);
                         }
                     }
                 }
