@@ -16,11 +16,11 @@ namespace CYDEVEX.Model
 	    public string  Description { get; set; }
         public Identifier  Id { get; set; }
 
-		public Gender(Identifier identifer)
+		public Gender(Identifier identifier)
 		{
-			Code = GetCode(identifer);
-            Description = GetDescription(identifer);
-			Id = identifer;
+			Code = GetCode(identifier);
+            Description = GetDescription(identifier);
+			Id = identifier;
 		}
 
 		/// <summary>
