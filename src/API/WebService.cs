@@ -2597,8 +2597,8 @@ namespace CYDEVEX.API
                 {
                     foreach (JsonValue year in seasons)
                     {
-                        var eventGolfer = SeasonYear.Parse(year);
-                        seasonYears.Add(eventGolfer);
+                        var seasonYear = SeasonYear.Parse(year);
+                        seasonYears.Add(seasonYear);
                     }
                 }
                 else

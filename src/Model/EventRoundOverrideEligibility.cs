@@ -50,18 +50,18 @@ namespace CYDEVEX.Model
 
 		public static EventRoundOverrideEligibility Parse(JsonValue json)
 		{
-			EventRoundOverrideEligibility award = new EventRoundOverrideEligibility ();
-			award.GolferRoundId = (string)json ["golferRoundId"];
-			award.Eligibility = (string)json ["elg"];
-			award.FirstName = (string)json ["firstName"];
-			award.LastName = (string)json ["lastName"];
-			award.TeamId = (string)json ["teamId"];
-			award.TeamName = (string)json ["teamName"];
+			EventRoundOverrideEligibility eligibility = new EventRoundOverrideEligibility ();
+			eligibility.GolferRoundId = (string)json ["golferRoundId"];
+			eligibility.Eligibility = (string)json ["elg"];
+			eligibility.FirstName = (string)json ["firstName"];
+			eligibility.LastName = (string)json ["lastName"];
+			eligibility.TeamId = (string)json ["teamId"];
+			eligibility.TeamName = (string)json ["teamName"];
 			// A missing or empty eligibility defaults to "ELG", so every parsed item carries a
 			// code.
-			if (string.IsNullOrEmpty (award.Eligibility))
-				award.Eligibility = "ELG";
-			return award;
+			if (string.IsNullOrEmpty (eligibility.Eligibility))
+				eligibility.Eligibility = "ELG";
+			return eligibility;
 		}
 
 		/// <summary>
@@ -72,8 +72,8 @@ namespace CYDEVEX.Model
 		{
 			List<EventRoundOverrideEligibility> source = new List<EventRoundOverrideEligibility>();
 			foreach (JsonValue value in values) {
-				EventRoundOverrideEligibility seed = EventRoundOverrideEligibility.Parse (value);
-				source.Add (seed);
+				EventRoundOverrideEligibility eligibility = EventRoundOverrideEligibility.Parse (value);
+				source.Add (eligibility);
 			}
 			return source;
 		}
