@@ -288,7 +288,7 @@ namespace CYDEVEX.Model
 			{
 				var ca = false;
 				// Restricted to golfer-type secure scoring and to users whose type ID is 1.
-				if (this.SecureScoring && this.SecureScoringType == ScoringType.Golfer && User.Current.UserType.UserTypeID == 1)
+				if (this.SecureScoring && this.SecureScoringType == ScoringType.Golfer && User.Current.UserType.UserTypeID == (int)UserType.Identifier.Golfer)
 				{
 					ca = true;
 				}

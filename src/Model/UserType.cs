@@ -42,10 +42,10 @@ namespace CYDEVEX.Model
 			{
 				switch (UserTypeID)
 				{
-					case 1: return "Golfer";
-					case 2: return "Coach";
-					case 3: return "Athletic Director";
-					case 4: return "Parent or Spectator";
+					case (int)Identifier.Golfer: return "Golfer";
+					case (int)Identifier.Coach: return "Coach";
+					case (int)Identifier.AthleticDirector: return "Athletic Director";
+					case (int)Identifier.ParentOrSpectator: return "Parent or Spectator";
 				}
 				return string.Empty;
 			}
