@@ -72,11 +72,11 @@ namespace CYDEVEX.Cell
             StackLayout sl1 = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.StartAndExpand };
             for (int i = 0; i < team1golfers.Count; i++)
             {
-                var ttm = team1golfers[i];
+                var golferName = team1golfers[i];
                 // Puts back the comma Split removed, except after the last name: "A,B" shows "A,"
                 // then "B".
-                if (i < team1golfers.Count - 1) ttm += ",";
-                var l = new Label { FontSize = 14, TextColor = App.CurrentApp.Theme.ActionColor, Text = ttm, VerticalOptions = LayoutOptions.End, LineBreakMode = LineBreakMode.TailTruncation };
+                if (i < team1golfers.Count - 1) golferName += ",";
+                var l = new Label { FontSize = 14, TextColor = App.CurrentApp.Theme.ActionColor, Text = golferName, VerticalOptions = LayoutOptions.End, LineBreakMode = LineBreakMode.TailTruncation };
                 l.GestureRecognizers.Add(golferLabelTap);
                 // Ids pair with names by position, so the id list needs at least as many entries
                 // as names; without ids the label shows but a tap sends nothing.
@@ -93,9 +93,9 @@ namespace CYDEVEX.Cell
             StackLayout sl3 = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.StartAndExpand };
             for (int i = 0; i < team2golfers.Count; i++)
             {
-                var ttm = team2golfers[i];
-                if (i < team2golfers.Count - 1) ttm += ",";
-                var l = new Label { FontSize = 14, TextColor = App.CurrentApp.Theme.ActionColor, Text = ttm, VerticalOptions = LayoutOptions.End, LineBreakMode = LineBreakMode.TailTruncation };
+                var golferName = team2golfers[i];
+                if (i < team2golfers.Count - 1) golferName += ",";
+                var l = new Label { FontSize = 14, TextColor = App.CurrentApp.Theme.ActionColor, Text = golferName, VerticalOptions = LayoutOptions.End, LineBreakMode = LineBreakMode.TailTruncation };
                 l.GestureRecognizers.Add(golferLabelTap);
                 if (team2MemberIds != null) golferIds[l] = (long)team2MemberIds[i];
                 sl2.Children.Add(l);
