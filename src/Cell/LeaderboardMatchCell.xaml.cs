@@ -80,7 +80,7 @@ namespace CYDEVEX.Cell
                 l.GestureRecognizers.Add(golferLabelTap);
                 // Ids pair with names by position, so the id list needs at least as many entries
                 // as names; without ids the label shows but a tap sends nothing.
-                if (team1MemberIds != null) golferIds[l] = (long)team1MemberIds[i];
+                if (team1MemberIds != null) golferIds[l] = team1MemberIds[i];
                 sl.Children.Add(l);
             }
             Label team1Label = new Label { Text = item.Team1, FontSize = 14, FontAttributes = FontAttributes.Italic, TextColor = App.CurrentApp.Theme.ActionColor, VerticalOptions = LayoutOptions.Start, LineBreakMode = LineBreakMode.TailTruncation };
@@ -97,7 +97,7 @@ namespace CYDEVEX.Cell
                 if (i < team2golfers.Count - 1) golferName += ",";
                 var l = new Label { FontSize = 14, TextColor = App.CurrentApp.Theme.ActionColor, Text = golferName, VerticalOptions = LayoutOptions.End, LineBreakMode = LineBreakMode.TailTruncation };
                 l.GestureRecognizers.Add(golferLabelTap);
-                if (team2MemberIds != null) golferIds[l] = (long)team2MemberIds[i];
+                if (team2MemberIds != null) golferIds[l] = team2MemberIds[i];
                 sl2.Children.Add(l);
             }
             Label team2Label = new Label { Text = item.Team2, FontSize = 14, FontAttributes = FontAttributes.Italic, TextColor = App.CurrentApp.Theme.ActionColor, VerticalOptions = LayoutOptions.Start, LineBreakMode = LineBreakMode.TailTruncation };
