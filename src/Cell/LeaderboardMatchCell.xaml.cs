@@ -56,8 +56,7 @@ namespace CYDEVEX.Cell
                     // Set before Send, because subscribers run synchronously inside it.
                     App.CurrentApp.AllowEventNavigation = true;
                     var message = new LeaderboardMatchCellMessage();
-                    var golferId = golferIds[sender as Label];
-                    message.EventGolferId = golferId;
+                    message.EventGolferId = golferIds[sender as Label];
                     MessagingCenter.Send<LeaderboardMatchCellMessage>(message, "golfer_clicked");
                 }
             };
