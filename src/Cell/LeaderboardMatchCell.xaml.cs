@@ -61,8 +61,8 @@ namespace CYDEVEX.Cell
                 }
             };
 
-            g1c.Children.Clear();
-            g2c.Children.Clear();
+            grdTeam1.Children.Clear();
+            grdTeam2.Children.Clear();
 
             var team1MemberIds = item.EventGolfer1Ids;
             var team2MemberIds = item.EventGolfer2Ids;
@@ -85,8 +85,8 @@ namespace CYDEVEX.Cell
             Label team1Label = new Label { Text = item.Team1, FontSize = 14, FontAttributes = FontAttributes.Italic, TextColor = App.CurrentApp.Theme.ActionColor, VerticalOptions = LayoutOptions.Start, LineBreakMode = LineBreakMode.TailTruncation };
             sl1.Children.Add(team1Label);
             // Golfer names go in row 1 of column 0, the team name in row 2.
-            g1c.Children.Add(sl, 0, 1);
-            g1c.Children.Add(sl1, 0, 2);
+            grdTeam1.Children.Add(sl, 0, 1);
+            grdTeam1.Children.Add(sl1, 0, 2);
 
             StackLayout sl2 = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.StartAndExpand };
             StackLayout sl3 = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.StartAndExpand };
@@ -101,8 +101,8 @@ namespace CYDEVEX.Cell
             }
             Label team2Label = new Label { Text = item.Team2, FontSize = 14, FontAttributes = FontAttributes.Italic, TextColor = App.CurrentApp.Theme.ActionColor, VerticalOptions = LayoutOptions.Start, LineBreakMode = LineBreakMode.TailTruncation };
             sl3.Children.Add(team2Label);
-            g2c.Children.Add(sl2, 0, 1);
-            g2c.Children.Add(sl3, 0, 2);
+            grdTeam2.Children.Add(sl2, 0, 1);
+            grdTeam2.Children.Add(sl3, 0, 2);
         }
 
         void RankingsCell_OnAppearing(object sender, EventArgs e)
