@@ -167,33 +167,33 @@ namespace CYDEVEX.Page
                     // The scan starts at the pairing's hole and walks forward, going from 18 back
                     // to 1, until it comes round to the start again. It stops on the first hole
                     // where at least one checked golfer still has the score "0".
-                    var startHole = hole;
+                    var loopHole = hole;
                     do
                     {
-                        bool holesNotScored = true;
+                        bool holeComplete = true;
 
                         foreach (var golfer in eventGolferRoundScoring.Golfers)
                         {
                             // A score of "0" means the hole has not been scored. Scores is indexed
                             // by hole minus one, so hole 1 is Scores[0].
-                            holesNotScored = holesNotScored && golfer.Scores[startHole - 1] != "0";
+                            holeComplete = holeComplete && golfer.Scores[loopHole - 1] != "0";
                         }
 
-                        if (!holesNotScored)
+                        if (!holeComplete)
                         {
-                            hole = startHole;
+                            hole = loopHole;
                             break;
                         }
 
-                        startHole++;
+                        loopHole++;
                         // The wrap assumes an 18-hole round whatever the length of Holes, and each
                         // golfer's Scores must hold at least 18 entries.
-                        if (startHole > 18)
+                        if (loopHole > 18)
                         {
-                            startHole = 1;
+                            loopHole = 1;
                         }
 
-                    } while (startHole != hole);
+                    } while (loopHole != hole);
 
                     // If every hole is scored, the loop runs out and hole keeps the pairing's
                     // start hole, so that hole is selected.
@@ -204,34 +204,34 @@ namespace CYDEVEX.Page
                 {
                     // Same circular scan as above, but only golfers whose FourBallTeamId equals
                     // the user's team are checked. Golfers with an empty team id are skipped.
-                    var startHole = hole;
+                    var loopHole = hole;
                     do
                     {
-                        bool holesNotScored = true;
+                        bool holeComplete = true;
                         foreach (var golfer in eventGolferRoundScoring.Golfers)
                         {
                             if(!string.IsNullOrEmpty(golfer.FourBallTeamId))
                             {
                                 if (Convert.ToInt32(golfer.FourBallTeamId) == teamID)
                                 {
-                                    holesNotScored = holesNotScored && golfer.Scores[startHole - 1] != "0";
+                                    holeComplete = holeComplete && golfer.Scores[loopHole - 1] != "0";
                                 }
                             }
                         }
 
-                        if (!holesNotScored)
+                        if (!holeComplete)
                         {
-                            hole = startHole;
+                            hole = loopHole;
                             break;
                         }
 
-                        startHole++;
-                        if (startHole > 18)
+                        loopHole++;
+                        if (loopHole > 18)
                         {
-                            startHole = 1;
+                            loopHole = 1;
                         }
 
-                    } while (startHole != hole);
+                    } while (loopHole != hole);
 
                     pkrHole.SelectedIndex = hole - 1;
                     pkrHoleOfficial.SelectedIndex = hole - 1;

@@ -202,13 +202,11 @@ namespace CYDEVEX.Page
 
             if (User.Current.CurrentEventGolferId != null)
             {
-                var id = User.Current.CurrentEventGolferId;
-                var tmp = id.Value;
                 // The pairing's Hole text may carry non-digit characters; only its digits are
                 // kept. For example "10B" gives 10. Text with no digits makes Convert.ToInt32
                 // throw.
                 var currentRoundOn = Convert.ToInt32(new string(eventGolferRoundScoring.EventRoundPairing.Hole.Where(c => Char.IsDigit(c)).ToArray()));
-                int? currHole = null;
+                int? scoreForGolferId = null;
                 // If the current golfer's row has EventGolferScoreForId, its value is another
                 // golfer's EventGolferID. Only that golfer's scores are then checked in the second
                 // loop.
@@ -218,16 +216,16 @@ namespace CYDEVEX.Page
                     {
                         if (!string.IsNullOrEmpty(golfer.EventGolferID))
                         {
-                            var tmpEGid = Convert.ToInt32(golfer.EventGolferID);
-                            if (tmpEGid == User.Current.CurrentEventGolferId.Value)
+                            var golferId = Convert.ToInt32(golfer.EventGolferID);
+                            if (golferId == User.Current.CurrentEventGolferId.Value)
                             {
-                                currHole = Convert.ToInt32(golfer.EventGolferScoreForId);
+                                scoreForGolferId = Convert.ToInt32(golfer.EventGolferScoreForId);
                             }
                         }
                     }
                 }
 
-                if (!currHole.HasValue)
+                if (!scoreForGolferId.HasValue)
                 {
                     // Walks the holes from the starting hole and wraps from 18 to 1. It stops
                     // after one full lap. Starting on 10 with holes 10 to 18 done and 1 empty, the
@@ -235,15 +233,15 @@ namespace CYDEVEX.Page
                     int loopHole = currentRoundOn;
                     do
                     {
-                        bool roundComplete = true;
+                        bool holeComplete = true;
                         foreach (var golfer in eventGolferRoundScoring.Golfers)
                         {
                             // Scores is indexed by hole minus one, and "0" marks a hole with no
                             // score. A hole counts as complete only when every golfer in the
                             // pairing has a score.
-                            roundComplete = roundComplete && golfer.Scores[loopHole - 1] != "0";
+                            holeComplete = holeComplete && golfer.Scores[loopHole - 1] != "0";
                         }
-                        if (!roundComplete)
+                        if (!holeComplete)
                         {
                             currentRoundOn = loopHole;
                             break;
@@ -261,23 +259,23 @@ namespace CYDEVEX.Page
                 }
                 else
                 {
-                    // Same lap as above, but only scores of the golfer whose id matches currHole
+                    // Same lap as above, but only scores of the golfer whose id matches scoreForGolferId
                     // decide completeness. If no golfer matches, every hole counts as complete and
                     // the starting hole is kept.
                     int loopHole = currentRoundOn;
                     do
                     {
-                        bool roundComplete = true;
+                        bool holeComplete = true;
                         foreach (var golfer in eventGolferRoundScoring.Golfers)
                         {
-                            var tmpID = Convert.ToInt32(golfer.EventGolferID);
-                            if (tmpID == (currHole??0))
+                            var golferId = Convert.ToInt32(golfer.EventGolferID);
+                            if (golferId == (scoreForGolferId??0))
                             {
 
-                                roundComplete = roundComplete && golfer.Scores[loopHole - 1] != "0";
+                                holeComplete = holeComplete && golfer.Scores[loopHole - 1] != "0";
                             }
                         }
-                        if (!roundComplete)
+                        if (!holeComplete)
                         {
                             currentRoundOn = loopHole;
                             break;
