@@ -137,7 +137,6 @@ namespace CYDEVEX.Page
         {
             if(User.Current.CurrentEventGolferId != null)
             {
-                var currentGolferId = User.Current.CurrentEventGolferId;
                 // Only the digits of the pairing's hole label are kept and parsed; a label with no
                 // digits gives an empty string, and Convert.ToInt32 throws on that.
                 var hole = Convert.ToInt32(new string(eventGolferRoundScoring.EventRoundPairing.Hole.Where(char.IsDigit).ToArray()));
@@ -515,8 +514,6 @@ namespace CYDEVEX.Page
             else
             {
                 var listValues = lstGolfers.ItemsSource as ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>;
-
-                int holeAttestVal = Convert.ToInt32(pkrHole.SelectedIndex + 1);
 
                 foreach (var l in listValues)
                 {

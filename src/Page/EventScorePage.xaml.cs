@@ -549,7 +549,6 @@ namespace CYDEVEX.Page
             {
                 var currentList = (ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>)lstGolfers.ItemsSource;
 
-                var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
                 foreach (var h in currentList)
                 {
                     h.NotAttesting = true;
