@@ -265,7 +265,7 @@ namespace CYDEVEX.Page
                     }
                 }
 
-                var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+                var currentHole = pkrHole.SelectedIndex + 1;
 
                 // Attesting is enabled only when every golfer has scored and the hole is not yet
                 // attested.
@@ -282,7 +282,7 @@ namespace CYDEVEX.Page
             {
                 btnUnlock.IsVisible = true;
 
-                var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+                var currentHole = pkrHole.SelectedIndex + 1;
 
                 if (eventGolferRoundScoring.Attest[currentHole])
                 {
@@ -335,7 +335,7 @@ namespace CYDEVEX.Page
         /// </summary>
         private async void Attest_Clicked(object sender, EventArgs e)
         {
-            var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+            var currentHole = pkrHole.SelectedIndex + 1;
             if (!eventGolferRoundScoring.Attest[currentHole])
             {
                 await Navigation.PushPopupAsync(new WaitPage("Requesting Attest"));
@@ -361,7 +361,7 @@ namespace CYDEVEX.Page
         /// </summary>
         private async void Unlock_Clicked(object sender, EventArgs e)
         {
-            var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+            var currentHole = pkrHole.SelectedIndex + 1;
             if (eventGolferRoundScoring.Attest[currentHole])
             {
                 await Navigation.PushPopupAsync(new WaitPage("Requesting Unlock"));

@@ -232,7 +232,7 @@ namespace CYDEVEX.Page
                     }
                 }
 
-                var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+                var currentHole = pkrHole.SelectedIndex + 1;
                 bool currentlyAttested = eventGolferRoundScoring.Attest[currentHole];
 
                 if (enableAttest && !currentlyAttested)
@@ -249,7 +249,7 @@ namespace CYDEVEX.Page
                 //official ruling
                 btnUnlock.IsVisible = true;
 
-                var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+                var currentHole = pkrHole.SelectedIndex + 1;
                 bool currentlyAttested = eventGolferRoundScoring.Attest[currentHole];
 
                 if (currentlyAttested)
@@ -284,7 +284,7 @@ namespace CYDEVEX.Page
         /// </summary>
         async void Attest_Clicked(object sender, EventArgs e)
         {
-            var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+            var currentHole = pkrHole.SelectedIndex + 1;
             var currentlyAttested = eventGolferRoundScoring.Attest[currentHole];
 
             if (!currentlyAttested)
@@ -309,7 +309,7 @@ namespace CYDEVEX.Page
 
         async void Unlock_Clicked(object sender, EventArgs e)
         {
-            var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+            var currentHole = pkrHole.SelectedIndex + 1;
             bool currentlyAttested = eventGolferRoundScoring.Attest[currentHole];
 
             if (currentlyAttested)

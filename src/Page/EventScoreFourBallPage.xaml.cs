@@ -501,7 +501,7 @@ namespace CYDEVEX.Page
             {
                 var listValues = lstGolfers.ItemsSource as ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>;
 
-                int holeAttestVal = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+                int holeAttestVal = pkrHole.SelectedIndex + 1;
                 // Attest is indexed by hole number, starting at 1, not by a picker index starting
                 // at 0. So hole 1 reads Attest[1].
                 bool shouldAttest = eventGolferRoundScoring.Attest[holeAttestVal];
@@ -797,7 +797,7 @@ namespace CYDEVEX.Page
 
         private bool ScoreUpdateAllowed()
         {
-            int holeAttestVal = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+            int holeAttestVal = pkrHole.SelectedIndex + 1;
             // On an attested hole, scores are locked unless the event allows a manager override.
             // The alert tells the user how to ask for a ruling.
             bool shouldAttest = eventGolferRoundScoring.Attest[holeAttestVal];

@@ -536,7 +536,7 @@ namespace CYDEVEX.Page
             {
                 var currentList = (ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>)lstGolfers.ItemsSource;
 
-                var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+                var currentHole = pkrHole.SelectedIndex + 1;
                 // Attest is indexed by the 1-based hole number, not by picker index.
                 var hasAttested = eventGolferRoundScoring.Attest[currentHole];
 
@@ -759,7 +759,7 @@ namespace CYDEVEX.Page
         /// </summary>
         private bool ScoreUpdateAllowed()
         {
-            var currentHole = Convert.ToInt32(pkrHole.SelectedIndex + 1);
+            var currentHole = pkrHole.SelectedIndex + 1;
             if (eventGolferRoundScoring.Attest[currentHole])
             {
                 DisplayAlert("Scores Attested", "Touch “Need Official Ruling” to request an official or manager to come and unlock scores", "OK");
