@@ -23,7 +23,7 @@ namespace CYDEVEX.Page
         private List<EventTeam> eventTeams;
         private int officialHole;
         private ICommand refreshCommand;
-        private bool setInitialHole;
+        private bool officialHoleInitialized;
 
         /// <summary>
         /// Each appearance creates a fresh token source and a new 30-second timer. OnDisappearing
@@ -323,10 +323,10 @@ namespace CYDEVEX.Page
         {
             officialHole = pkrHoleOfficial.SelectedIndex + 1;
 
-            if (setInitialHole)
+            if (officialHoleInitialized)
                 pkrHoleOfficial_OnDonePressed();
 
-            setInitialHole = true;
+            officialHoleInitialized = true;
         }
 
         /// <summary>

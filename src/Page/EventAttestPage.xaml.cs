@@ -17,7 +17,7 @@ namespace CYDEVEX.Page
         Model.EventGolferRoundScoring.EventGolferRoundScoringGolferHole golferHole;        
         CancellationTokenSource tokenSource;
         int officialHole;
-        bool setInitialHole;
+        bool officialHoleInitialized;
         ICommand refreshCommand;
 
         /// <summary>
@@ -109,7 +109,8 @@ namespace CYDEVEX.Page
         /// <summary>
         /// Both pickers are labelled 1..N from their running count, e.g. three holes give "Hole 1",
         /// "Hole 2", "Hole 3". Setting SelectedIndex to 0 fires both change handlers. The official
-        /// picker's first change is absorbed by setInitialHole, so no ruling is requested here.
+        /// picker's first change is absorbed by officialHoleInitialized, so no ruling is requested
+        /// here.
         /// </summary>
         void ProcessGetEventGolferRoundScoringResponse(Model.EventGolferRoundScoring response)
         {
@@ -271,12 +272,12 @@ namespace CYDEVEX.Page
         {
             officialHole = pkrHoleOfficial.SelectedIndex + 1;
 
-            if (setInitialHole)
+            if (officialHoleInitialized)
             {
                 pkrHoleOfficial_OnDonePressed();
             }
 
-            setInitialHole = true;
+            officialHoleInitialized = true;
         }
 
         /// <summary>

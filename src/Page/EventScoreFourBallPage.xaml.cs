@@ -21,7 +21,7 @@ namespace CYDEVEX.Page
         private CancellationTokenSource tokenSource;
         List<EventTeam> eventTeams;
         int officialHole = 0;
-        bool setInitialHole;
+        bool officialHoleInitialized;
         bool isUpdating = false;
         bool initialHoleSet = false;
 
@@ -531,13 +531,13 @@ namespace CYDEVEX.Page
 
             // The first selection change only arms the flag. It is set by code when the hole is
             // first chosen, so no request is sent. Every later change sends a ruling request.
-            if (setInitialHole)
+            if (officialHoleInitialized)
             {
                 // Called without await, so an error in the request is not seen here.
                 pkrHoleOfficial_OnDonePressed();
             }
 
-            setInitialHole = true;
+            officialHoleInitialized = true;
         }
 
         void Official_Ruling_Clicked(object sender, EventArgs e)

@@ -22,7 +22,7 @@ namespace CYDEVEX.Page
         private CancellationTokenSource tokenSource;
         private List<EventTeam> eventTeams;
         private int officialHole;
-        private bool setInitialHole;
+        private bool officialHoleInitialized;
         private bool isUpdating=false;
         private bool initialHoleSet;
 
@@ -564,12 +564,12 @@ namespace CYDEVEX.Page
         {
             officialHole = pkrHoleOfficial.SelectedIndex + 1;
 
-            if (setInitialHole)
+            if (officialHoleInitialized)
             {
                 pkrHoleOfficial_OnDonePressed();
             }
 
-            setInitialHole = true;
+            officialHoleInitialized = true;
         }
 
         private async void Official_Ruling_Clicked(object sender, EventArgs e)
