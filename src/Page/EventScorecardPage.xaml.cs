@@ -207,39 +207,39 @@ namespace CYDEVEX.Page
                 var holes = this.eventGolferRoundScoring.Holes.Select((hole, index) => new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(this.eventGolferRoundScoring.EventGolferRound.EventGolfer.Event, this.golfer, hole, index, this.isHandicap, true));
                 // Holes are split by their hole number, not by position. Holes numbered outside 1
                 // to 18 appear in neither list, and the sums below skip them.
-                var holesIn = holes.Where(p => Convert.ToInt32(p.Hole) >= 1 && Convert.ToInt32(p.Hole) <= 9).ToList();
-                var holesOut = holes.Where(p => Convert.ToInt32(p.Hole) >= 10 && Convert.ToInt32(p.Hole) <= 18).ToList();
+                var holesOut = holes.Where(p => Convert.ToInt32(p.Hole) >= 1 && Convert.ToInt32(p.Hole) <= 9).ToList();
+                var holesIn = holes.Where(p => Convert.ToInt32(p.Hole) >= 10 && Convert.ToInt32(p.Hole) <= 18).ToList();
 
-                int YardsIn = holesIn.Sum(p => Convert.ToInt32(p.Yards));
-                int ParIn = holesIn.Sum(p => Convert.ToInt32(p.Par));
-                int GrossIn = holesIn.Sum(p => Convert.ToInt32(p.Score));
+                int yardsOut = holesOut.Sum(p => Convert.ToInt32(p.Yards));
+                int parOut = holesOut.Sum(p => Convert.ToInt32(p.Par));
+                int grossOut = holesOut.Sum(p => Convert.ToInt32(p.Score));
 
-                int YardsOut = holesOut.Sum(p => Convert.ToInt32(p.Yards));
-                int ParOut = holesOut.Sum(p => Convert.ToInt32(p.Par));
-                int GrossOut = holesOut.Sum(p => Convert.ToInt32(p.Score));
+                int yardsIn = holesIn.Sum(p => Convert.ToInt32(p.Yards));
+                int parIn = holesIn.Sum(p => Convert.ToInt32(p.Par));
+                int grossIn = holesIn.Sum(p => Convert.ToInt32(p.Score));
 
                 // The front nine (holes 1 to 9) fill the "Out" labels and the back nine (holes 10
                 // to 18) fill the "In" labels.
-                lblOutYards.Text = Convert.ToString(YardsIn);
-                lblOutPar.Text = Convert.ToString(ParIn);
-                lblOutGross.Text = Convert.ToString(GrossIn);
+                lblOutYards.Text = Convert.ToString(yardsOut);
+                lblOutPar.Text = Convert.ToString(parOut);
+                lblOutGross.Text = Convert.ToString(grossOut);
 
-                lblInYards.Text = Convert.ToString(YardsOut);
-                lblInPar.Text = Convert.ToString(ParOut);
-                lblInGross.Text = Convert.ToString(GrossOut);
+                lblInYards.Text = Convert.ToString(yardsIn);
+                lblInPar.Text = Convert.ToString(parIn);
+                lblInGross.Text = Convert.ToString(grossIn);
 
-                lblTotalYards.Text = Convert.ToString(YardsIn + YardsOut);
-                lblTotalPar.Text = Convert.ToString(ParIn + ParOut);
-                lblTotalGross.Text = Convert.ToString(GrossIn + GrossOut);
+                lblTotalYards.Text = Convert.ToString(yardsOut + yardsIn);
+                lblTotalPar.Text = Convert.ToString(parOut + parIn);
+                lblTotalGross.Text = Convert.ToString(grossOut + grossIn);
 
                 {//stats
                     // A hole counts as played when its score converts to a non-zero number. This
                     // count is the GIR denominator.
-                    int holePlayedCount = holesIn.Count(s => Convert.ToInt32(s.Score) != 0) + holesOut.Count(s => Convert.ToInt32(s.Score) != 0);
+                    int holePlayedCount = holesOut.Count(s => Convert.ToInt32(s.Score) != 0) + holesIn.Count(s => Convert.ToInt32(s.Score) != 0);
                     // Holes with par above 3 are the ones with a tee-shot fairway, so this count
                     // is the FWY denominator even though it is named for greens. For example, a
                     // course with four par-3 holes gives 14.
-                    int girCount = holesIn.Count(p => Convert.ToInt32(p.Par) > 3) + holesOut.Count(p => Convert.ToInt32(p.Par) > 3);
+                    int girCount = holesOut.Count(p => Convert.ToInt32(p.Par) > 3) + holesIn.Count(p => Convert.ToInt32(p.Par) > 3);
 
                     // FWY 11/18
                     int fwyCount = this.golfer.Fairways.Sum(p => Convert.ToInt32(p));
@@ -266,17 +266,17 @@ namespace CYDEVEX.Page
                 }
 
                 // Striping restarts for each nine, so row 0 of each list is an even row.
-                for (int i = 0; i < holesIn.Count; i++)
-                {
-                    holesIn[i].IsOddRow = i % 2 != 0;
-                }
                 for (int i = 0; i < holesOut.Count; i++)
                 {
                     holesOut[i].IsOddRow = i % 2 != 0;
                 }
+                for (int i = 0; i < holesIn.Count; i++)
+                {
+                    holesIn[i].IsOddRow = i % 2 != 0;
+                }
 
-                int paceSumOut = 0;
                 int paceSumIn = 0;
+                int paceSumOut = 0;
                 if (this.isPaceOfPlay)
                 {
                     // If no current hole is known, the pace walk starts at hole 1. Otherwise only
@@ -358,26 +358,26 @@ namespace CYDEVEX.Page
                         // A zero duration is shown as a blank cell, not as "00:00".
                         if (paceTotalSeconds == 0)
                             strOut = "";
-                        // The first nine entries go to holesIn and the rest to holesOut. This
+                        // The first nine entries go to holesOut and the rest to holesIn. This
                         // assumes each list holds exactly nine holes.
                         if (i < 9)
                         {
-                            holesIn[i].Time = strOut;
-                            paceSumIn += paceTotalSeconds;
+                            holesOut[i].Time = strOut;
+                            paceSumOut += paceTotalSeconds;
                         }
                         else
                         {
-                            holesOut[i - 9].Time = strOut;
-                            paceSumOut += paceTotalSeconds;
+                            holesIn[i - 9].Time = strOut;
+                            paceSumIn += paceTotalSeconds;
                         }
                     }
 
                     // The pace totals replace the gross totals written above. The hh:mm format
                     // drops seconds: 5400 s shows "01:30".
-                    int totalSum = paceSumOut + paceSumIn;
+                    int totalSum = paceSumIn + paceSumOut;
 
-                    TimeSpan paceOutspan = new TimeSpan(0, 0, paceSumIn);
-                    TimeSpan paceInspan = new TimeSpan(0, 0, paceSumOut);
+                    TimeSpan paceOutspan = new TimeSpan(0, 0, paceSumOut);
+                    TimeSpan paceInspan = new TimeSpan(0, 0, paceSumIn);
                     TimeSpan paceTotaspan = new TimeSpan(0, 0, totalSum);
 
                     lblOutGross.Text = paceOutspan.ToString(@"hh\:mm");
@@ -385,8 +385,8 @@ namespace CYDEVEX.Page
                     lblTotalGross.Text = paceTotaspan.ToString(@"hh\:mm");
                 }
 
-                this.lstScorecardOut.ItemsSource = holesIn;
-                this.lstScorecardIn.ItemsSource = holesOut;
+                this.lstScorecardOut.ItemsSource = holesOut;
+                this.lstScorecardIn.ItemsSource = holesIn;
             }
             else
             {
