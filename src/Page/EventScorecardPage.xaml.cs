@@ -237,9 +237,9 @@ namespace CYDEVEX.Page
                     // count is the GIR denominator.
                     int holePlayedCount = holesOut.Count(s => Convert.ToInt32(s.Score) != 0) + holesIn.Count(s => Convert.ToInt32(s.Score) != 0);
                     // Holes with par above 3 are the ones with a tee-shot fairway, so this count
-                    // is the FWY denominator even though it is named for greens. For example, a
+                    // is the FWY denominator. For example, a
                     // course with four par-3 holes gives 14.
-                    int girCount = holesOut.Count(p => Convert.ToInt32(p.Par) > 3) + holesIn.Count(p => Convert.ToInt32(p.Par) > 3);
+                    int fairwayHoleCount = holesOut.Count(p => Convert.ToInt32(p.Par) > 3) + holesIn.Count(p => Convert.ToInt32(p.Par) > 3);
 
                     // FWY 11/18
                     int fwyCount = this.golfer.Fairways.Sum(p => Convert.ToInt32(p));
@@ -251,7 +251,7 @@ namespace CYDEVEX.Page
                     int puttsHoleCount = this.golfer.Putts.Sum(p => Convert.ToInt32(p) < 0 ? 0 : 1);
                     // The operands are doubles, so a zero denominator yields NaN or infinity in
                     // the percentage text instead of throwing.
-                    this.lblStatsFairway.Text = $"FWY {fwyCount}/{girCount} ({(double)fwyCount / (double)girCount:P0})";
+                    this.lblStatsFairway.Text = $"FWY {fwyCount}/{fairwayHoleCount} ({(double)fwyCount / (double)fairwayHoleCount:P0})";
                     this.lblStatsGIR.Text = $"GIR {girHitCount}/{holePlayedCount} ({(double)girHitCount / (double)holePlayedCount:P0})";
                     // This guard keeps the average from dividing by zero when no hole has a
                     // recorded putt count.
@@ -378,11 +378,11 @@ namespace CYDEVEX.Page
 
                     TimeSpan paceOutspan = new TimeSpan(0, 0, paceSumOut);
                     TimeSpan paceInspan = new TimeSpan(0, 0, paceSumIn);
-                    TimeSpan paceTotaspan = new TimeSpan(0, 0, totalSum);
+                    TimeSpan paceTotalspan = new TimeSpan(0, 0, totalSum);
 
                     lblOutGross.Text = paceOutspan.ToString(@"hh\:mm");
                     lblInGross.Text = paceInspan.ToString(@"hh\:mm");
-                    lblTotalGross.Text = paceTotaspan.ToString(@"hh\:mm");
+                    lblTotalGross.Text = paceTotalspan.ToString(@"hh\:mm");
                 }
 
                 this.lstScorecardOut.ItemsSource = holesOut;
