@@ -137,9 +137,9 @@ namespace CYDEVEX.Page
             TimeSpan timeTotal = new TimeSpan();
 
 
-            foreach (var ohole in outHoles)
+            foreach (var outHole in outHoles)
             {
-                var time = ohole.Time;
+                var time = outHole.Time;
                 if (!String.IsNullOrEmpty(time))
                 {
                     // A single colon is taken as minutes and seconds, so "00:" is prepended;
@@ -157,9 +157,9 @@ namespace CYDEVEX.Page
             }
 
 
-            foreach (var ihole in inHoles)
+            foreach (var inHole in inHoles)
             {
-                var time = ihole.Time;
+                var time = inHole.Time;
                 if (!String.IsNullOrEmpty(time))
                 {
                     if (time.Count(p => p == ':') == 1)
