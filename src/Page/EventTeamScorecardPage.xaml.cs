@@ -496,10 +496,10 @@ namespace CYDEVEX.Page
                             {
                                 string scoreVal = golfer.Scores[h - 1];
 
-                                int sval = 0;
-                                if (int.TryParse(scoreVal, out sval))
+                                int score = 0;
+                                if (int.TryParse(scoreVal, out score))
                                 {
-                                    if (sval
+                                    if (score
                                      == 0)
                                     {
                                         reallyCanAttest = false;
@@ -534,10 +534,10 @@ namespace CYDEVEX.Page
                         {
                             string scoreVal = golfer.Scores[h - 1];
 
-                            int sval = 0;
-                            if (int.TryParse(scoreVal, out sval))
+                            int score = 0;
+                            if (int.TryParse(scoreVal, out score))
                             {
-                                if (sval == 0)
+                                if (score == 0)
                                 {
                                     reallyCanAttest = false;
                                     break;
