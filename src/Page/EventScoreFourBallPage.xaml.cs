@@ -445,9 +445,9 @@ namespace CYDEVEX.Page
                         // The pace section is a header row, then a pace row and a time-behind row
                         // for the selected hole. Only the header is added when the hole has no
                         // pace entry.
-                        var pacecolor = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(new EventRoundHolePace() { IsHeader = true });
+                        var paceHeader = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(new EventRoundHolePace() { IsHeader = true });
 
-                        holes.Add(pacecolor);
+                        holes.Add(paceHeader);
 
                         var holePar = pace.HoleParPaces.FirstOrDefault(p => p.Hole == pkrHole.SelectedIndex + 1);
 
@@ -501,14 +501,14 @@ namespace CYDEVEX.Page
             {
                 var listValues = lstGolfers.ItemsSource as ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>;
 
-                int holeAttestVal = pkrHole.SelectedIndex + 1;
+                int holeNumber = pkrHole.SelectedIndex + 1;
                 // Attest is indexed by hole number, starting at 1, not by a picker index starting
                 // at 0. So hole 1 reads Attest[1].
-                bool shouldAttest = eventGolferRoundScoring.Attest[holeAttestVal];
+                bool hasAttested = eventGolferRoundScoring.Attest[holeNumber];
 
                 foreach (var l in listValues)
                 {
-                    l.NotAttesting = !shouldAttest;
+                    l.NotAttesting = !hasAttested;
                 }
             }
             else
@@ -749,11 +749,11 @@ namespace CYDEVEX.Page
                         }
                     }
 
-                    var page2 = new ScoringPage(golferHole, null, eventRound);
-                    page2.TeamScoreUpdated = TeamScoreUpdated;
-                    page2.ScoreUpdateComplete = ScoreUpdateComplete;
+                    var scoringPage = new ScoringPage(golferHole, null, eventRound);
+                    scoringPage.TeamScoreUpdated = TeamScoreUpdated;
+                    scoringPage.ScoreUpdateComplete = ScoreUpdateComplete;
 
-                    Navigation.PushPopupAsync(page2);
+                    Navigation.PushPopupAsync(scoringPage);
                     isUpdating = true;
                 }
             }
@@ -797,12 +797,12 @@ namespace CYDEVEX.Page
 
         private bool ScoreUpdateAllowed()
         {
-            int holeAttestVal = pkrHole.SelectedIndex + 1;
+            int holeNumber = pkrHole.SelectedIndex + 1;
             // On an attested hole, scores are locked unless the event allows a manager override.
             // The alert tells the user how to ask for a ruling.
-            bool shouldAttest = eventGolferRoundScoring.Attest[holeAttestVal];
+            bool hasAttested = eventGolferRoundScoring.Attest[holeNumber];
 
-            if (shouldAttest)
+            if (hasAttested)
             {
                 if (
                     eventRoundPairing != null
@@ -967,9 +967,9 @@ namespace CYDEVEX.Page
                             if (user.golfer.RoundPace != null)
                             {
                                 var pace = user.golfer.RoundPace;
-                                var pacecolor = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(new EventRoundHolePace() { IsHeader = true });
+                                var paceHeader = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(new EventRoundHolePace() { IsHeader = true });
 
-                                holes.Add(pacecolor);
+                                holes.Add(paceHeader);
 
                                 var holePar = pace.HoleParPaces.FirstOrDefault(p => p.Hole == pkrHole.SelectedIndex + 1);
 
@@ -1060,9 +1060,9 @@ namespace CYDEVEX.Page
                     if (user.golfer.RoundPace != null)
                     {
                         var pace = user.golfer.RoundPace;
-                        var pacecolor = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(new EventRoundHolePace() { IsHeader = true });
+                        var paceHeader = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(new EventRoundHolePace() { IsHeader = true });
                         
-                        holes.Add(pacecolor);
+                        holes.Add(paceHeader);
 
                         var holePar = pace.HoleParPaces.FirstOrDefault(p => p.Hole == pkrHole.SelectedIndex + 1);
 
