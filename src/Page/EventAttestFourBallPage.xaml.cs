@@ -342,8 +342,7 @@ namespace CYDEVEX.Page
 
                 await WebService.Attest(eventRoundPairing.EventRoundPairingID, currentHole, "attest");
 
-                var response = await WebService.GetEventGolferRoundScoring(eventRoundPairing);
-                eventGolferRoundScoring = response;
+                eventGolferRoundScoring = await WebService.GetEventGolferRoundScoring(eventRoundPairing);
                 var scoring = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(
                     eventGolferRoundScoring.Golfers.Select((g, i) =>
                         new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex,
@@ -368,8 +367,7 @@ namespace CYDEVEX.Page
 
                 await WebService.Attest(eventRoundPairing.EventRoundPairingID, currentHole, "none");
 
-                var response = await WebService.GetEventGolferRoundScoring(eventRoundPairing);
-                eventGolferRoundScoring = response;
+                eventGolferRoundScoring = await WebService.GetEventGolferRoundScoring(eventRoundPairing);
                 var scoring = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(
                     eventGolferRoundScoring.Golfers.Select((g, i) =>
                         new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex,

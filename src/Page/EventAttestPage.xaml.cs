@@ -295,8 +295,7 @@ namespace CYDEVEX.Page
 
                 // After attesting, scoring is fetched again so the attest flags and scores match
                 // the server. The wait popup closes only after the list and buttons are rebuilt.
-                var response = await API.WebService.GetEventGolferRoundScoring(eventRoundPairing);
-                eventGolferRoundScoring = response;
+                eventGolferRoundScoring = await API.WebService.GetEventGolferRoundScoring(eventRoundPairing);
 
                 var list = new ObservableCollection<Model.EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(
                     eventGolferRoundScoring.Golfers.Select((g, i) => new Model.EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex, false, !isScramble() || i == 0)));
@@ -319,8 +318,7 @@ namespace CYDEVEX.Page
                 // Sending "none" clears the attest for this hole.
                 await API.WebService.Attest(eventRoundPairing.EventRoundPairingID, currentHole, "none");
 
-                var response = await API.WebService.GetEventGolferRoundScoring(eventRoundPairing);
-                eventGolferRoundScoring = response;
+                eventGolferRoundScoring = await API.WebService.GetEventGolferRoundScoring(eventRoundPairing);
 
                 var list = new ObservableCollection<Model.EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(
                     eventGolferRoundScoring.Golfers.Select((g, i) => new Model.EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, g, eventGolferRoundScoring.Holes[pkrHole.SelectedIndex], pkrHole.SelectedIndex, false, !isScramble() || i == 0)));

@@ -853,12 +853,10 @@ namespace CYDEVEX.Page
             {
                 ct.ThrowIfCancellationRequested();
 
-                var updatePairing = eventRoundPairing;
                 // Both fields are written before the cancel check. The list is then rebuilt on the
                 // main thread.
-                eventGolferRoundScoring = await WebService.GetEventGolferRoundScoring(updatePairing);
-                var leaderboardResponse = await WebService.GetEventTeamFourBallLeaderboardHtml(eventRoundPairing.EventRound.Event, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber));
-                leaderboard = leaderboardResponse;
+                eventGolferRoundScoring = await WebService.GetEventGolferRoundScoring(eventRoundPairing);
+                leaderboard = await WebService.GetEventTeamFourBallLeaderboardHtml(eventRoundPairing.EventRound.Event, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber));
 
                 if (App.CurrentApp.DuplicateFound)
                 {
@@ -1011,10 +1009,8 @@ namespace CYDEVEX.Page
             isUpdating = true;
 
             await Navigation.PushPopupAsync(new WaitPage("Fetching event scoring"));
-            var updatePairing = eventRoundPairing;
-            var response = await WebService.GetEventGolferRoundScoring(updatePairing);
-            var leaderboardResponse = await WebService.GetEventTeamFourBallLeaderboardHtml(eventRoundPairing.EventRound.Event, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber));
-            leaderboard = leaderboardResponse;
+            var response = await WebService.GetEventGolferRoundScoring(eventRoundPairing);
+            leaderboard = await WebService.GetEventTeamFourBallLeaderboardHtml(eventRoundPairing.EventRound.Event, Convert.ToInt32(eventRoundPairing.EventRound.RoundNumber));
 
             // If a duplicate is found, IsRefreshing and isUpdating stay set, so timer refreshes
             // keep being skipped.

@@ -1152,8 +1152,7 @@ namespace CYDEVEX.Page
 
             if (User.Current.HoleAttests != null)
             {
-                var shouldShow = User.Current.HoleAttests.ShouldNotifyMarked(hole);
-                return shouldShow;
+                return User.Current.HoleAttests.ShouldNotifyMarked(hole);
             }
 
             return false;
