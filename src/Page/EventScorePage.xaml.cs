@@ -407,13 +407,13 @@ namespace CYDEVEX.Page
 
                         if (team != null && isFoursomes())
                         {
-                            var temp = new List<string>();
+                            var names = new List<string>();
                             foreach (var teamGolfer in eventGolferRoundScoring.Golfers)
                             {
                                 var eventTeam = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(teamGolfer.EventGolferID)));
                                 if (eventTeam != null && eventTeam.EventTeamId == team.EventTeamId)
                                 {
-                                    temp.Add(teamGolfer.Name);
+                                    names.Add(teamGolfer.Name);
                                 }
                             }
                             // Foursomes rows show every member of the team, in Golfers order,
@@ -421,7 +421,7 @@ namespace CYDEVEX.Page
                             // a later hole change would join the joined name again.
                             if (!golfer.isFoursome)
                             {
-                                golfer.Name = string.Join("|", temp);
+                                golfer.Name = string.Join("|", names);
                             }
                             golfer.isTeam = true;
                             golfer.isFoursome = true;
@@ -678,8 +678,8 @@ namespace CYDEVEX.Page
                                 // teammates, so one entry can update the whole team.
                                 if (golfer.EventRoundID != golferHole.EventRoundID && currentEventTeam != null && currentEventTeam.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
                                 {
-                                    var currentTimes = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
-                                    allGolferHoles.Add(currentTimes);
+                                    var teammateHole = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
+                                    allGolferHoles.Add(teammateHole);
                                 }
                             }
                             Navigation.PushPopupAsync(new PuttingPage(golferHole, allGolferHoles, eventRoundPairing.EventRound.Event), true);
@@ -728,8 +728,8 @@ namespace CYDEVEX.Page
                             {
                                 if (golfer.EventRoundID != golferHole.EventRoundID && currentEventTeam != null && currentEventTeam.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)))
                                 {
-                                    var currentTimes = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
-                                    allGolferHoles.Add(currentTimes);
+                                    var teammateHole = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
+                                    allGolferHoles.Add(teammateHole);
                                 }
                             }
                             var page = new ScoringPage(golferHole, allGolferHoles, round);
@@ -858,36 +858,36 @@ namespace CYDEVEX.Page
 
                         foreach (var golfer in eventGolferRoundScoring.Golfers)
                         {
-                            var e = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
+                            var team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
 
-                            if (e == null || !allEventTeams.Contains(e))
+                            if (team == null || !allEventTeams.Contains(team))
                             {
 
-                                allEventTeams.Add(e);
+                                allEventTeams.Add(team);
 
-                                if (e != null && isFoursomes())
+                                if (team != null && isFoursomes())
                                 {
-                                    var temp = new List<string>();
+                                    var names = new List<string>();
                                     foreach (var teamGolfer in eventGolferRoundScoring.Golfers)
                                     {
                                         var eventTeam = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(teamGolfer.EventGolferID)));
-                                        if (eventTeam != null && eventTeam.EventTeamId == e.EventTeamId)
+                                        if (eventTeam != null && eventTeam.EventTeamId == team.EventTeamId)
                                         {
-                                            temp.Add(teamGolfer.Name);
+                                            names.Add(teamGolfer.Name);
                                         }
                                     }
-                                    golfer.Name = string.Join("|", temp);
+                                    golfer.Name = string.Join("|", names);
                                     golfer.isTeam = true;
                                     golfer.isFoursome = true;
                                 }
-                                else if (e != null && isScramble())
+                                else if (team != null && isScramble())
                                 {
-                                    golfer.Name = e.Name;
+                                    golfer.Name = team.Name;
                                     golfer.isTeam = true;
                                 }
-                                else if (e != null)
+                                else if (team != null)
                                 {
-                                    golfer.Name = e.Name;
+                                    golfer.Name = team.Name;
                                 }
 
                                 var holeRow = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
@@ -998,34 +998,34 @@ namespace CYDEVEX.Page
                 var tempObservableList = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>();
                 foreach (var golfer in eventGolferRoundScoring.Golfers)
                 {
-                    var e = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
-                    if (e == null || !allEventTeams.Contains(e))
+                    var team = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(golfer.EventGolferID)));
+                    if (team == null || !allEventTeams.Contains(team))
                     {
-                        allEventTeams.Add(e);
+                        allEventTeams.Add(team);
 
-                        if (e != null && isFoursomes())
+                        if (team != null && isFoursomes())
                         {
-                            var temp = new List<string>();
+                            var names = new List<string>();
                             foreach (var teamGolfer in eventGolferRoundScoring.Golfers)
                             {
                                 var eventTeam = eventTeams.FirstOrDefault(p => p.EventGolferIds.Contains(Convert.ToInt32(teamGolfer.EventGolferID)));
-                                if (eventTeam != null && eventTeam.EventTeamId == e.EventTeamId)
+                                if (eventTeam != null && eventTeam.EventTeamId == team.EventTeamId)
                                 {
-                                    temp.Add(teamGolfer.Name);
+                                    names.Add(teamGolfer.Name);
                                 }
                             }
-                            golfer.Name = string.Join("|", temp);
+                            golfer.Name = string.Join("|", names);
                             golfer.isTeam = true;
                             golfer.isFoursome = true;
                         }
-                        else if (e != null && isScramble())
+                        else if (team != null && isScramble())
                         {
-                            golfer.Name = e.Name;
+                            golfer.Name = team.Name;
                             golfer.isTeam = true;
                         }
-                        else if (e != null)
+                        else if (team != null)
                         {
-                            golfer.Name = e.Name;
+                            golfer.Name = team.Name;
                         }
 
                         var holeRow = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, selectedHole, currentHoleIndex, false, true);
