@@ -167,14 +167,14 @@ namespace CYDEVEX.Page
             {
                 // Matching is by FourBallTeamId against the leaderboard row ID. Taking the last
                 // match means a team of two golfers becomes golfer, golfer, team row.
-                EventGolferRoundScoring.EventGolferRoundScoringGolferHole hazard = items.LastOrDefault(p => p.FourBallTeamId == leaderboardItem.ID);
-                if (hazard != null)
+                EventGolferRoundScoring.EventGolferRoundScoringGolferHole match = items.LastOrDefault(p => p.FourBallTeamId == leaderboardItem.ID);
+                if (match != null)
                 {
-                    int hazardIndex = items.IndexOf(hazard);
-                    if (hazardIndex >= 0)
+                    int matchIndex = items.IndexOf(match);
+                    if (matchIndex >= 0)
                     {
-                        EventGolferRoundScoring.EventGolferRoundScoringGolferHole holeRow = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(leaderboardItem);
-                        items.Insert(hazardIndex + 1, holeRow);
+                        EventGolferRoundScoring.EventGolferRoundScoringGolferHole teamRow = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(leaderboardItem);
+                        items.Insert(matchIndex + 1, teamRow);
                     }
                 }
             }
@@ -183,11 +183,11 @@ namespace CYDEVEX.Page
             // leaderboard row's Overall value onto it.
             foreach (EventLeaderboardHtmlRow leaderboardItem in leaderboard.LeaderboardRows)
             {
-                EventGolferRoundScoring.EventGolferRoundScoringGolferHole hazard = items.FirstOrDefault(p => p.Leaderboard != null && p.Leaderboard.ID == leaderboardItem.ID);
+                EventGolferRoundScoring.EventGolferRoundScoringGolferHole teamRow = items.FirstOrDefault(p => p.Leaderboard != null && p.Leaderboard.ID == leaderboardItem.ID);
 
-                if (hazard != null)
+                if (teamRow != null)
                 {
-                    hazard.Leaderboard.Overall = leaderboardItem.Overall;
+                    teamRow.Leaderboard.Overall = leaderboardItem.Overall;
                 }
             }
 
@@ -377,12 +377,12 @@ namespace CYDEVEX.Page
             }
             items = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>(items.OrderBy(p => p.FourBallTeamId));
             foreach (EventLeaderboardHtmlRow leaderboardItem in leaderboard.LeaderboardRows) {
-                EventGolferRoundScoring.EventGolferRoundScoringGolferHole hazard = items.LastOrDefault(p => p.FourBallTeamId == leaderboardItem.ID);
-                if (hazard != null) {
-                    int hazardIndex = items.IndexOf(hazard);
-                    if (hazardIndex >= 0) {
-                        EventGolferRoundScoring.EventGolferRoundScoringGolferHole holeRow = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(leaderboardItem);
-                        items.Insert(hazardIndex + 1, holeRow);
+                EventGolferRoundScoring.EventGolferRoundScoringGolferHole match = items.LastOrDefault(p => p.FourBallTeamId == leaderboardItem.ID);
+                if (match != null) {
+                    int matchIndex = items.IndexOf(match);
+                    if (matchIndex >= 0) {
+                        EventGolferRoundScoring.EventGolferRoundScoringGolferHole teamRow = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(leaderboardItem);
+                        items.Insert(matchIndex + 1, teamRow);
                     }
                 }
             }
@@ -395,7 +395,7 @@ namespace CYDEVEX.Page
             {
                 EventGolferRoundScoring.EventGolferRoundScoringGolferHole hole = (EventGolferRoundScoring.EventGolferRoundScoringGolferHole)lstGolfers.SelectedItem;
 
-                // Must not be a hazard/leaderboard
+                // Must not be a team row/leaderboard
                 if (hole != null && hole.Leaderboard == null)
                 {
                     // The tapped row is matched back to its golfer by EventRoundID. The scorecard
