@@ -446,14 +446,14 @@ namespace CYDEVEX.Page
                 return false;
             }
 
-            var itemRow = eventGolferRoundScoring.Golfers.FirstOrDefault(p => p.EventRoundID == golferHole.EventRoundID);
+            var golfer = eventGolferRoundScoring.Golfers.FirstOrDefault(p => p.EventRoundID == golferHole.EventRoundID);
 
-            var IsOpen = itemRow.IsOpen;
+            var isOpen = golfer.IsOpen;
 
-            if (!IsOpen)
+            if (!isOpen)
                 DisplayAlert("Scoring Closed", "Scoring has been closed for this user.", "OK");
 
-            return IsOpen;
+            return isOpen;
         }
 
         /// <summary>

@@ -375,8 +375,8 @@ namespace CYDEVEX.Page
 
             // FirstOrDefault gives null when nothing matches, and reading IsOpen on that null
             // throws.
-            var e = eventGolferRoundScoring.Golfers.FirstOrDefault(p => p.EventRoundID == golferHole.EventRoundID);
-            var isOpen = e.IsOpen;
+            var golfer = eventGolferRoundScoring.Golfers.FirstOrDefault(p => p.EventRoundID == golferHole.EventRoundID);
+            var isOpen = golfer.IsOpen;
             if (!isOpen)
             {
                 DisplayAlert("Scoring Closed", "Scoring has been closed for this user.", "OK");

@@ -425,15 +425,15 @@ namespace CYDEVEX.Page
             }
 
             var golfer = eventGolferRoundScoring.Golfers.FirstOrDefault(p => p.EventRoundID == golferHole.EventRoundID);
-            var rc = golfer.IsOpen;
-            if (rc == false)
+            var isOpen = golfer.IsOpen;
+            if (isOpen == false)
             {
                 // The alert is not awaited, so the method returns while the alert is still
                 // showing.
                 DisplayAlert("Scoring Closed", "Scoring has been closed for this user.", "OK");
             }
 
-            return rc;
+            return isOpen;
         }
 
         /// <summary>
