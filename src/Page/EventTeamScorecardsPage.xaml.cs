@@ -75,10 +75,10 @@ namespace CYDEVEX.Page
                 {
                     // Each team round needs a golfer scoring with the same round number; a team round
                     // without one gets no page. RoundNumber is converted to int to match Team.Round.
-                    var eventGolfer = eventGolfersResponse.FirstOrDefault(p => Convert.ToInt32(p.EventGolferRound.RoundNumber) == eventTeamRound.Team.Round);
+                    var golferRoundScoring = eventGolfersResponse.FirstOrDefault(p => Convert.ToInt32(p.EventGolferRound.RoundNumber) == eventTeamRound.Team.Round);
                     // One page per team round, in the order the service returns them.
-                    if (eventGolfer != null)
-                        this.Children.Add(new EventTeamScorecardPage(eventGolfer, eventTeamRound));
+                    if (golferRoundScoring != null)
+                        this.Children.Add(new EventTeamScorecardPage(golferRoundScoring, eventTeamRound));
                 }
             }
 
