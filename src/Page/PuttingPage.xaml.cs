@@ -86,9 +86,9 @@ namespace CYDEVEX.Page {
         }
 
         void Putt_Clicked(object sender, System.EventArgs e) {
-            var putt = sender as Button;
-            if (putt != null) {
-                updateValue = putt.Text;
+            var button = sender as Button;
+            if (button != null) {
+                updateValue = button.Text;
                 UpdateEventRoundPutt_Requested(this, System.EventArgs.Empty);
             }
         }

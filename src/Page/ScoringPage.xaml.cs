@@ -104,9 +104,9 @@ namespace CYDEVEX.Page {
         }
 
         void Score_Clicked(object sender, EventArgs e) {
-            var score = sender as Button;
-            if (score != null) {
-                updateValue = score.Text;
+            var button = sender as Button;
+            if (button != null) {
+                updateValue = button.Text;
                 UpdateEventRoundScore_Requested(this, EventArgs.Empty);
             }
         }
