@@ -164,7 +164,7 @@ namespace CYDEVEX.Page
             int parFourHolesPlayedIn = 0;
             
             int parFourFairways = 0;
-            int parFourGIRs = 0;
+            int girHitCount = 0;
             int totalPutts = 0;
             int totalHolesWithPutts = 0;
 
@@ -180,7 +180,7 @@ namespace CYDEVEX.Page
                 parFourHolesPlayedIn += holesIn.Where(p => Convert.ToInt32(p.Par) > 3).Count();
 
                 parFourFairways += golfer.Fairways.Sum(p => Convert.ToInt32(p));
-                parFourGIRs += golfer.GIRs.Sum(p => Convert.ToInt32(p));
+                girHitCount += golfer.GIRs.Sum(p => Convert.ToInt32(p));
                 // A negative putt value is treated as not recorded. It adds nothing to the putt
                 // total and is left out of the hole count used for the average.
                 totalPutts += golfer.Putts.Sum(p => Convert.ToInt32(p) >= 0 ? Convert.ToInt32(p) : 0);
@@ -201,9 +201,9 @@ namespace CYDEVEX.Page
             // card from dividing by zero, and such a card shows 0%.
             if (holesPlayed > 0)
             {
-                percGIR = ((double)parFourGIRs / (double)holesPlayed);
+                percGIR = ((double)girHitCount / (double)holesPlayed);
             }
-            lblStatsGIR.Text = String.Format("GIR {0}/{1} ({2:P0})", parFourGIRs, holesPlayed, percGIR);
+            lblStatsGIR.Text = String.Format("GIR {0}/{1} ({2:P0})", girHitCount, holesPlayed, percGIR);
 
             // For example, 30 putts over 16 recorded holes shows "PUTTS 1.88 (30)". With no
             // recorded holes only the label is shown.
