@@ -95,8 +95,8 @@ namespace CYDEVEX.Page
                 {
                     // The picker's selected index is used directly as the index into Holes, so the
                     // two stay aligned.
-                    int selectedHole = pkrHole.SelectedIndex;
-                    EventGolferRoundScoringHole hole = eventGolferRoundScoring.Holes[selectedHole];
+                    int selectedHoleIndex = pkrHole.SelectedIndex;
+                    EventGolferRoundScoringHole hole = eventGolferRoundScoring.Holes[selectedHoleIndex];
                     List<EventTeam> processedTeams = new List<EventTeam>();
                     ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole> scrambleItems = new ObservableCollection<EventGolferRoundScoring.EventGolferRoundScoringGolferHole>();
                     foreach (EventGolferRoundScoringGolfer golfer in eventGolferRoundScoring.Golfers)
@@ -140,7 +140,7 @@ namespace CYDEVEX.Page
                                 golfer.Name = team.Name;
                             }
 
-                            EventGolferRoundScoring.EventGolferRoundScoringGolferHole scrambleItem = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, hole, selectedHole, false, true);
+                            EventGolferRoundScoring.EventGolferRoundScoringGolferHole scrambleItem = new EventGolferRoundScoring.EventGolferRoundScoringGolferHole(eventRoundPairing.EventRound.Event, golfer, hole, selectedHoleIndex, false, true);
                             scrambleItems.Add(scrambleItem);
                         }
                     }
