@@ -23,7 +23,7 @@ namespace CYDEVEX.Page
             lblTitle.Text = this.event_.Name;
             lblDate.Text = this.event_.Date;
             lblCourse.Text = this.event_.CourseNames;
-            lblIdentifer.Text = string.Format("Event code: {0}", this.event_.EventID);
+            lblIdentifier.Text = string.Format("Event code: {0}", this.event_.EventID);
 
             List<PageItem> items = new List<PageItem>();
             // The menu has a single entry, and selection is matched on its Title text, so the two

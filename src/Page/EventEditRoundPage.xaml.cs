@@ -28,7 +28,7 @@ namespace CYDEVEX.Page
             lblTitle.Text = this.event_.Name;
             lblDate.Text = this.event_.Date;
             lblCourse.Text = this.event_.CourseNames;
-            lblIdentifer.Text = string.Format("Event code: {0}", this.event_.EventID);
+            lblIdentifier.Text = string.Format("Event code: {0}", this.event_.EventID);
 
             GetEventRounds_Requested(this.event_, null);
         }

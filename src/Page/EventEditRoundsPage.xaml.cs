@@ -24,7 +24,7 @@ namespace CYDEVEX.Page
             lblTitle.Text = this.event_.Name;
             lblDate.Text = this.event_.Date;
             lblCourse.Text = this.event_.CourseNames;
-            lblIdentifer.Text = string.Format("Event code: {0}", this.event_.EventID);
+            lblIdentifier.Text = string.Format("Event code: {0}", this.event_.EventID);
 
             // Fire-and-forget: the list fills in after the constructor returns, once the fetch
             // completes.

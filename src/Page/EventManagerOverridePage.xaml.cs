@@ -30,7 +30,7 @@ namespace CYDEVEX.Page
             lblTitle.Text = this.event_.Name;
             lblDate.Text = this.event_.Date;
             lblCourse.Text = this.event_.CourseNames;
-            lblIdentifer.Text = $"Event code: {this.event_.EventID}";
+            lblIdentifier.Text = $"Event code: {this.event_.EventID}";
 
             // Seeds appears only for seeded events, so the list holds two or three entries and
             // selection must go by title rather than by position.

@@ -28,7 +28,7 @@ namespace CYDEVEX.Page
             lblTitle.Text = this.event_.Name;
             lblDate.Text = this.event_.Date;
             lblCourse.Text = this.event_.CourseNames;
-            lblIdentifer.Text = $"Event code: {this.event_.EventID}";
+            lblIdentifier.Text = $"Event code: {this.event_.EventID}";
 
             if(fetchMetaData)
             {
