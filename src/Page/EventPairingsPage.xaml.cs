@@ -92,7 +92,7 @@ namespace CYDEVEX.Page
 					}
 				}
 				this.eventRoundPairings = pairings;
-				lstParings.ItemsSource = pairings;
+				lstPairings.ItemsSource = pairings;
 				return;
 			}
 			else if (eventRound.Event?.SecureScoring == true)
@@ -101,7 +101,7 @@ namespace CYDEVEX.Page
 
 			// Non-attest lists are always shown through Sort so they follow the current sort
 			// column and direction.
-			lstParings.ItemsSource = Sort(eventRoundPairings);
+			lstPairings.ItemsSource = Sort(eventRoundPairings);
 		}
 
 		//-------------------
@@ -121,7 +121,7 @@ namespace CYDEVEX.Page
 
 			await Navigation.PopPopupAsync();
             this.ProcessGetEventRoundPairingsResponse(response);
-            lstParings.IsRefreshing = false;
+            lstPairings.IsRefreshing = false;
         }
 
         //------------
@@ -136,11 +136,11 @@ namespace CYDEVEX.Page
             {
                 // Filters from the fetched set (in attest mode, the attest subset), then sorts, so
                 // the active sort order survives each keystroke.
-                this.lstParings.ItemsSource = Sort(eventRoundPairings.Where(p => p.Matches(query)));
+                this.lstPairings.ItemsSource = Sort(eventRoundPairings.Where(p => p.Matches(query)));
             }
             else
             {
-                this.lstParings.ItemsSource = Sort(eventRoundPairings);
+                this.lstPairings.ItemsSource = Sort(eventRoundPairings);
             }
         }
 
@@ -161,9 +161,9 @@ namespace CYDEVEX.Page
 
         private async void Pairing_ItemSelected(object sender, EventArgs e)
         {
-            if (lstParings.SelectedItem != null)
+            if (lstPairings.SelectedItem != null)
             {
-                EventRoundPairing pairing = (EventRoundPairing)lstParings.SelectedItem;
+                EventRoundPairing pairing = (EventRoundPairing)lstPairings.SelectedItem;
                 if (pairing != null)
                 {
                     if (isAttest)
@@ -186,7 +186,7 @@ namespace CYDEVEX.Page
             }
 
             // Clearing the selection lets the same row be tapped again to reopen it.
-            lstParings.SelectedItem = null;
+            lstPairings.SelectedItem = null;
         }
 
         public async void OnOutOfPositionTouched(object sender, EventArgs e)
@@ -226,7 +226,7 @@ namespace CYDEVEX.Page
 			SortBy.Sort = EventPairingSortBy.SortBy.Hole;
 			// Sorts what is currently shown, so a search filter or attest subset is kept rather
 			// than replaced by the full list.
-			lstParings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstParings.ItemsSource);
+			lstPairings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstPairings.ItemsSource);
 		}
 
 		public void BtnSortTime_Clicked(object sender, EventArgs e)
@@ -240,7 +240,7 @@ namespace CYDEVEX.Page
 				SortBy.Desc = !SortBy.Desc;
 			}
 			SortBy.Sort = EventPairingSortBy.SortBy.StartTime;
-			lstParings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstParings.ItemsSource);
+			lstPairings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstPairings.ItemsSource);
 		}
 
 		public void BtnSortThru_Clicked(object sender, EventArgs e)
@@ -254,7 +254,7 @@ namespace CYDEVEX.Page
 				SortBy.Desc = !SortBy.Desc;
 			}
 			SortBy.Sort = EventPairingSortBy.SortBy.Thru;			
-			lstParings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstParings.ItemsSource);
+			lstPairings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstPairings.ItemsSource);
 		}
 
 		public void BtnSortPace_Clicked(object sender, EventArgs e)
@@ -268,7 +268,7 @@ namespace CYDEVEX.Page
 				SortBy.Desc = !SortBy.Desc;
 			}
 			SortBy.Sort = EventPairingSortBy.SortBy.Pace;
-			lstParings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstParings.ItemsSource);
+			lstPairings.ItemsSource = Sort((IEnumerable<EventRoundPairing>)lstPairings.ItemsSource);
 		}
 
 		public IEnumerable<EventRoundPairing> Sort(IEnumerable<EventRoundPairing> pairings)
