@@ -118,10 +118,10 @@ namespace CYDEVEX.Page
             var response = await WebService.GetEventRoundPairings(round);
 
             EventRoundPairing myPairing = null;
-            int paringCount = 0;
+            int pairingCount = 0;
 
             // A golfer entry matches when it contains both the user's first and last name,
-            // ignoring case. paringCount counts every match in every pairing. Two or more matches
+            // ignoring case. pairingCount counts every match in every pairing. Two or more matches
             // fall back to the full pairings list, as does no match.
             foreach (var pairing in response)
             {
@@ -130,12 +130,12 @@ namespace CYDEVEX.Page
                     if (golfer.ToLower().Contains(User.Current.FirstName.ToLower()) && golfer.ToLower().Contains(User.Current.LastName.ToLower()))
                     {
                         myPairing = pairing;
-                        paringCount++;
+                        pairingCount++;
                     }
                 }
             }
 
-            if (myPairing == null || paringCount > 1)
+            if (myPairing == null || pairingCount > 1)
             {
                 await Navigation.PopPopupAsync();
                 Navigation.PushAsync(new EventPairingsPage(round, isAttest));
