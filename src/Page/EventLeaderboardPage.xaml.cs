@@ -38,8 +38,8 @@ namespace CYDEVEX.Page {
             }
             pkrRound.SelectedIndex = 0;
             // Rows 1, 3, 5 and so on are flagged odd for alternating row styling.
-            for(int i1 = 0; i1 < eventLeaderboard.LeaderboardRows.Count; i1++) {
-                eventLeaderboard.LeaderboardRows[i1].IsOddRow = i1 % 2 != 0;
+            for(int rowIndex = 0; rowIndex < eventLeaderboard.LeaderboardRows.Count; rowIndex++) {
+                eventLeaderboard.LeaderboardRows[rowIndex].IsOddRow = rowIndex % 2 != 0;
             }
             // The round column is shown only when the leaderboard has more than one round.
             if(eventLeaderboard.EventLeaderboard.Rounds != null && eventLeaderboard.EventLeaderboard.Rounds.Count > 1) {
@@ -102,8 +102,8 @@ namespace CYDEVEX.Page {
         void Process_GetEventLeaderboardHtmlResponse(EventLeaderboardHtml response) {
             if(response != null) {
                 eventLeaderboard = response;
-                for(int i1 = 0; i1 < eventLeaderboard.LeaderboardRows.Count; i1++) {
-                    eventLeaderboard.LeaderboardRows[i1].IsOddRow = i1 % 2 != 0;
+                for(int rowIndex = 0; rowIndex < eventLeaderboard.LeaderboardRows.Count; rowIndex++) {
+                    eventLeaderboard.LeaderboardRows[rowIndex].IsOddRow = rowIndex % 2 != 0;
                 }
                 if(eventLeaderboard.EventLeaderboard.Rounds != null && eventLeaderboard.EventLeaderboard.Rounds.Count > 1) {
                     roundColumn.Width = new GridLength(41);
