@@ -140,12 +140,12 @@ namespace CYDEVEX.Page {
         /// Rounds). The selection is cleared so the same row can be tapped again.
         /// </summary>
         void Leaderboard_ItemSelected(object sender,EventArgs e) {
-            var go = lstLeaderboard.SelectedItem as EventLeaderboardHtmlRow;
-            if(go != null && !string.IsNullOrEmpty(go.ID)) {
+            var row = lstLeaderboard.SelectedItem as EventLeaderboardHtmlRow;
+            if(row != null && !string.IsNullOrEmpty(row.ID)) {
                 if(eventLeaderboard.LeaderboardGoto == "team") {
                     Navigation.PushAsync(new EventLeaderboardTeamPage(new EventLeaderboard() {
-                        TeamID = go.ID,
-                        TeamName = go.Name,
+                        TeamID = row.ID,
+                        TeamName = row.Name,
                         Index = eventLeaderboard.EventLeaderboard.Index,
                         LeaderboardID = eventLeaderboard.EventLeaderboard.LeaderboardID,
                         Type = eventLeaderboard.EventLeaderboard.Type,
@@ -157,8 +157,8 @@ namespace CYDEVEX.Page {
                 }
                 else if(eventLeaderboard.LeaderboardGoto == "scorecard") {
                     Navigation.PushAsync(new EventScorecardsPage(new EventGolfer() {
-                        EventGolferID = go.ID,
-                        Name = go.Name,
+                        EventGolferID = row.ID,
+                        Name = row.Name,
                         Event = eventLeaderboard.EventLeaderboard.Event
                     },Convert.ToInt32(parent.RoundIndex)));
                 }
