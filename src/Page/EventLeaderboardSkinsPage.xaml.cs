@@ -78,11 +78,11 @@ namespace CYDEVEX.Page
                 mobileBannerImage.Source = banner.ImageUrl;
             }
 
-            var swipedTapGestureRecognizer = new TapGestureRecognizer();
+            var tapGestureRecognizer = new TapGestureRecognizer();
 
             // Tap does nothing until a banner with a non-empty Url has been loaded, so the
             // recognizer can be attached before any banner exists.
-            swipedTapGestureRecognizer.Tapped += async (s, e) =>
+            tapGestureRecognizer.Tapped += async (s, e) =>
             {
                 if (banner != null && !string.IsNullOrEmpty(banner.Url))
                 {
@@ -90,7 +90,7 @@ namespace CYDEVEX.Page
                 }
             };
 
-            mobileBanner.GestureRecognizers.Add(swipedTapGestureRecognizer);
+            mobileBanner.GestureRecognizers.Add(tapGestureRecognizer);
         }
 
         protected override void OnAppearing()
