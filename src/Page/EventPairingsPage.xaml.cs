@@ -83,8 +83,8 @@ namespace CYDEVEX.Page
 				{
 					foreach (string golfer in pairing.Golfers)
 					{
-						string golfer2 = golfer.ToLower();
-						if (golfer2.Contains(firstName) && golfer2.Contains(lastName))
+						string golferName = golfer.ToLower();
+						if (golferName.Contains(firstName) && golferName.Contains(lastName))
 						{
 							// A pairing is added once for each golfer in it whose name matches.
 							pairings.Add(pairing);
