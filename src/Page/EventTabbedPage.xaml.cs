@@ -80,10 +80,10 @@ namespace CYDEVEX.Page
             {
                 // On each tab switch, the page shown inside the tab's navigation stack gets
                 // OnAppeared if it implements IApperable.
-                IApperable apperableCurrentPage = navPage.CurrentPage as IApperable;
-                if (apperableCurrentPage != null)
+                IApperable appearableCurrentPage = navPage.CurrentPage as IApperable;
+                if (appearableCurrentPage != null)
                 {
-                    apperableCurrentPage.OnAppeared();
+                    appearableCurrentPage.OnAppeared();
                 }
             }
         }
