@@ -531,17 +531,15 @@ namespace CYDEVEX.Page
 		/// </summary>
 		void ProcessListEventsUpdatedResponse (IEnumerable<Event> response, bool autoChange)
 		{
-			var r = response;
-
 			if (eventTypeShown == -1) {
 
-				var items = r.Where(e => e.RelativeTimeID == -1).OrderByDescending(e => e.DateTime).ToList();
+				var items = response.Where(e => e.RelativeTimeID == -1).OrderByDescending(e => e.DateTime).ToList();
 
 				pastEvents.AddRange(items);
 
 			} else if (eventTypeShown == 1) {
 
-				var items = r.Where(e => e.RelativeTimeID == 1).OrderBy(e => e.DateTime).ToList();
+				var items = response.Where(e => e.RelativeTimeID == 1).OrderBy(e => e.DateTime).ToList();
 
 				futureEvents.AddRange(items);
 			}

@@ -557,10 +557,8 @@ namespace CYDEVEX.Page
             }
         }
         
-        void ProcessListEventsUpdatedResponse(IEnumerable<Event> allEvents, bool autoChange)
+        void ProcessListEventsUpdatedResponse(IEnumerable<Event> response, bool autoChange)
         {
-            var response = allEvents;
-            
             if (eventTypeShown == -1)
             {
                 // Only events for the visible tab are kept from a page. Events in the response for
