@@ -24,7 +24,7 @@ namespace CYDEVEX.Page
 
 		bool ticketEnabled = false;
 		bool seasonEnabled = false;
-		int eventTypeShown = 0;
+		int eventTypeShown = (int)Event.RelativeTime.Live;
 		bool pastComplete = false;
 		bool futureComplete = false;
 
@@ -82,9 +82,9 @@ namespace CYDEVEX.Page
 			// Appends rather than replaces, so callers that want a fresh result must swap in new
 			// collections first, as search and refresh do. Past events run newest first; today and
 			// upcoming run soonest first.
-			pastEvents.AddRange (events.Where (e => e.RelativeTimeID == -1).OrderByDescending (e => e.DateTime).ToList ());
-			todayEvents.AddRange (events.Where (e => e.RelativeTimeID == 0).OrderBy (e => e.DateTime).ToList ());
-			futureEvents.AddRange (events.Where (e => e.RelativeTimeID == 1).OrderBy (e => e.DateTime).ToList ());
+			pastEvents.AddRange (events.Where (e => e.RelativeTimeID == (int)Event.RelativeTime.Past).OrderByDescending (e => e.DateTime).ToList ());
+			todayEvents.AddRange (events.Where (e => e.RelativeTimeID == (int)Event.RelativeTime.Live).OrderBy (e => e.DateTime).ToList ());
+			futureEvents.AddRange (events.Where (e => e.RelativeTimeID == (int)Event.RelativeTime.Future).OrderBy (e => e.DateTime).ToList ());
 
 			// Only an unfiltered load is kept as the saved set; clearing the search box restores
 			// these same collection instances, so paged additions to them stay visible.
@@ -354,19 +354,19 @@ namespace CYDEVEX.Page
 
 		void BtnPast_Clicked(object sender, EventArgs e)
 		{
-			eventTypeShown = -1;
+			eventTypeShown = (int)Event.RelativeTime.Past;
 			ConfigureEventButtons ();
 		}
 
 		void BtnToday_Clicked(object sender, EventArgs e)
 		{
-			eventTypeShown = 0;
+			eventTypeShown = (int)Event.RelativeTime.Live;
 			ConfigureEventButtons ();
 		}
 
 		void BtnUpcoming_Clicked(object sender, EventArgs e)
 		{
-			eventTypeShown = 1;
+			eventTypeShown = (int)Event.RelativeTime.Future;
 			ConfigureEventButtons ();
 		}
 
@@ -378,15 +378,15 @@ namespace CYDEVEX.Page
 				
 				if (todayEvents.Count () > 0) {
 
-					eventTypeShown = 0;
+					eventTypeShown = (int)Event.RelativeTime.Live;
 
 				} else if (futureEvents.Count () > 0) {
 
-					eventTypeShown = 1;
+					eventTypeShown = (int)Event.RelativeTime.Future;
 
 				} else {
 					
-					eventTypeShown = -1;
+					eventTypeShown = (int)Event.RelativeTime.Past;
 				}
 
 			}
@@ -402,7 +402,7 @@ namespace CYDEVEX.Page
 			var middleButton = grdFilterEvents.Children.Where (c => Grid.GetRow (c) == 0 && Grid.GetColumn (c) == 1).FirstOrDefault() as Button;
 			var rightButton = grdFilterEvents.Children.Where (c => Grid.GetRow (c) == 0 && Grid.GetColumn (c) == 2).FirstOrDefault() as Button;
 
-			if (eventTypeShown == -1) {
+			if (eventTypeShown == (int)Event.RelativeTime.Past) {
 
 				leftButton.BackgroundColor = App.CurrentApp.Theme.ActionColor;
 				leftButton.TextColor = Color.White;
@@ -415,7 +415,7 @@ namespace CYDEVEX.Page
 
 				lstEvent.ItemsSource = pastEvents;
 
-			} else if (eventTypeShown == 0) {
+			} else if (eventTypeShown == (int)Event.RelativeTime.Live) {
 
 				leftButton.BackgroundColor = Color.Transparent;
 				leftButton.TextColor = App.CurrentApp.Theme.ActionColor;
@@ -428,7 +428,7 @@ namespace CYDEVEX.Page
 
 				lstEvent.ItemsSource = todayEvents;
 
-			} else if (eventTypeShown == 1) {
+			} else if (eventTypeShown == (int)Event.RelativeTime.Future) {
 
 				leftButton.BackgroundColor = Color.Transparent;
 				leftButton.TextColor = App.CurrentApp.Theme.ActionColor;
@@ -452,7 +452,7 @@ namespace CYDEVEX.Page
 		{
 			var item = e.Item as Event;
 
-			if (eventTypeShown == -1 && !pastComplete) {
+			if (eventTypeShown == (int)Event.RelativeTime.Past && !pastComplete) {
 
 				if (pastEvents != null && pastEvents.Count > 0 && pastEvents.Last ().EventID == item.EventID) {
 					
@@ -481,7 +481,7 @@ namespace CYDEVEX.Page
 
 					ProcessListEventsUpdatedResponse (response, true);
 
-					if (!response.Any (ev => ev.RelativeTimeID == -1)) {
+					if (!response.Any (ev => ev.RelativeTimeID == (int)Event.RelativeTime.Past)) {
 						// A page with no events of this tab's kind marks the list complete: each
 						// kind is paged on its own, so no later page holds any.
 						pastComplete = true;
@@ -489,7 +489,7 @@ namespace CYDEVEX.Page
 				}
 
 
-			} else if (eventTypeShown == 1 && !futureComplete) {
+			} else if (eventTypeShown == (int)Event.RelativeTime.Future && !futureComplete) {
 
 				if (futureEvents != null && futureEvents.Count > 0 && futureEvents.Last ().EventID == item.EventID) {
 					
@@ -516,7 +516,7 @@ namespace CYDEVEX.Page
 
 					ProcessListEventsUpdatedResponse (response, true);
 
-					if (!response.Any (ev => ev.RelativeTimeID == 1)) {
+					if (!response.Any (ev => ev.RelativeTimeID == (int)Event.RelativeTime.Future)) {
 						futureComplete = true;
 					}
 				}
@@ -531,15 +531,15 @@ namespace CYDEVEX.Page
 		/// </summary>
 		void ProcessListEventsUpdatedResponse (IEnumerable<Event> response, bool autoChange)
 		{
-			if (eventTypeShown == -1) {
+			if (eventTypeShown == (int)Event.RelativeTime.Past) {
 
-				var items = response.Where(e => e.RelativeTimeID == -1).OrderByDescending(e => e.DateTime).ToList();
+				var items = response.Where(e => e.RelativeTimeID == (int)Event.RelativeTime.Past).OrderByDescending(e => e.DateTime).ToList();
 
 				pastEvents.AddRange(items);
 
-			} else if (eventTypeShown == 1) {
+			} else if (eventTypeShown == (int)Event.RelativeTime.Future) {
 
-				var items = response.Where(e => e.RelativeTimeID == 1).OrderBy(e => e.DateTime).ToList();
+				var items = response.Where(e => e.RelativeTimeID == (int)Event.RelativeTime.Future).OrderBy(e => e.DateTime).ToList();
 
 				futureEvents.AddRange(items);
 			}

@@ -96,9 +96,9 @@ namespace CYDEVEX.Page
 
             // Past events run newest first. Today and upcoming events run oldest first, so the
             // nearest event is always at the top.
-            pastEvents.AddRange(events.Where(e => e.RelativeTimeID == -1).OrderByDescending(e => e.DateTime).ToList());
-            todayEvents.AddRange(events.Where(e => e.RelativeTimeID == 0).OrderBy(e => e.DateTime).ToList());
-            futureEvents.AddRange(events.Where(e => e.RelativeTimeID == 1).OrderBy(e => e.DateTime).ToList());
+            pastEvents.AddRange(events.Where(e => e.RelativeTimeID == (int)Event.RelativeTime.Past).OrderByDescending(e => e.DateTime).ToList());
+            todayEvents.AddRange(events.Where(e => e.RelativeTimeID == (int)Event.RelativeTime.Live).OrderBy(e => e.DateTime).ToList());
+            futureEvents.AddRange(events.Where(e => e.RelativeTimeID == (int)Event.RelativeTime.Future).OrderBy(e => e.DateTime).ToList());
 
             if (autoChange)
             {
@@ -377,19 +377,19 @@ namespace CYDEVEX.Page
 
         void BtnPast_Clicked(object sender, EventArgs e)
         {
-            eventTypeShown = -1;
+            eventTypeShown = (int)Event.RelativeTime.Past;
             ConfigureEventButtons();
         }
 
         void BtnToday_Clicked(object sender, EventArgs e)
         {
-            eventTypeShown = 0;
+            eventTypeShown = (int)Event.RelativeTime.Live;
             ConfigureEventButtons();
         }
 
         void BtnUpcoming_Clicked(object sender, EventArgs e)
         {
-            eventTypeShown = 1;
+            eventTypeShown = (int)Event.RelativeTime.Future;
             ConfigureEventButtons();
         }
 
@@ -405,15 +405,15 @@ namespace CYDEVEX.Page
                 // Upcoming, otherwise Past.
                 if (todayEvents.Count() > 0)
                 {
-                    eventTypeShown = 0;
+                    eventTypeShown = (int)Event.RelativeTime.Live;
                 }
                 else if (futureEvents.Count() > 0)
                 {
-                    eventTypeShown = 1;
+                    eventTypeShown = (int)Event.RelativeTime.Future;
                 }
                 else 
                 {
-                    eventTypeShown = -1;
+                    eventTypeShown = (int)Event.RelativeTime.Past;
                 }
             }
 
@@ -428,7 +428,7 @@ namespace CYDEVEX.Page
             var btnToday = (Button)grdFilterEvents.Children.Where(c => Grid.GetRow(c) == 0 && Grid.GetColumn(c) == 1).FirstOrDefault();
             var btnUpcoming = (Button)grdFilterEvents.Children.Where(c => Grid.GetRow(c) == 0 && Grid.GetColumn(c) == 2).FirstOrDefault();
 
-            if (eventTypeShown == -1)
+            if (eventTypeShown == (int)Event.RelativeTime.Past)
             {
                 btnPast.BackgroundColor = App.CurrentApp.Theme.ActionColor;
                 btnPast.TextColor = Color.White;
@@ -441,7 +441,7 @@ namespace CYDEVEX.Page
 
                 lstEvent.ItemsSource = pastEvents;
             }
-            else if (eventTypeShown == 0)
+            else if (eventTypeShown == (int)Event.RelativeTime.Live)
             {
                 btnPast.BackgroundColor = Color.Transparent;
                 btnPast.TextColor = App.CurrentApp.Theme.ActionColor;
@@ -454,7 +454,7 @@ namespace CYDEVEX.Page
 
                 lstEvent.ItemsSource = todayEvents;
             }
-            else if (eventTypeShown == 1)
+            else if (eventTypeShown == (int)Event.RelativeTime.Future)
             {
                 btnPast.BackgroundColor = Color.Transparent;
                 btnPast.TextColor = App.CurrentApp.Theme.ActionColor;
@@ -473,7 +473,7 @@ namespace CYDEVEX.Page
         {
             var eventItem = (Event)e.Item;
 
-            if (eventTypeShown == -1 && pastComplete == false)
+            if (eventTypeShown == (int)Event.RelativeTime.Past && pastComplete == false)
             {
                 if (pastEvents != null)
                 {
@@ -508,7 +508,7 @@ namespace CYDEVEX.Page
                             // A page without events of this tab's kind marks this tab as complete
                             // and stops further requests. A search, refresh or cleared search box
                             // resets the flag.
-                            if (!response.Any(ev => ev.RelativeTimeID == -1))
+                            if (!response.Any(ev => ev.RelativeTimeID == (int)Event.RelativeTime.Past))
                             {
                                 pastComplete = true;
                             }
@@ -517,7 +517,7 @@ namespace CYDEVEX.Page
                 }
 
             }
-            else if (eventTypeShown == 1 && futureComplete == false)
+            else if (eventTypeShown == (int)Event.RelativeTime.Future && futureComplete == false)
             {
                 if (futureEvents != null)
                 {
@@ -546,7 +546,7 @@ namespace CYDEVEX.Page
 
                             ProcessListEventsUpdatedResponse(response, true);
 
-                            if (!response.Any(ev => ev.RelativeTimeID == 1))
+                            if (!response.Any(ev => ev.RelativeTimeID == (int)Event.RelativeTime.Future))
                             {
                                 futureComplete = true;
                             }
@@ -559,17 +559,17 @@ namespace CYDEVEX.Page
         
         void ProcessListEventsUpdatedResponse(IEnumerable<Event> response, bool autoChange)
         {
-            if (eventTypeShown == -1)
+            if (eventTypeShown == (int)Event.RelativeTime.Past)
             {
                 // Only events for the visible tab are kept from a page. Events in the response for
                 // other tabs are not added. New rows keep the same ordering as the first load,
                 // newest first for past events.
-                var newPastEvents = response.Where(e => e.RelativeTimeID == -1).OrderByDescending(e => e.DateTime).ToList();
+                var newPastEvents = response.Where(e => e.RelativeTimeID == (int)Event.RelativeTime.Past).OrderByDescending(e => e.DateTime).ToList();
                 pastEvents.AddRange(newPastEvents);
             }
-            else if (eventTypeShown == 1)
+            else if (eventTypeShown == (int)Event.RelativeTime.Future)
             {
-                var newFutureEvents = response.Where(e => e.RelativeTimeID == 1).OrderBy(e => e.DateTime).ToList();
+                var newFutureEvents = response.Where(e => e.RelativeTimeID == (int)Event.RelativeTime.Future).OrderBy(e => e.DateTime).ToList();
                 futureEvents.AddRange(newFutureEvents);
             }
 
