@@ -19,7 +19,7 @@ namespace CYDEVEX.Page {
             GetEventRoundPairings_Requested(this,EventArgs.Empty);
         }
 
-        void ProcessGetEventGolferRoundsResponse(IEnumerable<EventRoundPairing> response) {
+        void ProcessGetEventRoundPairingsResponse(IEnumerable<EventRoundPairing> response) {
             // Produces one row per golfer, each keeping its pairing and its position in it, sorted
             // by Title. For example, 3 pairings of 4 golfers give 12 rows, and a pairing appears
             // once for each of its golfers.
@@ -35,7 +35,7 @@ namespace CYDEVEX.Page {
                 return;
             }
             await Navigation.PopPopupAsync(true);
-            ProcessGetEventGolferRoundsResponse(response);
+            ProcessGetEventRoundPairingsResponse(response);
         }
 
         void Pairing_ItemSelected(object sender,EventArgs e) {
