@@ -39,15 +39,15 @@ namespace CYDEVEX.Page {
         }
 
         void Pairing_ItemSelected(object sender,EventArgs e) {
-            var eventGolferRound = lstPairings.SelectedItem as EventRoundPairing.EventRoundPairingGolfer;
-            if(eventGolferRound != null) {
+            var pairingGolfer = lstPairings.SelectedItem as EventRoundPairing.EventRoundPairingGolfer;
+            if(pairingGolfer != null) {
                 // "bestball" rounds use the four-ball entry page. Any other format uses the
                 // standard score page.
                 if(eventRound.Format == "bestball") {
-                    Navigation.PushAsync(new EventScoreFourBallPage(eventGolferRound.EventRoundPairing));
+                    Navigation.PushAsync(new EventScoreFourBallPage(pairingGolfer.EventRoundPairing));
                 }
                 else {
-                    Navigation.PushAsync(new EventScorePage(eventGolferRound.EventRoundPairing));
+                    Navigation.PushAsync(new EventScorePage(pairingGolfer.EventRoundPairing));
                 }
             }
             lstPairings.SelectedItem = null;
