@@ -63,16 +63,16 @@ namespace CYDEVEX.Page {
         async void GetEventLeaderboards_Requested(object sender,EventArgs e) {
             await Navigation.PushPopupAsync(new WaitPage("Fetching event leaderboards"),true);
             var leaderboardsResponse = new List<EventLeaderboardHtml>();
-            var trackers = await API.WebService.GetEventLeaderboards(event_);
+            var leaderboards = await API.WebService.GetEventLeaderboards(event_);
             
             // Leaderboards are fetched one at a time, and null responses are left out. On
             // DuplicateFound, no children are built.
-            foreach(var tracker in trackers) {
+            foreach(var leaderboard in leaderboards) {
                 if (App.CurrentApp.DuplicateFound)
                 {
                     return;
                 }
-                var leaderboardResponse = await API.WebService.GetEventLeaderboardHtml(tracker);
+                var leaderboardResponse = await API.WebService.GetEventLeaderboardHtml(leaderboard);
                 if (App.CurrentApp.DuplicateFound)
                 {
                     return;
