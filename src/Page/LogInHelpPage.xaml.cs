@@ -81,7 +81,7 @@ namespace CYDEVEX.Page
         private async void PasswordRequest_Requested(object sender, EventArgs e)
         {
             await Navigation.PushPopupAsync(new WaitPage("Requesting password reset"), true);
-            CYDEVEX.API.WebResponse resopnse = await CYDEVEX.API.WebService.PasswordRequest(user);
+            CYDEVEX.API.WebResponse response = await CYDEVEX.API.WebService.PasswordRequest(user);
             // When DuplicateFound is set, the method returns before the wait popup is closed and
             // no response is shown.
             if (App.CurrentApp.DuplicateFound)
@@ -91,19 +91,19 @@ namespace CYDEVEX.Page
             // The wait popup is closed before the result alert is shown so that the alert is not
             // hidden behind it.
             await Navigation.PopPopupAsync(true);
-            ProcessPasswordRequestResponse(resopnse);
+            ProcessPasswordRequestResponse(response);
         }
 
         private async void PasswordSmsRequest_Requested(object sender, EventArgs e)
         {
             await Navigation.PushPopupAsync(new WaitPage("Requesting password reset"), true);
-            CYDEVEX.API.WebResponse resopnse = await CYDEVEX.API.WebService.PasswordSmsRequest(user);
+            CYDEVEX.API.WebResponse response = await CYDEVEX.API.WebService.PasswordSmsRequest(user);
             if (App.CurrentApp.DuplicateFound)
             {
                 return;
             }
             await Navigation.PopPopupAsync(true);
-            ProcessPasswordSmsRequestResponse(resopnse);
+            ProcessPasswordSmsRequestResponse(response);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace CYDEVEX.Page
         async void PasswordRequest_Requested(object sender, EventArgs e)
         {
             await Navigation.PushPopupAsync(new WaitPage("Updating password"), true);
-            CYDEVEX.Model.PasswordResetCodeResponse resopnse = await CYDEVEX.API.WebService.PasswordResetCodePassword(email, code, txtPassword.Text, this.alreadyVerified);
+            CYDEVEX.Model.PasswordResetCodeResponse response = await CYDEVEX.API.WebService.PasswordResetCodePassword(email, code, txtPassword.Text, this.alreadyVerified);
             if (App.CurrentApp.DuplicateFound == true)
             {
                 // On a duplicate the wait popup stays open and no message is shown.
@@ -74,7 +74,7 @@ namespace CYDEVEX.Page
             }
             await Navigation.PopPopupAsync(true);
 
-            ProcessPasswordRequestResponse(resopnse);
+            ProcessPasswordRequestResponse(response);
         }
         void RequestPassword_Clicked(object sender, EventArgs e)
         {
