@@ -33,9 +33,9 @@ namespace CYDEVEX.Page
             const string validDigits = "0123456789";
             // Any character left other than 0–9, such as a plus sign or a dot, keeps the button
             // disabled.
-            int invalidcharcount = text.Count(p => !validDigits.Contains(p));
+            int invalidCharCount = text.Count(p => !validDigits.Contains(p));
 
-            if (text.Length != 10 || invalidcharcount > 0)
+            if (text.Length != 10 || invalidCharCount > 0)
             {
                 btnSendCode.IsEnabled = false;
             }
@@ -52,9 +52,9 @@ namespace CYDEVEX.Page
             text = text.Replace("(", "").Replace(")", "").Replace(" ", "").Replace("-", "");
 
             const string validDigits = "0123456789";
-            int invalidcharcount = text.Count(p => !validDigits.Contains(p));
+            int invalidCharCount = text.Count(p => !validDigits.Contains(p));
 
-            if (text.Length != 10 || invalidcharcount > 0)
+            if (text.Length != 10 || invalidCharCount > 0)
             {
                 await DisplayAlert("Number Issue", "Please enter a valid 10 digit phone number and try again.", "OK");
             }
