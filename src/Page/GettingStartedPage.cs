@@ -73,7 +73,7 @@ namespace CYDEVEX.Page
         {
             App.CurrentApp.LeagueTicketingEnabled = leagueEnabled;
 
-            var pagelist = new List<PageItem>{
+            var pageList = new List<PageItem>{
                 new PageItem{
                     Title = "Find an Event",
                     ImageSource = ImageManager.Instance.CreateImageSource("calendar", 100, 100, true),
@@ -88,7 +88,7 @@ namespace CYDEVEX.Page
                       // purchase row. A null ticket list counts as holding none.
                       if(UserTicket.Current == null || UserTicket.Current.FirstOrDefault(t => t.TypeID == 0) == null)
                       {
-                            pagelist.Add(new PageItem{
+                            pageList.Add(new PageItem{
                                 Title = "Buy a Ticket",
                                 ImageSource = ImageManager.Instance.CreateImageSource("ticket", 100, 100, false),
                                 TargetType = typeof(TicketPurchasePageExtended),
@@ -101,7 +101,7 @@ namespace CYDEVEX.Page
 			// leagues.
 			if(App.CurrentApp.Theme.League.LeagueID > 0 && App.CurrentApp.Theme.LeagueType == LeagueType.College)
             {
-                pagelist.Add(new PageItem{
+                pageList.Add(new PageItem{
                     Title = "Rankings",
                     ImageSource = ImageManager.Instance.CreateImageSource("rankings", 100, 100, false),
                     TargetType = typeof(RankingsPage)
@@ -109,7 +109,7 @@ namespace CYDEVEX.Page
 
                 if(App.CurrentApp.Theme.League.LeagueID == 5578830)
 			    {
-                    pagelist.Add(new PageItem{
+                    pageList.Add(new PageItem{
                         Title = "Colleges",
                         ImageSource = ImageManager.Instance.CreateImageSource("schools", 100, 100, false),
                         TargetType = typeof(ChooseTeamPage)
@@ -117,7 +117,7 @@ namespace CYDEVEX.Page
 			    }
 			    else
 			    {
-                    pagelist.Add(new PageItem{
+                    pageList.Add(new PageItem{
                         Title = "Schools",
                         ImageSource = ImageManager.Instance.CreateImageSource("schools", 100, 100, false),
                         TargetType = typeof(ChooseTeamPage)
@@ -131,168 +131,168 @@ namespace CYDEVEX.Page
             // instead of league pages.
             if (App.CurrentApp.Theme.League.LeagueID < 0)
             {
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsDORVIVIO,
                     ImageSource = "dorvivio_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsALRENEX,
                     ImageSource = "alrenex_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsBRARANIA,
                     ImageSource = "brarania_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsALRILIA,
                     ImageSource = "alrilia_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsBRABETIX,
                     ImageSource = "brabetix_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsSELMELIN,
                     ImageSource = "selmelin_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsTELTEVIK,
                     ImageSource = "teltevik_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsRALNONIA,
                     ImageSource = "ralnonia_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsALVEZA,
                     ImageSource = "alveza_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsCYVIREN,
                     ImageSource = "cyviren_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsDORTERIO,
                     ImageSource = "dorterio_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsCALTATO,
                     ImageSource = "caltato_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsRALTAZA,
                     ImageSource = "raltaza_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsMELLAFEN,
                     ImageSource = "mellafen_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsUIL,
                     ImageSource = "uil_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsEVSADEX,
                     ImageSource = "evsadex_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsPRIBERIX,
                     ImageSource = "priberix_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsPRIVIREL,
                     ImageSource = "privirel_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsVELDAVAN,
                     ImageSource = "veldavan_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsCALVATRO,
                     ImageSource = "calvatro_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsMIREREX,
                     ImageSource = "mirerex_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsZENVEVIK,
                     ImageSource = "zenvevik_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsCYVIDEX,
                     ImageSource = "cyvidex_sm_logo.png",
                     TargetType = typeof(GetOtherAppPage),
                     Modal = false
                 });
-                pagelist.Add(new PageItem
+                pageList.Add(new PageItem
                 {
                     Title = OtherEventsLANLETEC,
                     ImageSource = "lanletec_sm_logo.png",
@@ -303,7 +303,7 @@ namespace CYDEVEX.Page
 
             // The list is replaced only after every row is added, so the user never sees a partial
             // list.
-            lstPages.ItemsSource = pagelist;
+            lstPages.ItemsSource = pageList;
     
             // Only prompt once the verification status has really been checked, so an unknown
             // status is not taken as unverified.
