@@ -107,7 +107,7 @@ namespace CYDEVEX.Page
                     TargetType = typeof(RankingsPage)
                 });
 
-                if(App.CurrentApp.Theme.League.LeagueID == 5578830)
+                if(App.CurrentApp.Theme.League.LeagueID == (int)League.Identifier.MIREREX)
 			    {
                     pageList.Add(new PageItem{
                         Title = "Colleges",

@@ -111,7 +111,7 @@ namespace CYDEVEX.Page
                 });
 
                 // This one league labels the same ChooseTeamPage as Colleges instead of Schools.
-                if (App.CurrentApp.Theme.League.LeagueID == 5578830)
+                if (App.CurrentApp.Theme.League.LeagueID == (int)League.Identifier.MIREREX)
                 {
                     pages.Add(new PageItem
                     {
