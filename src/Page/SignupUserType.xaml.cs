@@ -84,7 +84,7 @@ namespace CYDEVEX.Page
 
                 // Type ID 4 is the parent/spectator path: register at once and go to the main
                 // page, with no team or roster step.
-                if (user.UserType.UserTypeID == 4)
+                if (user.UserType.UserTypeID == (int)UserType.Identifier.ParentOrSpectator)
                 {
                     // If only non-playing parent/spectator, then we just register the user and send them off to the purchase page
                     await Navigation.PushPopupAsync(new WaitPage("Registering"), true);
