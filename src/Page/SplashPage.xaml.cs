@@ -88,20 +88,20 @@ namespace CYDEVEX.Page
 
             // User type and user info are fetched for the theme's league while the wait popup is
             // showing.
-            User response2 = User.Current;
-            UserType response3 = await WebService.GetUserType(App.CurrentApp.Theme.League);
-            response2.UserType = response3;
+            User user = User.Current;
+            UserType userType = await WebService.GetUserType(App.CurrentApp.Theme.League);
+            user.UserType = userType;
 
             await WebService.GetUserInfo(App.CurrentApp.Theme.League);
 
             // Obtain phone verification object from web service
-            PhoneVerification response7 = await WebService.CheckPhoneVerification(App.CurrentApp.Theme.League.LongName, true, false, "", "", "", false, false);
+            PhoneVerification phoneVerification = await WebService.CheckPhoneVerification(App.CurrentApp.Theme.League.LongName, true, false, "", "", "", false, false);
 
             // Since we check app load, we want to flag that the phone verification object been initialized in local memory
             User.Current.PhoneVerifiedChecked = true;
 
             // If web service returns object, save it locall
-            if (response7 != null && response7.PhoneVerified)
+            if (phoneVerification != null && phoneVerification.PhoneVerified)
             {
                 // Anything other than a returned object with PhoneVerified set counts as
                 // unverified.
