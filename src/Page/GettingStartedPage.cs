@@ -461,142 +461,142 @@ namespace CYDEVEX.Page
                     // own theme and pushing it.
                     if (item.Title.Equals(OtherEventsDORVIVIO))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new DORVIVIOTheme());
+                        p = new GetOtherAppPage(new DORVIVIOTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsALRENEX))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new ALRENEXTheme());
+                        p = new GetOtherAppPage(new ALRENEXTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsBRARANIA))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new BRARANIATheme());
+                        p = new GetOtherAppPage(new BRARANIATheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsALRILIA))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new ALRILIATheme());
+                        p = new GetOtherAppPage(new ALRILIATheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsBRABETIX))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new BRABETIXTheme());
+                        p = new GetOtherAppPage(new BRABETIXTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsSELMELIN))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new SELMELINTheme());
+                        p = new GetOtherAppPage(new SELMELINTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsTELTEVIK))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new TELTEVIKTheme());
+                        p = new GetOtherAppPage(new TELTEVIKTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsRALNONIA))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new RALNONIATheme());
+                        p = new GetOtherAppPage(new RALNONIATheme());
                         masterPage = false;
                     }
                     else if (item.Title.Equals(OtherEventsALVEZA))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new ALVEZATheme());
+                        p = new GetOtherAppPage(new ALVEZATheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsCYVIREN))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new CYVIRENTheme());
+                        p = new GetOtherAppPage(new CYVIRENTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsDORTERIO))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new DORTERIOTheme());
+                        p = new GetOtherAppPage(new DORTERIOTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsCALTATO))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new CALTATOTheme());
+                        p = new GetOtherAppPage(new CALTATOTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsRALTAZA))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new RALTAZATheme());
+                        p = new GetOtherAppPage(new RALTAZATheme());
                         masterPage = false;
 
                     }
 					else if (item.Title.Equals(OtherEventsMELLAFEN))
 					{
-                        p = (ContentPage)new GetOtherAppPage(new MELLAFENTheme());
+                        p = new GetOtherAppPage(new MELLAFENTheme());
                         masterPage = false;
 					}
                     else if (item.Title.Equals(OtherEventsUIL))
 					{
-                        p = (ContentPage)new GetOtherAppPage(new UILTheme());
+                        p = new GetOtherAppPage(new UILTheme());
                         masterPage = false;
 					}
                     else if (item.Title.Equals(OtherEventsEVSADEX))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new EVSADEXTheme());
+                        p = new GetOtherAppPage(new EVSADEXTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsPRIBERIX))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new PRIBERIXTheme());
+                        p = new GetOtherAppPage(new PRIBERIXTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsPRIVIREL))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new PRIVIRELTheme());
+                        p = new GetOtherAppPage(new PRIVIRELTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsVELDAVAN))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new VELDAVANTheme());
+                        p = new GetOtherAppPage(new VELDAVANTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsCALVATRO))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new CALVATROTheme());
+                        p = new GetOtherAppPage(new CALVATROTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsMIREREX))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new MIREREXTheme());
+                        p = new GetOtherAppPage(new MIREREXTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsZENVEVIK))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new ZENVEVIKTheme());
+                        p = new GetOtherAppPage(new ZENVEVIKTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsCYVIDEX))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new CYVIDEXTheme());
+                        p = new GetOtherAppPage(new CYVIDEXTheme());
                         masterPage = false;
 
                     }
                     else if (item.Title.Equals(OtherEventsLANLETEC))
                     {
-                        p = (ContentPage)new GetOtherAppPage(new LANLETECTheme());
+                        p = new GetOtherAppPage(new LANLETECTheme());
                         masterPage = false;
 
                     }
