@@ -328,8 +328,8 @@ namespace CYDEVEX.Page
                 // not show it again; the prompt shows once per app session.
                 App.CurrentApp.NaggedNewestBuild = true;
                 // The store name follows the platform so the same text works on iOS and Android.
-                var foundBuild = await DisplayAlert("New Version Available",$"There is a new version of {App.CurrentApp.Theme.League.AppName} available.  Would you like to open the {(Device.RuntimePlatform == "iOS" ? "App Store" : "Google Play Store")} and update the app?","Yes","Not now");
-                if (foundBuild)
+                var openStore = await DisplayAlert("New Version Available",$"There is a new version of {App.CurrentApp.Theme.League.AppName} available.  Would you like to open the {(Device.RuntimePlatform == "iOS" ? "App Store" : "Google Play Store")} and update the app?","Yes","Not now");
+                if (openStore)
                 {
                     await CrossLatestVersion.Current.OpenAppInStore();
                 }
