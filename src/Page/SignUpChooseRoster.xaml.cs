@@ -58,9 +58,9 @@ namespace CYDEVEX.Page
             // order for Gender_SelectedIndexChanged to map correctly.
             this.genders = new List<Gender> { new Gender(Gender.Identifier.Male), new Gender(Gender.Identifier.Female) };
             this.pkrGender.Items.Clear();
-            foreach (var response in this.genders)
+            foreach (var gender in this.genders)
             {
-                this.pkrGender.Items.Add(response.Description);
+                this.pkrGender.Items.Add(gender.Description);
             }
             // Preselects a gender the user already carries; with any other value the picker stays
             // unselected.

@@ -46,16 +46,16 @@ namespace CYDEVEX.Page
 
 		void Season_ItemSelected(object sender, EventArgs e)
 		{
-			var seasons = lstRoster.SelectedItem as Season;
+			var season = lstRoster.SelectedItem as Season;
 
-			if (seasons != null) {
+			if (season != null) {
 				// A tap toggles the season in or out of the user's selections.
-				seasons.IsSelected = !seasons.IsSelected;
+				season.IsSelected = !season.IsSelected;
 
-				if (seasons.IsSelected) {
-					user.AddSeason (seasons);
+				if (season.IsSelected) {
+					user.AddSeason (season);
 				} else {
-					user.RemoveSeason (seasons);
+					user.RemoveSeason (season);
 				}
 
 				// Clearing the selection lets the same row be tapped again to undo it.
