@@ -204,7 +204,7 @@ namespace CYDEVEX.Page
             await this.Navigation.PushAsync(new PrivateProfileEditValuePage(this.ProfileUpdatedEventHandler, this.user, PrivateProfileEditValuePage.PrivateProfileEditPageType.Birthdate));
         }
 
-        protected async void GradutionYearTapped(object sender, EventArgs args)
+        protected async void GraduationYearTapped(object sender, EventArgs args)
         {
             await this.Navigation.PushAsync(new PrivateProfileEditValuePage(this.ProfileUpdatedEventHandler, this.user, PrivateProfileEditValuePage.PrivateProfileEditPageType.Graduation));
         }
