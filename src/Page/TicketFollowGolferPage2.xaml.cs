@@ -64,9 +64,9 @@ namespace CYDEVEX.Page
             // The picker items are rebuilt in the same order as golfers, which the SelectedIndex
             // lookup depends on.
             lstGolfers.Items.Clear();
-            foreach(Golfer col in golfers)
+            foreach(Golfer golfer in golfers)
             {
-                lstGolfers.Items.Add(col.FullName);
+                lstGolfers.Items.Add(golfer.FullName);
             }
 
             gridGolfers.IsVisible = true;
