@@ -29,13 +29,13 @@ namespace CYDEVEX.Page
             // An empty back title shows only the arrow on pages pushed from here.
             NavigationPage.SetBackButtonTitle(this, string.Empty);
 
-            var dashboardItem = new ToolbarItem
+            var infoItem = new ToolbarItem
             {
                 IconImageSource = CYDEVEX.Images.ImageManager.Instance.CreateImageSource("info_white", 24, 24, true), Priority = 0
             };
-            dashboardItem.Clicked +=
+            infoItem.Clicked +=
                 async (sender, e) => { await Navigation.PushAsync(new RatingCalculationPage()); };
-            ToolbarItems.Add(dashboardItem);
+            ToolbarItems.Add(infoItem);
             
             btnFilter.GestureRecognizers.Add(new TapGestureRecognizer(async sender =>
             {
