@@ -43,7 +43,7 @@ namespace CYDEVEX.Page
 
             this.SizeChanged += (sender, e) =>
             {
-                LoadBackgroundImage();
+                SizeLogo();
             };
         }
 
@@ -301,7 +301,7 @@ namespace CYDEVEX.Page
             lblSignUp.Text = CYDEVEX.Localization.AppResources.LoginPage_CopySignUp;
         }
 
-        void LoadBackgroundImage()
+        void SizeLogo()
         {
             // Logo
             logo.WidthRequest = (this.Width) * 0.8;
