@@ -104,9 +104,7 @@ namespace CYDEVEX.Page
                     // value that DateTime.Parse cannot read throws here.
                     if (!String.IsNullOrEmpty(user.Birthdate))
                     {
-                        DateTime birthdateValue = DateTime.Parse(user.Birthdate);
-
-                        birthdate.Date = birthdateValue;
+                        birthdate.Date = DateTime.Parse(user.Birthdate);
                     }
 
                     break;
