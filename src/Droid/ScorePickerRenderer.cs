@@ -1,5 +1,5 @@
 using CYDEVEX.Page;
-using CYDEVEX.ViewModel;
+using CYDEVEX.View;
 using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
