@@ -101,8 +101,7 @@ namespace CYDEVEX.Droid
 			} else {
 				throw new NotSupportedException ();
 			}
-			Bitmap bitmap = await handler.LoadImageAsync (imageSource, Context);
-			return bitmap;
+			return await handler.LoadImageAsync (imageSource, Context);
 		}
 	}
 }
