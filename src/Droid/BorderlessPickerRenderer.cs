@@ -35,7 +35,7 @@ namespace CYDEVEX.Droid
 				if (borderColor != null && borderColor.Value.A > 0) {
 					// API 21 and later support BackgroundTintList; older versions tint the
 					// background drawable with a colour filter instead.
-					if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21) {
+					if (global::Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) {
 						Control.BackgroundTintList = ColorStateList.ValueOf (element.BorderColor.Value.ToAndroid ());
 					} else {
 						var editTextDrawable = Control.Background;
